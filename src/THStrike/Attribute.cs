@@ -1,0 +1,13 @@
+namespace MelmeRa.THStrike {
+	/// <summary>
+	/// Elemental attribute used in damage calls.
+	/// </summary>
+	public enum Attribute {
+		None,
+		Fire,
+		Water,
+		Wood,
+		Light,
+		Dark,
+	}
+}

@@ -1,0 +1,9 @@
+namespace MelmeRa.THStrike{
+	/// <summary>
+	/// Mission condition category.
+	/// </summary>
+	public enum MissionType {
+		UserRank,
+		QuestClear,
+	}
+}

@@ -1,0 +1,11 @@
+namespace MelmeRa.THStrike {
+	/// <summary>
+	/// Origin or category of a quest.
+	/// </summary>
+	public enum QuestType {
+		Normal,
+		Story,
+		Event,
+		UserEdit,
+	}
+}

@@ -1,0 +1,10 @@
+namespace MelmeRa.THStrike {
+	/// <summary>
+	/// Grade of a result.
+	/// </summary>
+	public enum SuccessType {
+		Normal,
+		Super,
+		Ultra,
+	}
+}
