@@ -559,7 +559,7 @@ namespace MelmeRa.Actor
             int outLife = 0;
             int outAttack = 0;
             float outSpeed = 0.0f;
-            db.CalcCharacterStatus(charaID, level, out outLife, out outAttack, out outSpeed);
+            db.CalcCharacterStatus(charaID, level, ref outLife, ref outAttack, ref outSpeed);
             // ステータス増減
             attack = outAttack + addAttack;
             speed = outSpeed + addSpeed;
@@ -888,7 +888,7 @@ namespace MelmeRa.Actor
 
 
                 // ゲージアビリティを持っている場合矢印を付ける
-                if (gageAbility1.ability != Ability.Nothing || gageAbility2.ability != Ability.Nothing)
+                if (gageAbility1.ability != Ability.None || gageAbility2.ability != Ability.None)
                 {
                     // 行動ゲージの生成
                     m_abilityGage = GameObject.Instantiate(m_gagePrefab).GetComponent<AbilityGage>();

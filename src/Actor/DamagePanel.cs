@@ -1,4 +1,5 @@
 using UnityEngine;
+using MelmeRa.THStrike;
 
 namespace MelmeRa.Actor
 {

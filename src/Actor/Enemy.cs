@@ -1,4 +1,3 @@
-using MelmeRa.SaveLoad;
 using MelmeRa.THStrike;
 using System.Collections;
 using System.Collections.Generic;

@@ -6,7 +6,6 @@ namespace MelmeRa.BridavoUI
 	using UnityEngine.Events;
 	using UnityEngine.UI;
 	using MelmeRa.Manager;
-	using MelmeRa.DataStore;
 	using MelmeRa.THStrike;
 
 	public class CharacterCell : MonoBehaviour

@@ -1,6 +1,5 @@
 namespace MelmeRa.BridavoUI {
 	using MelmeRa.Manager;
-	using Structs;
 	using UnityEngine;
 	using UnityEngine.UI;
 

@@ -1,5 +1,4 @@
 namespace MelmeRa.BridavoUI {
-	using MelmeRa.DataStore;
 	using MelmeRa.Manager;
 	using MelmeRa.THStrike;
 	using System;
@@ -237,7 +236,7 @@ namespace MelmeRa.BridavoUI {
 			switch (physicsType)
 			{
 				case PhysicsType.Reflection:
-					if (gageAbility1 != Ability.Invalid || gageAbility2 != Ability.Invalid)
+					if (gageAbility1 != Ability.None || gageAbility2 != Ability.None)
 					{
 						m_physicsIcon.sprite = m_gageRefrectionIcon;
 					}
@@ -247,7 +246,7 @@ namespace MelmeRa.BridavoUI {
 					}
 					break;
 				case PhysicsType.Penetration:
-					if (gageAbility1 != Ability.Invalid || gageAbility2 != Ability.Invalid)
+					if (gageAbility1 != Ability.None || gageAbility2 != Ability.None)
 					{
 						m_physicsIcon.sprite = m_gagePenetrationIcon;
 					}
@@ -259,7 +258,7 @@ namespace MelmeRa.BridavoUI {
 			}
 			// Both base abilities need to be valid for the "A/B" form; otherwise only Ability1 is
 			// shown, even when it is Invalid.
-			if (ability1 != Ability.Invalid && ability2 != Ability.Invalid)
+			if (ability1 != Ability.None && ability2 != Ability.None)
 			{
 				AbilityTable ability;
 				ability = m_masterDB.GetAbility((int)ability1);
@@ -274,7 +273,7 @@ namespace MelmeRa.BridavoUI {
 				ability = m_masterDB.GetAbility((int)ability1);
 				m_ability.Name.text = ability.Name.Replace("\r", string.Empty).Replace("\n", string.Empty);
 			}
-			if (gageAbility1 != Ability.Invalid && gageAbility2 != Ability.Invalid)
+			if (gageAbility1 != Ability.None && gageAbility2 != Ability.None)
 			{
 				m_ability.Name.text += "\nGage:";
 				AbilityTable ability;
@@ -284,7 +283,7 @@ namespace MelmeRa.BridavoUI {
 				ability = m_masterDB.GetAbility((int)gageAbility2);
 				m_ability.Name.text += ability.Name.Replace("\r", string.Empty).Replace("\n", string.Empty);
 			}
-			else if (gageAbility1 != Ability.Invalid)
+			else if (gageAbility1 != Ability.None)
 			{
 				m_ability.Name.text += "\nGage:";
 				AbilityTable ability;

@@ -28,8 +28,8 @@ namespace	MelmeRa.BridavoUI
 			base.Start();
 
 			// Values are shown as stored, with a percent sign added.
-			var goldPT = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)GachType.Gold);
-			var coinPT = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)GachType.Coin);
+			var goldPT = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)BridavoScene.GatyaPage.GatyaType.GatyaCoin);
+			var coinPT = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)BridavoScene.GatyaPage.GatyaType.Coin);
 
 			m_goldGacha.texts[0].text = goldPT.Rank1.ToString() + "%";
 			m_goldGacha.texts[1].text = goldPT.Rank2.ToString() + "%";

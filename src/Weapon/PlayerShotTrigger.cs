@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Networking;
 using MelmeRa.Actor;
-using MelmeRa.UserInterface;
 using MelmeRa.THStrike;
 
 namespace MelmeRa.Weapon{

@@ -99,7 +99,7 @@ namespace MelmeRa.Weapon
             // Called before the values below, which then override whatever InitBullet sets.
             InitBullet(bullet, true);
 
-            bullet.flags[Bullet.Flags.PENETRATION] = true;
+            bullet.flags[(int)Bullet.Flags.Penetration] = true;
             bullet.attribute = m_attribute;
             bullet.attack = attack;
             bullet.targetTags = new List<string>(targetTags);

@@ -121,6 +121,7 @@ namespace HutongGames.PlayMaker.Actions
 			MelmeRa.Manager.ItemManager.Instance.powerUpItem = gameMaster.levelData.stageItem.powerUpItem;
 			MelmeRa.Manager.ItemManager.Instance.speedUpItem = gameMaster.levelData.stageItem.speedUpItem;
 			MelmeRa.Manager.ItemManager.Instance.bombItem = gameMaster.levelData.stageItem.bombCountDownItem;
+			MelmeRa.Manager.ItemManager.Instance.guideItem = gameMaster.levelData.stageItem.guideItem;
 			m_playerLife.gameObject.SetActive(true);
 
 			db.AddQuestClearState(gameMaster.levelData.GUID);

@@ -1,0 +1,58 @@
+using System;
+using System.IO;
+using System.Linq;
+using MelmeRa;
+using MelmeRa.THStrike;
+using UnityEngine;
+using Xunit;
+
+namespace Bridavo.Tests
+{
+	/// <summary>
+	/// The save round trip through MySave: what MasterDB.Save writes, MasterDB.Load reads back.
+	/// </summary>
+	public class SaveDataTests
+	{
+		/// <summary>
+		/// Points persistentDataPath at a folder of the tests' own before the engine first reads it.
+		/// </summary>
+		static SaveDataTests()
+		{
+			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
+			{
+				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
+			}
+		}
+
+		[Fact]
+		public void SaveThenLoad_KeepsBoxCoinsAndTeams()
+		{
+			var db = MasterDB.Instance;
+			if (db == null)
+			{
+				db = new GameObject("MasterDB").AddComponent<MasterDB>();
+			}
+
+			var chara = new CharacterData();
+			chara.ID = 12;
+			chara.level = 30;
+			db.AddBoxCharacter(chara);
+			db.SetCoin(4321);
+			db.SetTeamMember(2, 1, chara.GUID);
+			var guids = db.GetBoxCharacters().Select(c => c.GUID).ToList();
+			db.Save();
+
+			db.DeleteBoxCharacter(chara.GUID);
+			db.SetCoin(0);
+			db.SetTeamMember(2, 1, string.Empty);
+			db.Load();
+
+			// Same characters with the same GUIDs: the starters the SaveData constructor makes are
+			// replaced by the saved list, not added to it.
+			Assert.Equal(guids, db.GetBoxCharacters().Select(c => c.GUID).ToList());
+			Assert.Equal(30, db.GetBoxCharacter(chara.GUID).level);
+			Assert.Equal(4321, db.GetCoin());
+			Assert.Equal(chara.GUID, db.GetTeam(1).guidArray[2]);
+		}
+	}
+}
