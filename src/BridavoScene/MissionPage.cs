@@ -98,12 +98,12 @@ namespace MelmeRa.BridavoScene
 					case ItemType.Character:
 
 						CharacterTable characterTable = masterDB.GetCharacter(item.mission.ItemID);
-						CharacterData characterData = new CharacterData();
-						characterData.ID = characterTable.ID;
 						// Adds one box entry per count, so an ItemCount of 3 gives three separate
 						// copies of the character; a count of zero gives none.
 						for(int i = 0; i < item.mission.ItemCount; i++)
 						{
+							CharacterData characterData = new CharacterData();
+							characterData.ID = characterTable.ID;
 							masterDB.AddBoxCharacter(characterData);
 						}
 						message = string.Format(textMgr.GetText("DlgMessage37"), item.itemName, item.mission.ItemCount);

@@ -178,14 +178,14 @@ namespace MelmeRa.BridavoScene
                     catch(Exception)
                     {
                         //ファイルが壊れている
-                        SingletonMonoBehaviour<PageManager>.Instance.PageChange("Home");
+                        SingletonMonoBehaviour<PageManager>.Instance.PageChange("HomePage");
                         return;
                     }
                 }
                 else
                 {
                     //ファイルがない
-                    SingletonMonoBehaviour<PageManager>.Instance.PageChange("Home");
+                    SingletonMonoBehaviour<PageManager>.Instance.PageChange("HomePage");
                     return;
                 }
             }

@@ -189,12 +189,11 @@ namespace MelmeRa.BridavoScene
 						{
 							//추가
 							var chara = mgr.GetCharacter( item.id );
-							var chardata = new CharacterData();
-							chardata.ID = chara.ID;
-							// The same CharacterData object is added count times; a count of zero
-							// or less adds nothing.
+							// A new CharacterData for each count; a count of zero or less adds nothing.
 							for( int i=0; i<item.count; ++i )
 							{
+								var chardata = new CharacterData();
+								chardata.ID = chara.ID;
 								mgr.AddBoxCharacter( chardata );
 							}
 						}

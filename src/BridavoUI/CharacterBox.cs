@@ -511,29 +511,34 @@ namespace MelmeRa.BridavoUI
 			characters = Filter_Attribute( characters, fire, water, wood, light, dark );
 
 			// レアリティフィルタ
+			var ranks = new List<int>();
 			if ( s_filterOption[ (int)FilterOption.Rank1 ] == true )
 			{
-				characters = Filter_Rank( characters, 1 );
+				ranks.Add( 1 );
 			}
 			if ( s_filterOption[ (int)FilterOption.Rank2 ] == true )
 			{
-				characters = Filter_Rank( characters, 2 );
+				ranks.Add( 2 );
 			}
 			if ( s_filterOption[ (int)FilterOption.Rank3 ] == true )
 			{
-				characters = Filter_Rank( characters, 3 );
+				ranks.Add( 3 );
 			}
 			if ( s_filterOption[ (int)FilterOption.Rank4 ] == true )
 			{
-				characters = Filter_Rank( characters, 4 );
+				ranks.Add( 4 );
 			}
 			if ( s_filterOption[ (int)FilterOption.Rank5 ] == true )
 			{
-				characters = Filter_Rank( characters, 5 );
+				ranks.Add( 5 );
 			}
 			if ( s_filterOption[ (int)FilterOption.Rank6 ] == true )
 			{
-				characters = Filter_Rank( characters, 6 );
+				ranks.Add( 6 );
+			}
+			if ( ranks.Count > 0 )
+			{
+				characters = Filter_Rank( characters, ranks );
 			}
 
 			if ( s_filterOption[ (int)FilterOption.Evolution ] == true )
@@ -831,9 +836,9 @@ namespace MelmeRa.BridavoUI
 		// Filter_Rank
 		// 説明　：　レアリティフィルタ
 		//----------------------------------------------------
-		private List<CharacterData> Filter_Rank( List<CharacterData> characters, int rank )
+		private List<CharacterData> Filter_Rank( List<CharacterData> characters, List<int> ranks )
 		{
-			var list = characters.Where( ( CharacterData data ) => ( m_masterDB.GetCharacter( data.ID ).Rank == rank ) );
+			var list = characters.Where( ( CharacterData data ) => ( ranks.Contains( m_masterDB.GetCharacter( data.ID ).Rank ) ) );
 
 			return list.ToList();
 		}

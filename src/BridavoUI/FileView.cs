@@ -128,6 +128,7 @@ namespace MelmeRa.BridavoUI
 				Debug.LogWarning("ディレクトリが見つかりません");
 				return;
 			}
+			m_nowDirPath	= path;
 			
 			//リセットする
 			foreach (var data in m_items)
@@ -184,8 +185,6 @@ namespace MelmeRa.BridavoUI
 			//フォルダの場合は中に入る
 			if (item.isDirectory)
 			{
-				// m_nowDirPath is set only here, so Reload called through MoveToParent or Undo
-				// does not change it.
 				m_history		= m_nowDirPath;
 				m_nowDirPath	= item.pathName;
 				Reload(item.pathName);

@@ -228,13 +228,13 @@ namespace	MelmeRa.BridavoUI
             else if(m_selectedBall != null)
             {
                 m_selectedBall.bombFlag = false;
+                m_goImages[Ball.ballList.IndexOf(m_selectedBall)].SetActive(false);
                 ball.bombFlag = true;
             }else{
 	            ball.bombFlag = true;
             }
 
             m_selectedBall = ball;
-			// The previously selected ball's go image is not hidden here.
 			m_goImages[n].SetActive(ball.bombFlag);
 		}
 

@@ -112,7 +112,7 @@ namespace MelmeRa.BridavoUI
 		/// Name of a reward: the character's or item's name from the master data, else the text of
 		/// its type.
 		/// </summary>
-		private string GetItemName(ItemType itemType, int id)
+		public static string GetItemName(ItemType itemType, int id)
 		{
 			MasterDB masterDB = MasterDB.Instance;
 			switch (itemType)

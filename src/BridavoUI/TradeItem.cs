@@ -81,7 +81,7 @@ namespace MelmeRa.BridavoUI
 			itemType = (ItemType)trade.Type;
 			id = trade.ItemID;
 			count = trade.Count;
-			itemName = GetItemName(itemType, id);
+			itemName = MissionItem.GetItemName(itemType, id);
 
 			if (m_nameText != null)
 			{
@@ -100,37 +100,6 @@ namespace MelmeRa.BridavoUI
 		private void OnClick()
 		{
 			onItemClick.Invoke(this);
-		}
-
-		/// <summary>
-		/// Name of a reward: the character's or item's name from the master data, else the text of
-		/// its type.
-		/// </summary>
-		private string GetItemName(ItemType type, int itemID)
-		{
-			MasterDB masterDB = MasterDB.Instance;
-			switch (type)
-			{
-				case ItemType.Character:
-				{
-					CharacterTable chara = masterDB.GetCharacter(itemID);
-					if (chara != null)
-					{
-						return chara.Name;
-					}
-				}
-					break;
-				case ItemType.Item:
-				{
-					MaterialTable item = masterDB.GetMaterialData(itemID);
-					if (item != null)
-					{
-						return item.Name;
-					}
-				}
-					break;
-			}
-			return TextManager.Instance.GetText(type.ToString());
 		}
 	}
 }

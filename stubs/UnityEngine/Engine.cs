@@ -66,6 +66,7 @@ namespace UnityEngine
 			SceneManager.ResetState();
 			Application.ResetState();
 			Physics2D.ResetState();
+			Random.ResetState();
 		}
 
 		/// <summary>Host hook: makes a GameObject that is not in the scene (no messages, not found, kept across loads).</summary>

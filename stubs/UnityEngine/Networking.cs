@@ -398,14 +398,14 @@ namespace UnityEngine.Networking
 			}
 			foreach (NetworkBehaviour nb in behaviours)
 			{
-				nb.OnStartServer();
+				nb.InvokeStart(true);
 			}
 			if (s_localClientActive)
 			{
 				foreach (NetworkBehaviour nb in behaviours)
 				{
 					nb.netState.isClient = true;
-					nb.OnStartClient();
+					nb.InvokeStart(false);
 				}
 			}
 		}
@@ -525,6 +525,28 @@ namespace UnityEngine.Networking
 
 		public virtual void OnStartLocalPlayer()
 		{
+		}
+
+		/// <summary>
+		/// Runs OnStartServer or OnStartClient; as in UNet an exception is logged and the other behaviours still start.
+		/// </summary>
+		internal void InvokeStart(bool server)
+		{
+			try
+			{
+				if (server)
+				{
+					OnStartServer();
+				}
+				else
+				{
+					OnStartClient();
+				}
+			}
+			catch (Exception e)
+			{
+				Debug.LogError("Exception in " + (server ? "OnStartServer:" : "OnStartClient:") + e.Message + " " + e.StackTrace);
+			}
 		}
 
 		/// <summary>
@@ -930,12 +952,12 @@ namespace UnityEngine.Networking
 			}
 			foreach (NetworkBehaviour nb in behaviours)
 			{
-				nb.OnStartServer();
+				nb.InvokeStart(true);
 			}
 			foreach (NetworkBehaviour nb in behaviours)
 			{
 				nb.netState.isClient = true;
-				nb.OnStartClient();
+				nb.InvokeStart(false);
 			}
 			foreach (NetworkBehaviour nb in behaviours)
 			{

@@ -485,15 +485,15 @@ namespace UnityEngine.UI
 		}
 
 		/// <summary>
-		/// Index of the chosen option. As in Unity 5: a set equal to the current value or with no options is ignored; otherwise
-		/// the value is clamped to the options and onValueChanged fires.
+		/// Index of the chosen option, clamped to the options; a set with no options or to the current value is ignored, so
+		/// onValueChanged fires only on a change.
 		/// </summary>
 		public int value
 		{
 			get { return m_value; }
 			set
 			{
-				if (value == m_value || m_options.Count == 0)
+				if (m_options.Count == 0 || Mathf.Clamp(value, 0, m_options.Count - 1) == m_value)
 				{
 					return;
 				}

@@ -55,7 +55,7 @@ namespace MelmeRa.Weapon.Bomb
 				}
 				// The next ring uses the next prefab and wraps back to the first.
 				prefabIdx = (prefabIdx + 1) % m_bulletPrefabs.Length;
-				 shiftAngle += shiftAngle;
+				 shiftAngle += r * 0.5f;
 				yield return new WaitForSeconds(shotDelay);
 			}
 			BombEnd(ball);

@@ -1,0 +1,24 @@
+using UnityEngine;
+using UnityEngine.Networking;
+using MelmeRa.NetworkLobby;
+
+namespace Bridavo.Host
+{
+	/// <summary>The lobby's prefabs (lobby player, game player) and the LobbyManager's inspector values.</summary>
+	public static class NetPrefabs
+	{
+		/// <summary>Gives the LobbyManager its prefabs and scenes.</summary>
+		public static void Wire(LobbyManager lobby)
+		{
+			GameObject player = UiKit.Root("LobbyPlayer", true);
+			LobbyPlayer lobbyPlayer = player.AddComponent<LobbyPlayer>();
+			UiKit.Wire(lobbyPlayer);
+			lobby.lobbyPlayerPrefab = lobbyPlayer;
+
+			GameObject gamePlayer = UiKit.Root("GamePlayer", true);
+			lobby.gamePlayerPrefab = gamePlayer;
+			lobby.lobbyScene = "Main";
+			lobby.playScene = GamePlaySceneBuilder.MULTI_PLAY_SCENE;
+		}
+	}
+}
