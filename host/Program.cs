@@ -1,7 +1,8 @@
 // Bridavo.Host: the start of the game. It stands in for the Unity player: it registers the scenes and prefabs (built in
 // code from the project's classes, see Scenes/ and Prefabs/), loads the first scene, runs the frames of the engine
 // stand-in, and takes the player's input as typed commands, one a line from standard input:
-//   call Type.Method [arg] | tap Type[#n] | hold Type[#n] | type Type[#n] text | drag x0 y0 x1 y1 | key Name | wait s | show | quit
+//   call Type.Method [arg] | tap Type[#n] | hold Type[#n] | type Type[#n] text | slide Type[#n] value | drag x0 y0 x1 y1
+//   | key Name | wait s | show | quit
 // `show` prints what the screen shows. At the end of input the app quits as the player would (Application.Quit).
 // Usage: dotnet run --project host [-- SceneName]   (data folder: environment variable BRIDAVO_DATA_PATH)
 using System;
@@ -100,7 +101,19 @@ namespace Bridavo.Host
 						Console.WriteLine("usage: type Type[#n] text");
 						return;
 					}
-					if (!Type(words[1], rest.Substring(words[1].Length).Trim()))
+					if (!TypeText(words[1], rest.Substring(words[1].Length).Trim()))
+					{
+						return;
+					}
+					break;
+				case "slide":
+					float to;
+					if (words.Length != 3 || !float.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out to))
+					{
+						Console.WriteLine("usage: slide Type[#n] value");
+						return;
+					}
+					if (!SlideTo(words[1], to))
 					{
 						return;
 					}
@@ -236,7 +249,7 @@ namespace Bridavo.Host
 			return objects[n];
 		}
 
-		/// <summary>call Type.Method [arg]: invokes that public method on the active component.</summary>
+		/// <summary>call Type.Method [arg]: invokes that public method on the active component of the type (the topmost).</summary>
 		private static bool Call(string spec, string arg)
 		{
 			int dot = spec.LastIndexOf('.');
@@ -286,12 +299,13 @@ namespace Bridavo.Host
 					return false;
 				}
 			}
-			method.Invoke(found[0], values);
+			// The topmost one: the last made (a dialog opened over another).
+			method.Invoke(found[found.Count - 1], values);
 			return true;
 		}
 
 		/// <summary>type Type[#n] text: types into the object's InputField and ends the edit.</summary>
-		private static bool Type(string spec, string text)
+		private static bool TypeText(string spec, string text)
 		{
 			GameObject go = Target(spec);
 			if (go == null)
@@ -306,6 +320,24 @@ namespace Bridavo.Host
 			}
 			field.text = text;
 			field.onEndEdit.Invoke(field.text);
+			return true;
+		}
+
+		/// <summary>slide Type[#n] value: moves the object's Slider to the value, as a drag of its handle would.</summary>
+		private static bool SlideTo(string spec, float value)
+		{
+			GameObject go = Target(spec);
+			if (go == null)
+			{
+				return false;
+			}
+			Slider slider = go.GetComponent<Slider>();
+			if (slider == null)
+			{
+				Console.WriteLine("no Slider on " + go.name);
+				return false;
+			}
+			slider.value = value;
 			return true;
 		}
 
@@ -336,11 +368,12 @@ namespace Bridavo.Host
 
 		/// <summary>
 		/// drag: presses the screen at a, moves to b over some frames and lets go (Input's mouse), and calls the drag
-		/// handlers of the active objects that take drags (the editor canvas).
+		/// handlers of the active objects that take drags (the editor canvas) and the pointer handlers of the slide boxes.
 		/// </summary>
 		private static void Drag(Vector2 a, Vector2 b)
 		{
 			List<Component> handlers = Active(typeof(IDragHandler));
+			handlers.AddRange(Active(typeof(MelmeRa.BridavoUI.SlideBox)));
 			PointerEventData data = new PointerEventData(EventSystem.current);
 			data.position = a;
 			Input.SetMousePosition(a);
@@ -361,7 +394,7 @@ namespace Bridavo.Host
 				Input.SetMousePosition(pos);
 				foreach (Component c in handlers)
 				{
-					if (c != null)
+					if (c != null && c is IDragHandler)
 					{
 						((IDragHandler)c).OnDrag(data);
 					}
@@ -432,6 +465,12 @@ namespace Bridavo.Host
 				else if (c is InputField)
 				{
 					Console.WriteLine(path + " [input]: " + ((InputField)c).text);
+				}
+				else if (c is Button && c.GetComponent<Image>() != null && c.GetComponent<Image>().color != Color.white)
+				{
+					// A marked button (the menu's current page): its colour.
+					Color32 col = c.GetComponent<Image>().color;
+					Console.WriteLine(path + " [button]: #" + col.r.ToString("X2") + col.g.ToString("X2") + col.b.ToString("X2"));
 				}
 				else if (c is Dropdown)
 				{

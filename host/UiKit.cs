@@ -89,7 +89,7 @@ namespace Bridavo.Host
 		/// <summary>
 		/// One Button per public parameterless method "On..." declared on the component's class, each calling that
 		/// method through a method-group delegate (re-bound to the clone when the prefab is instantiated); OnClick
-		/// becomes a Button on the object itself.
+		/// becomes a Button on the object itself. Then the value listeners (see Listen).
 		/// </summary>
 		public static void MethodButtons(Component c)
 		{
@@ -107,6 +107,73 @@ namespace Bridavo.Host
 					Button(c.transform, m.Name, call);
 				}
 			}
+			Listen(c);
+		}
+
+		/// <summary>
+		/// Adds the listeners an inspector would: a public method On{ValueChange,EndEdit,EditEnd}_&lt;Name&gt; listens to
+		/// the serialized control (InputField, Toggle, Slider, Dropdown) whose field name holds &lt;Name&gt;
+		/// (onEndEdit for EndEdit/EditEnd, else onValueChanged), through a method-group delegate.
+		/// </summary>
+		public static void Listen(Component c)
+		{
+			foreach (MethodInfo m in c.GetType().GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+			{
+				int bar = m.Name.IndexOf('_');
+				string kind = bar > 0 ? m.Name.Substring(0, bar) : "";
+				if ((kind != "OnValueChange" && kind != "OnEndEdit" && kind != "OnEditEnd") || m.GetParameters().Length > 1)
+				{
+					continue;
+				}
+				Component control = Control(c, m.Name.Substring(bar + 1).Replace("_", "").ToLowerInvariant());
+				if (control == null)
+				{
+					continue;
+				}
+				object ev = control.GetType().GetProperty(kind == "OnValueChange" ? "onValueChanged" : "onEndEdit").GetValue(control);
+				MethodInfo add = ev.GetType().GetMethod("AddListener");
+				Type action = add.GetParameters()[0].ParameterType;
+				Type arg = action.GetGenericArguments()[0];
+				if (m.GetParameters().Length == 1 && m.GetParameters()[0].ParameterType == arg)
+				{
+					add.Invoke(ev, new object[] { Delegate.CreateDelegate(action, c, m) });
+				}
+				else if (m.GetParameters().Length == 0)
+				{
+					EventRelay relay = control.gameObject.AddComponent<EventRelay>();
+					relay.target = c;
+					relay.method = m.Name;
+					string name = arg == typeof(string) ? "RelayString" : arg == typeof(bool) ? "RelayBool" : arg == typeof(float) ? "RelayFloat" : "RelayInt";
+					add.Invoke(ev, new object[] { Delegate.CreateDelegate(action, relay, name) });
+				}
+			}
+		}
+
+		/// <summary>The control held by the serialized field of c whose name is (else contains) the key.</summary>
+		private static Component Control(Component c, string key)
+		{
+			Component best = null;
+			for (Type t = c.GetType(); t != null && t.Assembly != typeof(GameObject).Assembly; t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+				{
+					Component control = f.GetValue(c) as Component;
+					if (!(control is InputField || control is Toggle || control is Slider || control is Dropdown))
+					{
+						continue;
+					}
+					string n = f.Name.Replace("m_", "").Replace("_", "").ToLowerInvariant();
+					if (n == key)
+					{
+						return control;
+					}
+					if (best == null && n.Contains(key))
+					{
+						best = control;
+					}
+				}
+			}
+			return best;
 		}
 
 		/// <summary>Sets a field (private and base-class fields included) by name.</summary>
@@ -302,6 +369,7 @@ namespace Bridavo.Host
 			if (project)
 			{
 				WireObject(c, c.transform, "", new Dictionary<string, object>(), depth + 1);
+				Listen(c);
 			}
 			return c;
 		}

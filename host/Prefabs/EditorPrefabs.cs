@@ -12,7 +12,8 @@ namespace Bridavo.Host
 		{
 			GameObject stageItem = UiPrefabs.Row<StageItem>("StageItem");
 			StageItem stage = stageItem.GetComponent<StageItem>();
-			UiKit.Button(stageItem.transform, "Select", stage.OnClick);
+			// A tap on the row selects its stage.
+			stageItem.AddComponent<Button>().onClick.AddListener(stage.OnClick);
 			UiKit.Button(stageItem.transform, "Delete", stage.OnDelete);
 			UiKit.Button(stageItem.transform, "Duplicate", stage.OnDuplicate);
 			UiKit.PrefabForField("m_stageItemPrefab", stageItem);

@@ -45,7 +45,12 @@ namespace Bridavo.Host
 			Prefabs.At("Prefab/Game/DamageCounter", Counter());
 			Prefabs.At("Prefab/Game/LifeGage", Gage("LifeGage", true));
 			Prefabs.At("Prefab/Game/BossLifeGage", Gage("BossLifeGage", false));
-			Prefabs.At("Prefab/Game/WeakPoint", Blank("WeakPoint"));
+			GameObject weak = Blank("WeakPoint");
+			weak.tag = "Enemy";
+			weak.layer = LayerMask.NameToLayer("Enemy");
+			weak.AddComponent<CircleCollider2D>().radius = 0.5f;
+			weak.AddComponent<DamagePoint>();
+			Prefabs.At("Prefab/Game/WeakPoint", weak);
 			UiKit.PrefabForField("m_menuPrefab", Prefabs.Make<GameMenu>("GameMenu").gameObject);
 			UiKit.PrefabForField("m_charaInfoPrefab", Prefabs.Make<CharacterInfo>("CharacterInfo").gameObject);
 
@@ -274,8 +279,15 @@ namespace Bridavo.Host
 			go.tag = "Enemy";
 			go.layer = LayerMask.NameToLayer("Enemy");
 			go.AddComponent<Rigidbody2D>().isKinematic = true;
-			go.AddComponent<CircleCollider2D>().radius = ACTOR_RADIUS;
-			go.AddComponent<DamagePoint>();
+			if (extra == typeof(Block))
+			{
+				go.AddComponent<BoxCollider2D>().size = new Vector2(2f * ACTOR_RADIUS, 2f * ACTOR_RADIUS);
+			}
+			else
+			{
+				go.AddComponent<CircleCollider2D>().radius = ACTOR_RADIUS;
+			}
+			UiKit.Set(go.AddComponent<DamagePoint>(), "m_targets", new List<GameObject> { go });
 			Enemy enemy = go.AddComponent<Enemy>();
 			GameObject sprite = UiKit.Child(go.transform, "Sprite");
 			sprite.AddComponent<SpriteRenderer>();
@@ -379,14 +391,20 @@ namespace Bridavo.Host
 				return s_effect;
 			}
 			GameObject go = Blank(kind.Name);
-			go.AddComponent<CircleCollider2D>().isTrigger = true;
 			go.AddComponent<Animator>();
 			Component c = go.AddComponent(kind);
-			Arm(c);
 			if (kind == typeof(DamageWall))
 			{
-				UiKit.Wire(c, "m_point1", UiKit.Child(go.transform, "Point1"), "m_point2", UiKit.Child(go.transform, "Point2"));
+				BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+				box.isTrigger = true;
+				UiKit.Wire(c, "m_boxCollider2D", box, "m_point1", UiKit.Child(go.transform, "Point1").transform,
+					"m_point2", UiKit.Child(go.transform, "Point2").transform);
 			}
+			else
+			{
+				go.AddComponent<CircleCollider2D>().isTrigger = true;
+			}
+			Arm(c);
 			return go;
 		}
 

@@ -61,6 +61,12 @@ namespace Bridavo.Host
 				SlideBox box = Slides(go.transform, "SlideBox", 0);
 				extra = new object[] { "m_slideBox", box, "m_teamBoxParent", box.transform };
 			}
+			else if (type == typeof(TradePage))
+			{
+				// The trade list lies on the main panel, which hides while the box is open.
+				GameObject panel = UiKit.Child(go.transform, "MainPanel");
+				extra = new object[] { "m_mainPanel", panel, "m_contents", UiKit.Child(panel.transform, "Contents").transform };
+			}
 			else if (type == typeof(ItemPage))
 			{
 				extra = new object[] { "m_itemPrefab", UiPrefabs.itemListItem };
@@ -78,6 +84,7 @@ namespace Bridavo.Host
 			UiKit.Wire(page, all);
 			UiKit.MethodButtons(page);
 			UiKit.Button(go.transform, "ReturnButton", page.OnReturnPage);
+			HubSettingsPrefabs.Dress(page);
 			return page;
 		}
 

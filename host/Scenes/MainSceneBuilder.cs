@@ -40,7 +40,7 @@ namespace Bridavo.Host
 			GameObject parent = UiKit.Child(root.transform, "UI_Parent");
 			parent.tag = "UI_Parent";
 			GameObject header = UiKit.Child(root.transform, "Header");
-			UiKit.Wire(main, "m_coinText", UiKit.Text(header.transform, "Coin", ""),
+			UiKit.Wire(main, "m_audioMix", HubSettingsPrefabs.mixer, "m_coinText", UiKit.Text(header.transform, "Coin", ""),
 				"m_gatyaCoinText", UiKit.Text(header.transform, "Gold", ""),
 				"m_userNameText", UiKit.Text(header.transform, "UserName", ""),
 				"m_rankText", UiKit.Text(header.transform, "Rank", ""),

@@ -57,7 +57,9 @@ namespace MelmeRa.BridavoScene
                     }
 
                     // The Main scene is reloaded even after an exception, so the page always
-                    // closes.
+                    // closes. The hub root outlives the load, so it is switched off and on to run Init again.
+                    MainScene.Instance.gameObject.SetActive(false);
+                    MainScene.Instance.gameObject.SetActive(true);
                     SceneManager.LoadScene("Main");
                 });
             }

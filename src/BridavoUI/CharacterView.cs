@@ -323,6 +323,7 @@ namespace MelmeRa.BridavoUI {
 		{
 			var data = m_masterDB.GetBoxCharacter(m_charaGUID);
 			data.likeFlag = !data.likeFlag;
+			m_masterDB.Save();
 			UpdateLikeButton(data.likeFlag);
 		}
 
@@ -330,6 +331,7 @@ namespace MelmeRa.BridavoUI {
 		{
 			var data = m_masterDB.GetBoxCharacter(m_charaGUID);
 			data.lockFlag = !data.lockFlag;
+			m_masterDB.Save();
 			UpdateLockButton(data.lockFlag);
 		}
 

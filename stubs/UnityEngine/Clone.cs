@@ -125,6 +125,12 @@ namespace UnityEngine
 				&& t.Assembly != typeof(object).Assembly && !(t.Namespace ?? "").StartsWith("System");
 		}
 
+		/// <summary>True for [Serializable] structs of the game (not the engine's own value types).</summary>
+		private static bool IsSerializableStruct(Type t)
+		{
+			return !t.IsPrimitive && !t.IsEnum && t.Assembly != typeof(Object).Assembly && IsSerializableClass(t);
+		}
+
 		private static void CopyFields(object src, object dst, Dictionary<object, object> map)
 		{
 			for (Type t = src.GetType(); t != null && t != typeof(object) && !IsCoreType(t); t = t.BaseType)
@@ -141,9 +147,16 @@ namespace UnityEngine
 
 		private static object CopyValue(object v, Dictionary<object, object> map)
 		{
-			if (v == null || v is string || v.GetType().IsValueType)
+			if (v == null || v is string || (v.GetType().IsValueType && !IsSerializableStruct(v.GetType())))
 			{
 				return v;
+			}
+			if (v.GetType().IsValueType)
+			{
+				// A [Serializable] struct of the game: a copy whose references are remapped like a class's.
+				object s = NewInstance(v.GetType());
+				CopyFields(v, s, map);
+				return s;
 			}
 			object mapped;
 			if (map.TryGetValue(v, out mapped))

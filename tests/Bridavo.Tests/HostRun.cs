@@ -18,8 +18,8 @@ namespace Bridavo.Tests
 			Directory.CreateDirectory(dataPath);
 		}
 
-		/// <summary>Starts the host on scene (null: its default), types the commands, and returns its output.</summary>
-		public string Run(string commands, string scene = null)
+		/// <summary>Starts the host with its arguments (none: the default scene), types the commands, returns its output.</summary>
+		public string Run(string commands, params string[] args)
 		{
 			var info = new ProcessStartInfo("dotnet")
 			{
@@ -30,9 +30,9 @@ namespace Bridavo.Tests
 				WorkingDirectory = AppContext.BaseDirectory,
 			};
 			info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Bridavo.Host.dll"));
-			if (scene != null)
+			foreach (string arg in args)
 			{
-				info.ArgumentList.Add(scene);
+				info.ArgumentList.Add(arg);
 			}
 			info.Environment["BRIDAVO_DATA_PATH"] = dataPath;
 			using (Process process = Process.Start(info))
