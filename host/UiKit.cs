@@ -130,7 +130,12 @@ namespace Bridavo.Host
 				{
 					continue;
 				}
-				object ev = control.GetType().GetProperty(kind == "OnValueChange" ? "onValueChanged" : "onEndEdit").GetValue(control);
+				PropertyInfo prop = control.GetType().GetProperty(kind == "OnValueChange" ? "onValueChanged" : "onEndEdit");
+				if (prop == null)
+				{
+					continue;
+				}
+				object ev = prop.GetValue(control);
 				MethodInfo add = ev.GetType().GetMethod("AddListener");
 				Type action = add.GetParameters()[0].ParameterType;
 				Type arg = action.GetGenericArguments()[0];

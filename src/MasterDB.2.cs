@@ -90,7 +90,7 @@ namespace MelmeRa
 		public MasterDB() {}
 		/// <summary>
 		/// Total play time adds the seconds since this app run started, so one run is counted once
-		/// per quit. The result is not saved here; it only reaches storage if Save runs later.
+		/// per quit, and is saved.
 		/// </summary>
 		private void OnApplicationQuit()
 		{
@@ -100,6 +100,11 @@ namespace MelmeRa
 			int	time = GetTotalPlayTime();
 			// The cast truncates to whole seconds.
 			SetTotalPlayTime( time + (int)Time.realtimeSinceStartup);
+			// Saved only once OpenMasterData has loaded the save, so a quit before that keeps the file.
+			if (m_characterTable != null)
+			{
+				Save();
+			}
 		}
 		protected override void Awake()
 		{

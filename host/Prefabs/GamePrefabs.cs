@@ -336,6 +336,16 @@ namespace Bridavo.Host
 			go.AddComponent<CircleCollider2D>().isTrigger = true;
 			Component shot = go.AddComponent(type);
 			Arm(shot);
+			if (type == typeof(Explosion))
+			{
+				// The burst sets off the weapons of a ball it meets (at half damage).
+				((GameObject)UiKit.Get(shot, "m_bulletPrefab")).AddComponent<ExplosionTrigger>();
+			}
+			else if (type == typeof(RangeExplosion))
+			{
+				// The blast's range (the prefab's, as the table gives the enemies' own).
+				UiKit.Set(shot, "m_rad", 2f);
+			}
 			PlayerShotTrigger trigger = go.AddComponent<PlayerShotTrigger>();
 			UiKit.Set(trigger, "m_shot", new ShotBase[] { (ShotBase)shot });
 			return go;

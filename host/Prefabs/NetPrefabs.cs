@@ -18,7 +18,9 @@ namespace Bridavo.Host
 			GameObject gamePlayer = UiKit.Root("GamePlayer", true);
 			lobby.gamePlayerPrefab = gamePlayer;
 			lobby.lobbyScene = "Main";
-			lobby.playScene = GamePlaySceneBuilder.MULTI_PLAY_SCENE;
+			// The loading scene, as in single play: it hides the hub (MainScene) and loads GamePlay, and the
+			// battle's ways back to Main show the hub again.
+			lobby.playScene = "NowLoading";
 		}
 	}
 }

@@ -76,12 +76,21 @@ namespace Bridavo.Host
 				UiKit.Wire(UiKit.Child<LobbyPlayerList>(go.transform, "LobbyPlayerList"));
 				UnityEngine.UI.Button start = UiKit.Button(go.transform, "StartButton", ((MultiRoomPage)page).OnGameStartButton);
 				UiKit.Text(start.transform, "Label", "");
-				extra = new object[] { "m_startButtonObj", start.gameObject };
+				// The ready colour: the main menu's mark colour.
+				extra = new object[] { "m_startButtonObj", start.gameObject, "m_readyColor", new Color(1.0f, 0.85f, 0.3f, 1.0f) };
 			}
 			object[] all = new object[overrides.Length + extra.Length];
 			overrides.CopyTo(all, 0);
 			extra.CopyTo(all, overrides.Length);
 			UiKit.Wire(page, all);
+			if (type == typeof(EvolutionPage))
+			{
+				UiKit.Wire((Component)UiKit.Get(page, "m_itemMaterialBox"), "m_itemTexts", 5);
+			}
+			else if (type == typeof(ExpPage))
+			{
+				UiKit.Wire((Component)UiKit.Get(page, "m_materialBox"), "m_slots", 10);
+			}
 			UiKit.MethodButtons(page);
 			UiKit.Button(go.transform, "ReturnButton", page.OnReturnPage);
 			HubSettingsPrefabs.Dress(page);

@@ -27,7 +27,7 @@ namespace Bridavo.Host
 		{
 			Camera camera = Scenes.Camera();
 			Component es = Scenes.EventSystem();
-			if (Object.FindObjectOfType<PageManager>() != null)
+			if (PageManager.Instance != null)
 			{
 				Scenes.Activate(camera, es);
 				return;

@@ -88,7 +88,6 @@ namespace Bridavo.Host
 
 			ItemEditor item = UiKit.Child<ItemEditor>(itemPanel.transform, "ItemEditor");
 			UiKit.Wire(item);
-			UiKit.Listen(item);
 			Bind(item, "m_speedUpIte", "OnValueChange_SpeedUpItem");
 
 			GameObject conditionTemp = UiKit.Child(settingPanel.transform, "ConditionItemTemp");
@@ -101,6 +100,7 @@ namespace Bridavo.Host
 			UiKit.Options((Dropdown)UiKit.Get(setting, "m_gridSize"), GRID_SIZES);
 			UiKit.Options((Dropdown)UiKit.Get(setting, "m_maxRank"), RANKS);
 			UiKit.MethodButtons(setting);
+			Bind(setting);
 
 			foreach (Dropdown d in root.GetComponentsInChildren<Dropdown>(true))
 			{
@@ -153,6 +153,13 @@ namespace Bridavo.Host
 				"m_setupPositionY", "OnEndEdit_SetupPosition_Y", "m_syncToOwnerLife", "OnValueChange_SyncOwnerLife");
 			Item(UiKit.Get(enemy, "m_weakPointItem"));
 			Item(UiKit.Get(enemy, "m_enemyMedicalItem"));
+			// The gimmick and healing items draw their markers on the editor's one EditEnemyStatus.
+			foreach (string part in new string[] { "m_gimmickItem", "m_enemyMedicalItem" })
+			{
+				Component c = (Component)UiKit.Get(enemy, part);
+				UnityEngine.Object.DestroyImmediate(((Component)UiKit.Get(c, "m_editEnemyStatus")).gameObject);
+				UiKit.Set(c, "m_editEnemyStatus", status);
+			}
 			Component link = (Component)UiKit.Get(enemy, "m_damageLinkItem");
 			Buttons(link);
 			Bind(link, "m_targetList", "OnValueChange_DamageLinkTarget");
@@ -200,8 +207,9 @@ namespace Bridavo.Host
 		{
 			foreach (string f in fields)
 			{
-				Component part = (Component)UiKit.Get(c, f);
-				part.transform.SetParent(panel.transform, false);
+				object part = UiKit.Get(c, f);
+				Transform t = part is GameObject ? ((GameObject)part).transform : ((Component)part).transform;
+				t.SetParent(panel.transform, false);
 			}
 		}
 
@@ -215,44 +223,68 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>
-		/// Wires the handlers whose names do not follow the field's name (UiKit.Listen wires the others): pairs of
-		/// field and method of c; an InputField calls it on onEndEdit, a Vector2InputField (both its fields) on its
-		/// onEndEdit, a Toggle or Dropdown on onValueChanged. A listener already there is not added twice.
+		/// Wires each InputField (onEndEdit), Vector2InputField (onEndEdit of both its fields, then its own), Toggle and
+		/// Dropdown (onValueChanged) field of c to c's handler, as the scene file does: the method named in pairs
+		/// (field, method), else OnEndEdit_Name or OnValueChange_Name after the field's name; a field with no handler
+		/// only shows. A listener already added (UiKit.Listen) is not added twice.
 		/// </summary>
 		private static void Bind(Component c, params string[] pairs)
 		{
-			for (int i = 0; i + 1 < pairs.Length; i += 2)
+			for (Type t = c.GetType(); t != typeof(MonoBehaviour); t = t.BaseType)
 			{
-				object value = UiKit.Get(c, pairs[i]);
-				MethodInfo m = c.GetType().GetMethod(pairs[i + 1], BindingFlags.Public | BindingFlags.Instance);
-				if (value is InputField)
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
 				{
-					UnityAction<string> call = (UnityAction<string>)Delegate.CreateDelegate(typeof(UnityAction<string>), c, m);
-					((InputField)value).onEndEdit.RemoveListener(call);
-					((InputField)value).onEndEdit.AddListener(call);
-				}
-				else if (value is Vector2InputField)
-				{
-					Vector2InputField v = (Vector2InputField)value;
-					v.inputX.onEndEdit.RemoveListener(v.OnEditEnd_X);
-					v.inputX.onEndEdit.AddListener(v.OnEditEnd_X);
-					v.inputY.onEndEdit.RemoveListener(v.OnEditEnd_Y);
-					v.inputY.onEndEdit.AddListener(v.OnEditEnd_Y);
-					UnityAction<string, string> call = (UnityAction<string, string>)Delegate.CreateDelegate(typeof(UnityAction<string, string>), c, m);
-					v.onEndEdit.RemoveListener(call);
-					v.onEndEdit.AddListener(call);
-				}
-				else if (value is Toggle)
-				{
-					UnityAction<bool> call = (UnityAction<bool>)Delegate.CreateDelegate(typeof(UnityAction<bool>), c, m);
-					((Toggle)value).onValueChanged.RemoveListener(call);
-					((Toggle)value).onValueChanged.AddListener(call);
-				}
-				else
-				{
-					UnityAction<int> call = (UnityAction<int>)Delegate.CreateDelegate(typeof(UnityAction<int>), c, m);
-					((Dropdown)value).onValueChanged.RemoveListener(call);
-					((Dropdown)value).onValueChanged.AddListener(call);
+					object value = f.GetValue(c);
+					if (!(value is InputField || value is Vector2InputField || value is Toggle || value is Dropdown))
+					{
+						continue;
+					}
+					string name = f.Name.StartsWith("m_") ? f.Name.Substring(2) : f.Name;
+					string method = (value is InputField || value is Vector2InputField ? "OnEndEdit_" : "OnValueChange_") + char.ToUpperInvariant(name[0]) + name.Substring(1);
+					for (int i = 0; i + 1 < pairs.Length; i += 2)
+					{
+						if (pairs[i] == f.Name)
+						{
+							method = pairs[i + 1];
+						}
+					}
+					MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Public | BindingFlags.Instance);
+					if (m == null)
+					{
+						continue;
+					}
+					Type action = value is InputField ? typeof(UnityAction<string>) : value is Vector2InputField ? typeof(UnityAction<string, string>)
+						: value is Toggle ? typeof(UnityAction<bool>) : typeof(UnityAction<int>);
+					Delegate call = Delegate.CreateDelegate(action, c, m, false);
+					if (call == null)
+					{
+						continue;
+					}
+					if (value is InputField)
+					{
+						((InputField)value).onEndEdit.RemoveListener((UnityAction<string>)call);
+						((InputField)value).onEndEdit.AddListener((UnityAction<string>)call);
+					}
+					else if (value is Vector2InputField)
+					{
+						Vector2InputField v = (Vector2InputField)value;
+						v.inputX.onEndEdit.RemoveListener(v.OnEditEnd_X);
+						v.inputX.onEndEdit.AddListener(v.OnEditEnd_X);
+						v.inputY.onEndEdit.RemoveListener(v.OnEditEnd_Y);
+						v.inputY.onEndEdit.AddListener(v.OnEditEnd_Y);
+						v.onEndEdit.RemoveListener((UnityAction<string, string>)call);
+						v.onEndEdit.AddListener((UnityAction<string, string>)call);
+					}
+					else if (value is Toggle)
+					{
+						((Toggle)value).onValueChanged.RemoveListener((UnityAction<bool>)call);
+						((Toggle)value).onValueChanged.AddListener((UnityAction<bool>)call);
+					}
+					else
+					{
+						((Dropdown)value).onValueChanged.RemoveListener((UnityAction<int>)call);
+						((Dropdown)value).onValueChanged.AddListener((UnityAction<int>)call);
+					}
 				}
 			}
 		}

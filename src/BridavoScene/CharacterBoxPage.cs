@@ -31,7 +31,9 @@ namespace MelmeRa.BridavoScene
     /// </summary>
     void OnDestroy()
     {
-      m_charaBox.VisibleCharacterBox(false);
+      // Only while the box is still this page's: the next page's Start runs before this.
+      if (m_charaBox.onReturnCallback != null && m_charaBox.onReturnCallback.Target == (object)this)
+        m_charaBox.VisibleCharacterBox(false);
     }
 
     public void OnClickIcon(CharacterCell cell)

@@ -75,7 +75,9 @@ namespace MelmeRa.BridavoScene
 
         private void OnDestroy() {
             m_charaBox.DeselectAll();
-            m_charaBox.VisibleCharacterBox(false);
+            // Only while the box is still this page's: the next page's Start runs before this.
+            if (m_charaBox.onReturnCallback != null && m_charaBox.onReturnCallback.Target == (object)this)
+                m_charaBox.VisibleCharacterBox(false);
             m_charaBox.InteractableAll(true);
         }
 

@@ -22,8 +22,8 @@ namespace MelmeRa.BridavoScene
             var gm = SingletonMonoBehaviour<GameMaster>.Instance;
 
             // Difficulty is cast from the stored integer for display, so it must be a defined enum
-            // value to show a name.
-            m_questTitle.text = gm.levelData.title + "[" + ((Difficulty)gm.levelData.difficulty).ToString() + "]";
+            // value to show a name. A joining client has chosen no quest, so it has no levelData.
+            if (gm.levelData != null) m_questTitle.text = gm.levelData.title + "[" + ((Difficulty)gm.levelData.difficulty).ToString() + "]";
 
             //マルチプレイ時は一つ前のページが選択したい項(MultiPlayの内容)とは別になる
             if (gm.isMultiPlay)
@@ -78,7 +78,7 @@ namespace MelmeRa.BridavoScene
                 CharacterTable user2 = SingletonMonoBehaviour<MasterDB>.Instance.GetCharacter(user.ID);
 
                 //越えていたら、ダイアログ表示
-                if (user2.Rank > gm.levelData.maxRank + 1)
+                if (gm.levelData != null && user2.Rank > gm.levelData.maxRank + 1)
                 {
                     GameObject dlg = Instantiate(m_dialogPrefab) as GameObject;
                     DialogBox dialog = dlg.GetComponent<DialogBox>();

@@ -38,7 +38,9 @@ namespace MelmeRa.BridavoUI
         /// </summary>
         private void OnDestroy()
         {
-            m_charaBox.VisibleCharacterBox(false);
+            // Only while the box is still this editor's: the next page's Start runs before this.
+            if (m_charaBox.onReturnCallback != null && m_charaBox.onReturnCallback.Target == (object)this)
+                m_charaBox.VisibleCharacterBox(false);
             m_charaBox.InteractableAll(true);
         }
 

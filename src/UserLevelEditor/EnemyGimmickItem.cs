@@ -285,13 +285,12 @@ namespace MelmeRa.UserLevelEditor
 
 			int value = m_gimmickProps.value;
 
-			// For a child placement the owner's position is added to the cursor position before
-			// converting to world space.
+			// For a child placement the cursor's world position is stored relative to the owner.
 			if ( gimmickData.gimmickProps[value].isChild )
 			{
 				// OwnerのPosition
 				Vector3 targetPos = SingletonMonoBehaviour<EnemyEditor>.Instance.GetTargetPosition();
-				Vector2 pos = Camera.main.ScreenToWorldPoint( targetPos + SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
+				Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position ) - targetPos;
 				gimmickData.gimmickProps[value].setupPosition = pos;
 				m_setupPositionX.text = gimmickData.gimmickProps[value].setupPosition.x.ToString( "0.00" );
 				m_setupPositionY.text = gimmickData.gimmickProps[value].setupPosition.y.ToString( "0.00" );

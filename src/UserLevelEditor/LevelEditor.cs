@@ -819,8 +819,8 @@ namespace MelmeRa.UserLevelEditor
                 //ファイルを1バイトずつ読み込む
                 while (fs.Read(buf, 0, buf.Length) > 0)
                 {
-                    //読み込んだ値が0であればバイナリファイルと判断する
-                    if (buf[0] == 0x00)
+                    //読み込んだ値が制御文字(0x00～0x08)であればバイナリファイルと判断する
+                    if (buf[0] < 0x09)
                     {
                         return false;
                     }

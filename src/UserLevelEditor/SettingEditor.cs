@@ -146,6 +146,7 @@ namespace MelmeRa.UserLevelEditor
 			m_stageID.value		= LevelEditor.Instance.levelData.stageID;
 			m_difficulty.value	= LevelEditor.Instance.levelData.difficulty;
 			m_maxRank.value		= LevelEditor.Instance.levelData.maxRank;
+			m_startBossStage.value	= LevelEditor.Instance.levelData.bossStageIdx;
 
 			m_speedClearTurn.text	= LevelEditor.Instance.levelData.speedClearTurn.ToString();
 			// Shown with two decimals, so 1.5 appears as "1.50".

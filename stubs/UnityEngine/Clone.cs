@@ -137,7 +137,8 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo f in t.GetFields(FIELDS))
 				{
-					if (!f.IsLiteral && !f.IsInitOnly)
+					// Unity never serializes a dictionary: the clone keeps the one its constructor made.
+					if (!f.IsLiteral && !f.IsInitOnly && !(f.GetValue(src) is IDictionary))
 					{
 						f.SetValue(dst, CopyValue(f.GetValue(src), map));
 					}

@@ -473,9 +473,13 @@ namespace UnityEngine.Networking
 			get { return s_states.GetValue(this, k => new NetState()); }
 		}
 
+		/// <summary>
+		/// True while this program is the server: in process every object lives on the host, so the ones the
+		/// game instantiates without NetworkServer.Spawn (balls, enemies, bullets) are the server's too.
+		/// </summary>
 		public bool isServer
 		{
-			get { return netState.isServer && NetworkServer.active; }
+			get { return NetworkServer.active; }
 		}
 
 		public bool isClient

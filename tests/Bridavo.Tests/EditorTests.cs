@@ -1,0 +1,118 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Xunit;
+
+namespace Bridavo.Tests
+{
+	/// <summary>
+	/// The level editor (scene StageEditor, opened from the hub's other page), run through the host as the player does:
+	/// a level made, saved, opened again and found under the user quests; and the refusals its code checks.
+	/// </summary>
+	public class EditorTests
+	{
+		private const string EDITOR = "call MainScene.OnMenuButton OtherPage\nwait 1\ncall OtherPage.OnLevelEditor\nwait 3\n";
+		private const string YES = "call DialogBox.OnLeftButtonClick\n";
+		private const string OPEN_FIRST_FILE = "call LevelEditor.Menu_Open\ntap FileViewItem#0\ncall LevelEditor.OnLoad\n" + YES;
+		private const string TITLE = "EditorCanvas/ToolBox/SavePanel/levelTitle [input]: ";
+		private const string ROWS = "EnemyEditor/enemyListPanel/enemyItemParent/EnemyItem(Clone)/editName: ";
+
+		[Fact]
+		public void Level_TwoStagesWithAnEnemyEach_IsSavedReopenedAndPlayedFromUserQuests()
+		{
+			HostRun host = new HostRun();
+			string output = host.RunFromHub(EDITOR
+				// Stage 0 gets Alpha (with a second life), stage 1 gets Beta; the boss comes at stage 1.
+				+ "call StageEditor.OnAddStage\ncall LevelEditor.OnEditEnemy\n"
+				+ "drag 360 640 420 760\ncall EnemyEditor.OnAddEnemy\ntap EnemyItem#0\n"
+				+ "call EnemyEditor.OnEndEdit_EnemyName Alpha\ncall EnemyEditor.OnAddLife\ncall EnemyEditor.OnReturnButton\n"
+				+ "call LevelEditor.OnEditStage\ntap StageItem#1\ncall LevelEditor.OnEditEnemy\n"
+				+ "drag 360 640 200 400\ncall EnemyEditor.OnAddEnemy\ntap EnemyItem#0\n"
+				+ "call EnemyEditor.OnEndEdit_EnemyName Beta\ncall EnemyEditor.OnReturnButton\nshow\n"
+				+ "call LevelEditor.OnEditSetting\ncall SettingEditor.OnValueChange_StartBossStage 1\n"
+				+ "call LevelEditor.Menu_Save\ncall LevelEditor.OnClick_TitleGen\ncall LevelEditor.OnSave\nshow\n" + YES
+				// A new level, then the saved one opened again: each stage shows its own enemy.
+				+ "call LevelEditor.OnNewLevel\n" + YES + OPEN_FIRST_FILE + "show\n"
+				+ "call LevelEditor.OnEditStage\ntap StageItem#0\ncall LevelEditor.OnEditEnemy\nshow\n"
+				+ "call LevelEditor.OnEditStage\ntap StageItem#1\ncall LevelEditor.OnEditEnemy\ntap EnemyItem#0\nshow\n"
+				+ "call LevelEditor.OnEditSetting\nshow\n"
+				// Back to the hub: the level is a user quest and its battle starts.
+				+ "call LevelEditor.Menu_Return\n" + YES + "wait 3\n"
+				+ "call MainScene.OnMenuButton PlayModeSelectPage\ncall PlayModeSelectPage.OnSinglePlay\n"
+				+ "call QuestTypeSelect.OnUserEditQuestButton\ntap QuestAreaItem#0\ntap QuestAreaItem#0\nshow\n"
+				+ "tap QuestItem#0\ncall TeamSelectPage.OnOkButtonClick\nwait 8\nshow\n");
+			string[] screens = Screens(output);
+			Assert.True(screens.Length == 8, output);
+			// No exception in the editor nor on the way to the battle.
+			Assert.DoesNotContain("Exception", output.Substring(0, output.LastIndexOf("scene: ")));
+
+			Assert.StartsWith("StageEditor", screens[0]);
+			Assert.Equal(new[] { "Beta" }, Rows(screens[0]));
+			Assert.Contains("DialogBox(Clone)/messageText: 保存しました", screens[1]);
+			string title = Line(screens[1], TITLE);
+			Assert.NotEqual("無題", title);
+
+			// Saved in the editor's own format: encrypted, not the JSON it holds.
+			byte[] file = File.ReadAllBytes(Path.Combine(host.dataPath, "LevelData", "Untitled.level"));
+			Assert.DoesNotContain("Alpha", Encoding.UTF8.GetString(file));
+
+			Assert.Contains("StageEditor/stageItemParent/StageItem(Clone)/stageText: ステージ[1]", screens[2]);
+			Assert.Equal(new[] { "Alpha" }, Rows(screens[3]));
+			Assert.Contains("EnemyEditor/enemyPropPanel/enemyNameText [input]: Beta", screens[4]);
+			Assert.Contains("EditorCanvas/EditEnemyStatus/name: Beta", screens[4]);
+			Assert.Contains("SettingEditor/startBossStage [dropdown]: 1 ステージ[1]", screens[5]);
+
+			Assert.StartsWith("Main", screens[6]);
+			Assert.Contains("QuestDifficultySelectPage(Clone)/itemParent/QuestItem(Clone)/titleText: " + title, screens[6]);
+			Assert.StartsWith("GamePlay", screens[7]);
+		}
+
+		[Fact]
+		public void Refusals_LockedLevelOfAnotherUserAndTheStageLimit()
+		{
+			// The author locks the level: the author may open it again; 20 stages are the most a level holds.
+			HostRun author = new HostRun();
+			string output = author.RunFromHub(EDITOR
+				+ "call LevelEditor.OnEditSetting\ncall SettingEditor.OnValueChange_EditLock true\n"
+				+ "call LevelEditor.Menu_Save\ncall LevelEditor.OnSave\n" + YES
+				+ "call LevelEditor.OnNewLevel\n" + YES + OPEN_FIRST_FILE + "call LevelEditor.OnEditSetting\nshow\n"
+				+ "call LevelEditor.OnEditStage\n" + string.Concat(Enumerable.Repeat("call StageEditor.OnAddStage\n", 20)) + "show\n");
+			string[] screens = Screens(output);
+			Assert.True(screens.Length == 2, output);
+			Assert.Contains("SettingEditor/editLock [toggle]: on", screens[0]);
+			Assert.DoesNotContain("編集できません", output);
+			Assert.Contains("StageItem(Clone)/stageText: ステージ[19]", screens[1]);
+			Assert.DoesNotContain("ステージ[20]", screens[1]);
+			Assert.Contains("DialogBox(Clone)/messageText: これ以上増やせません", screens[1]);
+
+			// Another player (a save of its own) gets the file: it is refused and a new level is shown.
+			HostRun other = new HostRun();
+			Directory.CreateDirectory(Path.Combine(other.dataPath, "LevelData"));
+			File.Copy(Path.Combine(author.dataPath, "LevelData", "Untitled.level"), Path.Combine(other.dataPath, "LevelData", "Untitled.level"));
+			output = other.RunFromHub(EDITOR + OPEN_FIRST_FILE + "call LevelEditor.OnEditSetting\nshow\n");
+			screens = Screens(output);
+			Assert.True(screens.Length == 1, output);
+			Assert.Contains("DialogBox(Clone)/messageText: 編集できません", screens[0]);
+			Assert.Contains("SettingEditor/editLock [toggle]: off", screens[0]);
+		}
+
+		/// <summary>The screens printed by show, each starting with its scene name.</summary>
+		private static string[] Screens(string output)
+		{
+			return output.Split("scene: ").Skip(1).ToArray();
+		}
+
+		/// <summary>The names in the enemy list of a screen.</summary>
+		private static string[] Rows(string screen)
+		{
+			return screen.Split('\n').Where(l => l.Contains(ROWS)).Select(l => l.Substring(l.IndexOf(ROWS) + ROWS.Length).Trim()).ToArray();
+		}
+
+		/// <summary>The rest of the line starting with prefix.</summary>
+		private static string Line(string screen, string prefix)
+		{
+			return screen.Split('\n').First(l => l.StartsWith(prefix)).Substring(prefix.Length).TrimEnd('\r');
+		}
+	}
+}
