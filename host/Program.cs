@@ -427,7 +427,7 @@ namespace Bridavo.Host
 			return roots;
 		}
 
-		/// <summary>show: the scene name, then each active non-empty Text and the values of active inputs.</summary>
+		/// <summary>show: the scene name, then each active non-empty Text, the gauges shown part full and the values of active inputs.</summary>
 		private static void Show()
 		{
 			Console.WriteLine("scene: " + SceneManager.GetActiveScene().name);
@@ -453,6 +453,11 @@ namespace Bridavo.Host
 				if (c is Text && !string.IsNullOrEmpty(((Text)c).text))
 				{
 					Console.WriteLine(path + ": " + ((Text)c).text.Replace("\r", "").Replace("\n", "\\n"));
+				}
+				else if (c is Image && ((Image)c).fillAmount < 1f)
+				{
+					// A gauge (life, damage) shown part full.
+					Console.WriteLine(path + " [fill]: " + ((Image)c).fillAmount.ToString("0.###", CultureInfo.InvariantCulture));
 				}
 				else if (c is Slider)
 				{

@@ -351,7 +351,7 @@ namespace Bridavo.Host
 			return go;
 		}
 
-		/// <summary>A ball's bomb "Prefab/Bomb/&lt;tag&gt;/&lt;attribute&gt;": the tag's BombBase class with a trigger collider.</summary>
+		/// <summary>A ball's bomb "Prefab/Bomb/&lt;tag&gt;/&lt;attribute&gt;": the tag's BombBase class (the ball hands it its enemy contacts).</summary>
 		private static GameObject Bomb(string tag)
 		{
 			Type type = WeaponType(tag, typeof(BombBase));
@@ -360,8 +360,13 @@ namespace Bridavo.Host
 				return null;
 			}
 			GameObject go = EngineHost.CreatePrefab(tag);
-			go.AddComponent<CircleCollider2D>().isTrigger = true;
-			Arm(go.AddComponent(type));
+			Component bomb = go.AddComponent(type);
+			Arm(bomb);
+			if (type == typeof(PhysicalChange))
+			{
+				// The physics the bomb switches the ball to.
+				UiKit.Set(bomb, "m_physicsType", MelmeRa.THStrike.PhysicsType.Penetration);
+			}
 			return go;
 		}
 

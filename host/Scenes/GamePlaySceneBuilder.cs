@@ -10,7 +10,7 @@ using MelmeRa.Manager;
 namespace Bridavo.Host
 {
 	/// <summary>
-	/// Scene "GamePlay" (also the lobby's play scene): camera, GameUI, StageManager with its four walls and
+	/// Scene "GamePlay" (also the lobby's play scene): camera, GameUI with the combo HitCounter, StageManager with its four walls and
 	/// GroundScroll, EnemyManager, GimmickManager, ItemManager, the player-life CharacterBase (inactive until
 	/// InitGamePlay) and the battle's PlayMakerFSM (graph of survey fsm-weapon section 5).
 	/// </summary>
@@ -38,6 +38,7 @@ namespace Bridavo.Host
 			UiKit.Wire(ui, "m_ballIconObjects", 4, "m_goImages", 4, "m_bombCounts", 4, "m_playerLifeGage", lifeGage,
 				"m_iconPrefab", UiPrefabs.cell);
 			UiKit.MethodButtons(ui);
+			UiKit.Wire(UiKit.Child<HitCounter>(uiRoot.transform, "HitCounter"));
 			GameObject warning = UiKit.Child(uiRoot.transform, "Warning");
 			warning.SetActive(false);
 

@@ -26,8 +26,9 @@ namespace Bridavo.Host
 		private static readonly string[] FILTERS = { "All", "Enemy", "Object" };
 		/// <summary>Options given to the other dropdowns the scene fills (attribute, aim, bullet, shot, target...).</summary>
 		private static readonly string[] DEFAULT_OPTIONS = { "0", "1", "2", "3", "4", "5" };
-		/// <summary>Height of the tool box when open and when folded.</summary>
+		/// <summary>Height of the tool box when open.</summary>
 		private const float TOOLBOX_OPEN = 800f;
+		/// <summary>Height of the tool box when folded (scene clicks then pick and drag the placed objects).</summary>
 		private const float TOOLBOX_FOLDED = 100f;
 
 		public static void Build()

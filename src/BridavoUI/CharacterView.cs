@@ -323,7 +323,6 @@ namespace MelmeRa.BridavoUI {
 		{
 			var data = m_masterDB.GetBoxCharacter(m_charaGUID);
 			data.likeFlag = !data.likeFlag;
-			m_masterDB.Save();
 			UpdateLikeButton(data.likeFlag);
 		}
 
@@ -331,7 +330,6 @@ namespace MelmeRa.BridavoUI {
 		{
 			var data = m_masterDB.GetBoxCharacter(m_charaGUID);
 			data.lockFlag = !data.lockFlag;
-			m_masterDB.Save();
 			UpdateLockButton(data.lockFlag);
 		}
 

@@ -195,7 +195,8 @@ namespace UnityEngine
 				}
 				return n;
 			}
-			if (IsSerializableClass(type))
+			// An event of the game's own (UnityEvent subclass) is the clone's own too, never shared with the original.
+			if (IsSerializableClass(type) || v is Events.UnityEventBase)
 			{
 				object n = NewInstance(type);
 				map[v] = n;

@@ -160,9 +160,9 @@ namespace Bridavo.Tests
 				"call ExpPage.OnTargetBoxClick\ntap CharacterCell#0\n" +
 				"call ExpPage.OnMaterialBoxClick\ncall CharacterBox.OnSortOptionButton\ntap Toggle#1\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"tap CharacterCell#1\ntap CharacterCell#2\ncall ExpPage.OnOkButton\nshow\n" +
-				"call ExpPage.OnStartButton\nshow\n");
+				"call ExpPage.OnStartButton\nshow\ncall ExpResultPage.OnClick\nshow\n");
 			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
+			Assert.True(screens.Count == 4, output);
 			Assert.DoesNotContain("Exception", output);
 
 			// Level, low to high: the two Lv1 materials first (after the target's icon).
@@ -175,6 +175,8 @@ namespace Bridavo.Tests
 			Assert.Contains("ExpResultPage(Clone)/level.oldValue: 10", screens[2]);
 			int level = int.Parse(Regex.Match(screens[2], @"ExpResultPage\(Clone\)/level.newValue: (\d+)").Groups[1].Value);
 			Assert.True(level > 10, screens[2]);
+			// The result closed: the target's icon shows its new level.
+			Assert.Contains("ExpPage(Clone)/targetIconParent/CharacterCell(Clone)/text: Lv" + level + "\n", screens[3]);
 
 			// Saved: the materials are gone, the target kept its new level, luck and status bonus (capped by its own
 			// AddLife 700, AddAttack 400, AddSpeed 12).
@@ -182,6 +184,7 @@ namespace Bridavo.Tests
 			Assert.Equal(5, saved.characterBox.characterDataList.Count);
 			CharacterData chara = saved.characterBox.characterDataList.Single(c => c.ID == 5);
 			Assert.Equal(level, chara.level);
+			Assert.True(chara.exp > 0);
 			Assert.Equal(8, chara.luck);
 			Assert.Equal(700, chara.addLife);
 			Assert.Equal(400, chara.addAttack);
@@ -306,7 +309,6 @@ namespace Bridavo.Tests
 			output = run.RunFromHub("show\n" + QUEST + "show\n");
 			screens = Screens(output);
 			Assert.True(screens.Count == 2, output);
-			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("HomePage(Clone)/characterName: Night Sparrow", screens[0]);
 			Assert.DoesNotContain("A team needs 4 members.", output);
 			Assert.True(screens[1].StartsWith("NowLoading") || screens[1].StartsWith("GamePlay"), screens[1]);

@@ -167,6 +167,7 @@ namespace MelmeRa.Weapon.Bomb
                 yield return seq.Run();
 
 				Destroy(divBall.gameObject);
+				Ball.ballList.Remove(divBall);
             }
 			
 			BombEnd(ball);
