@@ -240,7 +240,13 @@ namespace Bridavo.Host
 			GameObject go = Blank(type.Name);
 			go.layer = LayerMask.NameToLayer("Bullet");
 			go.AddComponent<Rigidbody2D>();
-			go.AddComponent<CircleCollider2D>().isTrigger = true;
+			CircleCollider2D collider = go.AddComponent<CircleCollider2D>();
+			collider.isTrigger = true;
+			if (type == typeof(LaserBullet))
+			{
+				// The beam starts at the shooter and is stretched along x: the circle spans it (boxes here do not turn).
+				collider.offset = new Vector2(0.5f, 0f);
+			}
 			UiKit.Wire(go.AddComponent(type), "m_hitEffectPrefab", s_effect);
 			return go;
 		}
@@ -318,6 +324,8 @@ namespace Bridavo.Host
 			{
 				ShotBase shot = (ShotBase)go.AddComponent(typeof(CircleShot));
 				Arm(shot);
+				// The circle's ring of bullets strikes the balls.
+				shot.targetTags = new List<string> { "Player" };
 				UiKit.Set(go.GetComponent<MagicCircle>(), "m_shot", shot);
 			}
 			return go;
@@ -378,7 +386,14 @@ namespace Bridavo.Host
 				return null;
 			}
 			GameObject go = EngineHost.CreatePrefab(type.Name);
-			Arm(go.AddComponent(type));
+			Component shot = go.AddComponent(type);
+			Arm(shot);
+			GameObject bullet = UiKit.Get(shot, "m_bulletPrefab") as GameObject;
+			if (bullet != null)
+			{
+				// What the bullets give when the table grants one (Ailment, Buffer): a ring buffs the attack, others poison.
+				bullet.GetComponent<Bullet>().attackAilment.statusAilmentType = type == typeof(CircleShot) ? MelmeRa.THStrike.StatusAilment.Attack : MelmeRa.THStrike.StatusAilment.Poison;
+			}
 			Arm(go.AddComponent<EnemyTrigger>());
 			return go;
 		}
@@ -418,6 +433,18 @@ namespace Bridavo.Host
 			else
 			{
 				go.AddComponent<CircleCollider2D>().isTrigger = true;
+			}
+			if (kind == typeof(LaserBarrier))
+			{
+				// Found by the lasers' ray (layer) and told apart by tag; "Laser Barrier" (8) lets the enemies' own lasers through.
+				go.tag = "Barrier";
+				go.layer = LayerMask.NameToLayer("LaserBarrier");
+				UiKit.Set(c, "m_safeTags", id == 8 ? new List<string> { "Enemy" } : new List<string>());
+			}
+			if (id == 3)
+			{
+				// The random warp sends the ball out in a random direction.
+				UiKit.Set(c, "m_randomAngle", true);
 			}
 			Arm(c);
 			return go;

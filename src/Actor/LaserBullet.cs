@@ -59,8 +59,7 @@ namespace MelmeRa.Actor
 				foreach(var rayPoint in ray)
 				{
 					// RaycastAll returns hits ordered by distance, so the first barrier or wall
-					// hit sets the length. If every hit is skipped, the length is that of the last
-					// hit.
+					// hit sets the length.
 					distance = Mathf.Abs(Vector2.Distance(transform.position, rayPoint.point));
 
 					// レーザーバリアに当たったら処理を終了する.
@@ -83,6 +82,7 @@ namespace MelmeRa.Actor
 						{
 							// The barrier ignores this shooter, so the beam passes on to farther
 							// hits.
+							distance = 10.0f;
 							continue;
 						}
 

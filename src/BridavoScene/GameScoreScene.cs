@@ -196,6 +196,7 @@ namespace MelmeRa.BridavoScene
       CharacterData newData = SingletonMonoBehaviour<MasterDB>.Instance.GetBoxCharacter(target.GUID);
 
       target.level = newLevel;      
+      target.exp = lessExp;
     }
   }
 }

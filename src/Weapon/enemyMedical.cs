@@ -190,14 +190,14 @@ namespace MelmeRa.Weapon
                 if (ailment != null)
                 {
                     ailment.turn = bufTurn;
-                    ailment.value = attackUp / 100f;
+                    ailment.value = attackUp;
                 }
                 else
                 {
                     StatusAilmentData ailmentData = new StatusAilmentData();
                     ailmentData.probability = 100;
                     ailmentData.turn = bufTurn;
-                    ailmentData.value = attackUp / 100f;
+                    ailmentData.value = attackUp;
                     ailmentData.statusAilmentType = StatusAilment.Attack;
 
                     target.GrantStatusAilment(ailmentData);
@@ -210,14 +210,14 @@ namespace MelmeRa.Weapon
                 if (ailment != null)
                 {
                     ailment.turn = bufTurn;
-                    ailment.value = defenseUp / 100f;
+                    ailment.value = defenseUp;
                 }
                 else
                 {
                     StatusAilmentData ailmentData = new StatusAilmentData();
                     ailmentData.probability = 100;
                     ailmentData.turn = bufTurn;
-                    ailmentData.value = defenseUp / 100f;
+                    ailmentData.value = defenseUp;
                     ailmentData.statusAilmentType = StatusAilment.Defense;
 
                     target.GrantStatusAilment(ailmentData);
