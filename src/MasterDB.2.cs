@@ -1270,7 +1270,7 @@ namespace MelmeRa
 				if( remainderExp - table[i].Exp > 0 )
 				{
 					//最大レベルを超えない場合
-					if(level > MAX_LEVELS[rank - 1])
+					if(level >= MAX_LEVELS[rank - 1])
 					{
 						level = MAX_LEVELS[rank - 1];
 						remainderExp = 0;
