@@ -96,7 +96,7 @@ namespace Bridavo.Host
 					Press(target, words[0] == "hold");
 					break;
 				case "type":
-					if (words.Length < 3)
+					if (words.Length < 2)
 					{
 						Console.WriteLine("usage: type Type[#n] text");
 						return;

@@ -1118,6 +1118,7 @@ namespace MelmeRa.UserLevelEditor
             // Empty coordinates read as 0.
             Vector2 newValue = new Vector2(StrToSingle(x), StrToSingle(y));
             editTarget.position = newValue;
+            if (editTarget == LevelEditor.Instance.levelData.boss) StageEditor.Instance.editStage.bossPosition = newValue;
         }
 
         //=============================================================================

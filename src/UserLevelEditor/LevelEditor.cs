@@ -589,7 +589,7 @@ namespace MelmeRa.UserLevelEditor
                 }
 
                 // レベルデータでＵＩを更新
-                m_fileName.text = Path.GetFileName(path).Split('.')[0];
+                m_fileName.text = Path.GetFileNameWithoutExtension(path);
                 m_userName.text = levelData.userName;
                 m_levelTitle.text = levelData.title;
                 m_comment.text = levelData.comment;

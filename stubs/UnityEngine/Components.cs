@@ -4,21 +4,15 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	/// <summary>Keeps the clip and the playing state; plays nothing. A non-looping play ends after the clip's length.</summary>
+	/// <summary>Keeps the clip and the playing state; plays nothing.</summary>
 	public sealed class AudioSource : Behaviour
 	{
 		public AudioClip clip;
-		public float volume = 1f;
-		public bool loop;
 		private bool m_playing;
-		private float m_startTime;
-
-		public bool isPlaying { get { return m_playing && (loop || Time.time - m_startTime < (clip != null ? clip.length : 0f)); } }
 
 		public void Play()
 		{
 			m_playing = true;
-			m_startTime = Time.time;
 		}
 
 		public void Stop() { m_playing = false; }
@@ -36,27 +30,21 @@ namespace UnityEngine
 
 		public void SetInteger(string name, int value) { m_params[name] = value; }
 
-		public void SetFloat(string name, float value) { m_params[name] = value; }
-
-		public float GetFloat(string name) { object v; return m_params.TryGetValue(name, out v) && v is float ? (float)v : 0f; }
-
 	}
 
-	/// <summary>Base of renderers: enabled flag and sorting.</summary>
+	/// <summary>Base of renderers: sorting.</summary>
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public int sortingLayerID;
 		public int sortingOrder;
 	}
 
-	/// <summary>Draws nothing; keeps sprite, color and flips.</summary>
+	/// <summary>Draws nothing; keeps sprite, color and flipX.</summary>
 	public sealed class SpriteRenderer : Renderer
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
 		public bool flipX;
-		public bool flipY;
 	}
 
 	/// <summary>Sorting layers by name (ids handed out on first use; "Default" is 0).</summary>
@@ -76,11 +64,10 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Emits nothing; keeps the main module values and the playing state.</summary>
+	/// <summary>Emits nothing; keeps the main module values.</summary>
 	public sealed class ParticleSystem : Component
 	{
 		private float m_startSizeMultiplier = 1f;
-		private bool m_playing;
 
 		/// <summary>Proxy to the system's main settings, as in Unity.</summary>
 		public struct MainModule
@@ -97,22 +84,13 @@ namespace UnityEngine
 		}
 
 		public MainModule main { get { return new MainModule(this); } }
-
-		public bool isPlaying { get { return m_playing; } }
-
-		public void Play() { m_playing = true; }
-
-		public void Stop() { m_playing = false; }
 	}
 
 	/// <summary>Topology of mesh indices.</summary>
 	public enum MeshTopology
 	{
-		Triangles = 0,
-		Quads = 2,
 		Lines = 3,
-		LineStrip = 4,
-		Points = 5
+		LineStrip = 4
 	}
 
 	/// <summary>Keeps vertices and indices; draws nothing.</summary>
@@ -134,19 +112,6 @@ namespace UnityEngine
 	public sealed class MeshFilter : Component
 	{
 		public Mesh sharedMesh;
-
-		public Mesh mesh
-		{
-			get
-			{
-				if (sharedMesh == null)
-				{
-					sharedMesh = new Mesh();
-				}
-				return sharedMesh;
-			}
-			set { sharedMesh = value; }
-		}
 	}
 
 	/// <summary>Root of a UI; draws nothing.</summary>

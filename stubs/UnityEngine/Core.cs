@@ -8,7 +8,6 @@ namespace UnityEngine
 	/// <summary>Options of GameObject.SendMessage.</summary>
 	public enum SendMessageOptions
 	{
-		RequireReceiver = 0,
 		DontRequireReceiver = 1
 	}
 
@@ -75,25 +74,13 @@ namespace UnityEngine
 			}
 		}
 
-		public static Object Instantiate(Object original) { return Cloner.Clone(original, null, false, null, null); }
-
-		public static Object Instantiate(Object original, Transform parent) { return Cloner.Clone(original, parent, false, null, null); }
-
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Cloner.Clone(original, parent, instantiateInWorldSpace, null, null); }
-
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Cloner.Clone(original, null, true, position, rotation); }
 
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Cloner.Clone(original, parent, true, position, rotation); }
-
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original, null, false, null, null); }
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, false, null, null); }
 
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Cloner.Clone(original, parent, worldPositionStays, null, null); }
 
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Cloner.Clone(original, null, true, position, rotation); }
-
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object { return (T)Cloner.Clone(original, parent, true, position, rotation); }
 
 		/// <summary>First live component (or GameObject) of the type on an active scene object, else null.</summary>
 		public static Object FindObjectOfType(Type type)
@@ -129,17 +116,7 @@ namespace UnityEngine
 		internal int m_layer;
 		internal Transform m_transform;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true) { }
-
-		public GameObject(string name, params Type[] components) : this(name, true)
-		{
-			foreach (Type t in components)
-			{
-				AddComponent(t);
-			}
-		}
 
 		internal GameObject(string name, bool withTransform)
 		{
@@ -155,8 +132,6 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return m_transform; } }
-
-		public GameObject gameObject { get { return this; } }
 
 		public string tag
 		{
@@ -297,26 +272,12 @@ namespace UnityEngine
 			return list.ToArray();
 		}
 
-		public Component[] GetComponents(Type type)
-		{
-			List<Component> list = new List<Component>();
-			Collect(this, type, list, false, true);
-			return list.ToArray();
-		}
-
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
 		public T GetComponentInChildren<T>(bool includeInactive)
 		{
 			T[] all = GetComponentsInChildren<T>(includeInactive);
 			return all.Length > 0 ? all[0] : default(T);
-		}
-
-		public Component GetComponentInChildren(Type type)
-		{
-			List<Component> list = new List<Component>();
-			Collect(this, type, list, true, false);
-			return list.Count > 0 ? list[0] : null;
 		}
 
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -368,12 +329,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-
-		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		/// <summary>Calls the method (private and base included) with the value on every MonoBehaviour of this object.</summary>
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
@@ -446,25 +401,15 @@ namespace UnityEngine
 
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
 
-		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
-
 		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(false); }
-
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(false); }
 
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
 
 		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) { m_gameObject.SendMessage(methodName, value, options); }
-
-		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }
-
-		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
 	}
 
 	/// <summary>A component that can be enabled and disabled.</summary>
@@ -515,19 +460,6 @@ namespace UnityEngine
 				routine.Stop();
 			}
 		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in EngineHost.s_coroutines.ToArray())
-			{
-				if (c.m_owner == this && c.m_stack.Count > 0 && c.m_root == routine)
-				{
-					c.Stop();
-				}
-			}
-		}
-
-		public void StopAllCoroutines() { EngineHost.StopCoroutines(this); }
 	}
 
 	/// <summary>Position, rotation and scale of a GameObject, and its place in the hierarchy.</summary>
@@ -718,17 +650,14 @@ namespace UnityEngine
 		private static float Div0(float a, float b) { return b == 0f ? 0f : a / b; }
 
 		public void Rotate(float xAngle, float yAngle, float zAngle) { m_localRotation = m_localRotation * Quaternion.Euler(xAngle, yAngle, zAngle); }
-
-		public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles.x, eulerAngles.y, eulerAngles.z); }
 	}
 
-	/// <summary>Transform of a UI element: anchors, pivot and size (no layout engine).</summary>
+	/// <summary>Transform of a UI element: anchors and size (no layout engine).</summary>
 	public sealed class RectTransform : Transform
 	{
 		public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
 		public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta = new Vector2(100f, 100f);
-		public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
 		/// <summary>Position of the pivot relative to the anchors (taken as the local x/y).</summary>
 		public Vector2 anchoredPosition
@@ -749,49 +678,11 @@ namespace UnityEngine
 		public readonly float height;
 
 		public SpaceAttribute() { height = 8f; }
-
-		public SpaceAttribute(float height) { this.height = height; }
 	}
 
 	/// <summary>Base of inspector attributes.</summary>
 	[AttributeUsage(AttributeTargets.Field, Inherited = true, AllowMultiple = false)]
 	public abstract class PropertyAttribute : System.Attribute { }
-
-	/// <summary>Inspector header (no effect).</summary>
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-	public class HeaderAttribute : PropertyAttribute
-	{
-		public readonly string header;
-
-		public HeaderAttribute(string header) { this.header = header; }
-	}
-
-	/// <summary>Inspector range (no effect).</summary>
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class RangeAttribute : PropertyAttribute
-	{
-		public readonly float min;
-		public readonly float max;
-
-		public RangeAttribute(float min, float max)
-		{
-			this.min = min;
-			this.max = max;
-		}
-	}
-
-	/// <summary>Inspector tooltip (no effect).</summary>
-	[AttributeUsage(AttributeTargets.Field)]
-	public class TooltipAttribute : PropertyAttribute
-	{
-		public readonly string tooltip;
-
-		public TooltipAttribute(string tooltip) { this.tooltip = tooltip; }
-	}
-
-	/// <summary>Hides a field in the inspector (no effect).</summary>
-	[AttributeUsage(AttributeTargets.Field)]
-	public sealed class HideInInspector : System.Attribute { }
 
 	/// <summary>AddComponent adds these component types first when missing.</summary>
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -802,19 +693,6 @@ namespace UnityEngine
 		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-		}
-
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3)
-		{
-			m_Type0 = requiredComponent;
-			m_Type1 = requiredComponent2;
-			m_Type2 = requiredComponent3;
-		}
 	}
 
 	/// <summary>One component of this type per object (not enforced).</summary>

@@ -52,9 +52,7 @@ namespace UnityEngine.EventSystems
 		/// <summary>Mouse button of the event.</summary>
 		public enum InputButton
 		{
-			Left = 0,
-			Right = 1,
-			Middle = 2
+			Left = 0
 		}
 
 		/// <summary>Creates pointer data as Unity does: pointer id -1 (the left mouse button), position zero, left button.</summary>
@@ -154,12 +152,6 @@ namespace UnityEngine.EventSystems
 		public bool IsPointerOverGameObject(int pointerId)
 		{
 			return hostPointerOver != null && hostPointerOver(pointerId);
-		}
-
-		/// <summary>True when the mouse pointer is over a UI object.</summary>
-		public bool IsPointerOverGameObject()
-		{
-			return IsPointerOverGameObject(-1);
 		}
 
 		/// <summary>Clears raycastResults and fills it with the UI objects under eventData.position, topmost first.</summary>

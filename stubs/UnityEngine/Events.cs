@@ -41,12 +41,6 @@ namespace UnityEngine.Events
 			m_calls.RemoveAll(d => ReferenceEquals(d.Target, call.Target) && d.Method == call.Method);
 		}
 
-		/// <summary>Removes all listeners added from script.</summary>
-		public void RemoveAllListeners()
-		{
-			m_calls.Clear();
-		}
-
 		/// <summary>
 		/// Listeners to call now: a copy, so listeners added or removed during an Invoke take effect on the next one.
 		/// Like Unity, a listener whose target is a destroyed UnityEngine.Object is skipped.
@@ -75,12 +69,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			AddCall(call);
-		}
-
-		/// <summary>Removes a runtime listener.</summary>
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveCall(call);
 		}
 
 		/// <summary>Calls every listener.</summary>

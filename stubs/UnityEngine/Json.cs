@@ -43,15 +43,6 @@ namespace UnityEngine
 			return Overwrite(json, Cloner.NewInstance(type));
 		}
 
-		public static void FromJsonOverwrite(string json, object objectToOverwrite)
-		{
-			if (string.IsNullOrEmpty(json))
-			{
-				return;
-			}
-			Overwrite(json, objectToOverwrite);
-		}
-
 		private static object Overwrite(string json, object obj)
 		{
 			JsonDocument doc;

@@ -1,4 +1,4 @@
-// Stand-in for Unity's math value types: Vector2, Vector3, Vector4, Quaternion, Color, Color32, Rect, Mathf and
+// Stand-in for Unity's math value types: Vector2, Vector3, Quaternion, Color, Color32, Mathf and
 // UnityEngine.Random (a seeded Xorshift128 generator with a fixed default seed, so runs repeat).
 using System;
 using System.Globalization;
@@ -9,8 +9,6 @@ namespace UnityEngine
 	[Serializable]
 	public struct Vector2 : IEquatable<Vector2>
 	{
-		private const float EPSILON_SQR = 9.99999944E-11f;
-
 		public float x;
 		public float y;
 
@@ -23,9 +21,6 @@ namespace UnityEngine
 
 		/// <summary>(0, 0).</summary>
 		public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-
-		/// <summary>(1, 1).</summary>
-		public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
 		/// <summary>Length of the vector.</summary>
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y); } }
@@ -72,20 +67,12 @@ namespace UnityEngine
 			return -2f * Dot(inNormal, inDirection) * inNormal + inDirection;
 		}
 
-		/// <summary>Unsigned angle in degrees between two vectors.</summary>
-		public static float Angle(Vector2 from, Vector2 to)
-		{
-			return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-		}
-
 		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
 		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
 		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
-		public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < EPSILON_SQR; }
-		public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
 		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0f); }
 
@@ -137,34 +124,11 @@ namespace UnityEngine
 		/// <summary>(1, 1, 1).</summary>
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 
-		/// <summary>(0, 1, 0).</summary>
-		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
-
-		/// <summary>(1, 0, 0).</summary>
-		public static Vector3 right { get { return new Vector3(1f, 0f, 0f); } }
-
-		/// <summary>(0, 0, 1).</summary>
-		public static Vector3 forward { get { return new Vector3(0f, 0f, 1f); } }
-
 		/// <summary>Length of the vector.</summary>
 		public float magnitude { get { return (float)Math.Sqrt(x * x + y * y + z * z); } }
 
 		/// <summary>Squared length of the vector.</summary>
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
-
-		/// <summary>The vector with a length of 1, or zero when it is too small.</summary>
-		public Vector3 normalized
-		{
-			get
-			{
-				float mag = magnitude;
-				if (mag > 1E-05f)
-				{
-					return this / mag;
-				}
-				return zero;
-			}
-		}
 
 		/// <summary>Linear interpolation, t clamped to [0, 1].</summary>
 		public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
@@ -197,18 +161,11 @@ namespace UnityEngine
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
 		}
 
-		/// <summary>Unsigned angle in degrees between two vectors.</summary>
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			return (float)Math.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-		}
-
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		public static Vector3 operator -(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
 		public static Vector3 operator -(Vector3 a) { return new Vector3(-a.x, -a.y, -a.z); }
 		public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
 		public static Vector3 operator *(float d, Vector3 a) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-		public static Vector3 operator /(Vector3 a, float d) { return new Vector3(a.x / d, a.y / d, a.z / d); }
 		public static bool operator ==(Vector3 lhs, Vector3 rhs) { return (lhs - rhs).sqrMagnitude < EPSILON_SQR; }
 		public static bool operator !=(Vector3 lhs, Vector3 rhs) { return !(lhs == rhs); }
 
@@ -226,31 +183,6 @@ namespace UnityEngine
 		{
 			return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 		}
-	}
-
-	/// <summary>Stand-in for UnityEngine.Vector4.</summary>
-	[Serializable]
-	public struct Vector4
-	{
-		public float x;
-		public float y;
-		public float z;
-		public float w;
-
-		/// <summary>Creates a vector from its components.</summary>
-		public Vector4(float x, float y, float z, float w)
-		{
-			this.x = x;
-			this.y = y;
-			this.z = z;
-			this.w = w;
-		}
-
-		/// <summary>(0, 0, 0, 0).</summary>
-		public static Vector4 zero { get { return new Vector4(0f, 0f, 0f, 0f); } }
-
-		public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
-		public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
 	}
 
 	/// <summary>Stand-in for UnityEngine.Quaternion (Unity's Z, X, Y Euler order).</summary>
@@ -393,13 +325,6 @@ namespace UnityEngine
 			return res;
 		}
 
-		public static bool operator ==(Quaternion lhs, Quaternion rhs)
-		{
-			return lhs.x * rhs.x + lhs.y * rhs.y + lhs.z * rhs.z + lhs.w * rhs.w > 0.999999f;
-		}
-
-		public static bool operator !=(Quaternion lhs, Quaternion rhs) { return !(lhs == rhs); }
-
 		/// <summary>Exact component equality.</summary>
 		public bool Equals(Quaternion other) { return x.Equals(other.x) && y.Equals(other.y) && z.Equals(other.z) && w.Equals(other.w); }
 
@@ -452,17 +377,12 @@ namespace UnityEngine
 		/// <summary>(1, 0, 0, 1).</summary>
 		public static Color red { get { return new Color(1f, 0f, 0f, 1f); } }
 
-		/// <summary>(0, 0, 0, 0).</summary>
-		public static Color clear { get { return new Color(0f, 0f, 0f, 0f); } }
-
 		/// <summary>Linear interpolation, t clamped to [0, 1].</summary>
 		public static Color Lerp(Color a, Color b, float t)
 		{
 			t = Mathf.Clamp01(t);
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
-
-		public static Color operator *(Color a, float f) { return new Color(a.r * f, a.g * f, a.b * f, a.a * f); }
 		public static bool operator ==(Color lhs, Color rhs)
 		{
 			float dr = lhs.r - rhs.r;
@@ -512,54 +432,9 @@ namespace UnityEngine
 			return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a));
 		}
 
-		public static implicit operator Color(Color32 c)
-		{
-			return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-		}
-
 		private static byte ToByte(float f)
 		{
 			return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-		}
-	}
-
-	/// <summary>Stand-in for UnityEngine.Rect.</summary>
-	[Serializable]
-	public struct Rect
-	{
-		private float m_XMin;
-		private float m_YMin;
-		private float m_Width;
-		private float m_Height;
-
-		/// <summary>Creates a rectangle from its corner and size.</summary>
-		public Rect(float x, float y, float width, float height)
-		{
-			m_XMin = x;
-			m_YMin = y;
-			m_Width = width;
-			m_Height = height;
-		}
-
-		/// <summary>Left edge.</summary>
-		public float x { get { return m_XMin; } set { m_XMin = value; } }
-
-		/// <summary>Bottom edge.</summary>
-		public float y { get { return m_YMin; } set { m_YMin = value; } }
-
-		/// <summary>Width.</summary>
-		public float width { get { return m_Width; } set { m_Width = value; } }
-
-		/// <summary>Height.</summary>
-		public float height { get { return m_Height; } set { m_Height = value; } }
-
-		/// <summary>Centre point.</summary>
-		public Vector2 center { get { return new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f); } }
-
-		/// <summary>True when the point lies inside.</summary>
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= m_XMin && point.x < m_XMin + m_Width && point.y >= m_YMin && point.y < m_YMin + m_Height;
 		}
 	}
 
@@ -569,7 +444,6 @@ namespace UnityEngine
 		public const float PI = 3.14159274f;
 		public const float Deg2Rad = 0.0174532924f;
 		public const float Rad2Deg = 57.29578f;
-		public const float Epsilon = 1.401298E-45f;
 		public const float Infinity = float.PositiveInfinity;
 
 		/// <summary>Sine of an angle in radians.</summary>
@@ -605,14 +479,8 @@ namespace UnityEngine
 		/// <summary>Largest float down.</summary>
 		public static float Floor(float f) { return (float)Math.Floor(f); }
 
-		/// <summary>Floor as an int.</summary>
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
-
 		/// <summary>Ceiling as an int.</summary>
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-
-		/// <summary>Rounds to the nearest int (halves to even, as Unity).</summary>
-		public static int RoundToInt(float f) { return (int)Math.Round(f); }
 
 		/// <summary>Clamps a value between min and max.</summary>
 		public static float Clamp(float value, float min, float max)
@@ -677,12 +545,6 @@ namespace UnityEngine
 				delta -= 360f;
 			}
 			return delta;
-		}
-
-		/// <summary>Compares two floats with a small tolerance.</summary>
-		public static bool Approximately(float a, float b)
-		{
-			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
 		}
 	}
 

@@ -16,8 +16,6 @@ namespace UnityEngine
 			set { }
 		}
 
-		public static float time { get { return EngineHost.time; } }
-
 		/// <summary>Game time too, so that runs repeat exactly.</summary>
 		public static float realtimeSinceStartup { get { return EngineHost.time; } }
 	}
@@ -67,17 +65,9 @@ namespace UnityEngine
 	{
 		public static void Log(object message) { Write("Log", message); }
 
-		public static void Log(object message, Object context) { Write("Log", message); }
-
 		public static void LogWarning(object message) { Write("Warning", message); }
 
-		public static void LogWarning(object message, Object context) { Write("Warning", message); }
-
 		public static void LogError(object message) { Write("Error", message); }
-
-		public static void LogError(object message, Object context) { Write("Error", message); }
-
-		public static void LogFormat(string format, params object[] args) { Write("Log", string.Format(format, args)); }
 
 		public static void LogException(Exception exception) { Write("Exception", exception); }
 
@@ -100,7 +90,6 @@ namespace UnityEngine
 	{
 		Began = 0,
 		Moved = 1,
-		Stationary = 2,
 		Ended = 3,
 		Canceled = 4
 	}
@@ -116,11 +105,7 @@ namespace UnityEngine
 	/// <summary>Keys the scripts ask for.</summary>
 	public enum KeyCode
 	{
-		None = 0,
-		Backspace = 8,
-		Return = 13,
-		Escape = 27,
-		Space = 32
+		Escape = 27
 	}
 
 	/// <summary>Mouse and keys as the host sets them; touchCount is 0.</summary>
@@ -140,13 +125,9 @@ namespace UnityEngine
 
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 
-		public static bool GetMouseButton(int button) { return s_button[button]; }
-
 		public static bool GetMouseButtonDown(int button) { return s_buttonDown[button]; }
 
 		public static bool GetMouseButtonUp(int button) { return s_buttonUp[button]; }
-
-		public static bool GetKey(KeyCode key) { return s_keys.Contains(key); }
 
 		public static bool GetKeyDown(KeyCode key) { return s_keysDown.Contains(key); }
 
@@ -214,7 +195,6 @@ namespace UnityEngine
 	/// <summary>An orthographic camera; Camera.main is the enabled one tagged MainCamera.</summary>
 	public sealed class Camera : Behaviour
 	{
-		public bool orthographic = true;
 		public float orthographicSize = 5f;
 
 		public static Camera main

@@ -40,7 +40,6 @@ namespace UnityEngine.Networking.Types
 	/// </summary>
 	public enum NetworkID : ulong
 	{
-		Invalid = ulong.MaxValue
 	}
 }
 
@@ -52,11 +51,6 @@ namespace UnityEngine.Networking.Match
 	public class MatchInfo
 	{
 		public NetworkID networkId { get; private set; }
-
-		public MatchInfo()
-		{
-			networkId = NetworkID.Invalid;
-		}
 	}
 
 	/// <summary>
@@ -104,7 +98,6 @@ namespace UnityEngine.Networking
 	[AttributeUsage(AttributeTargets.Method)]
 	public class CommandAttribute : System.Attribute
 	{
-		public int channel = 0;
 	}
 
 	/// <summary>
@@ -114,18 +107,6 @@ namespace UnityEngine.Networking
 	{
 		private readonly List<byte> m_buffer = new List<byte>();
 
-		public NetworkWriter()
-		{
-		}
-
-		/// <summary>
-		/// A copy of the bytes written.
-		/// </summary>
-		public byte[] ToArray()
-		{
-			return m_buffer.ToArray();
-		}
-
 		public void Write(byte value)
 		{
 			m_buffer.Add(value);
@@ -134,11 +115,6 @@ namespace UnityEngine.Networking
 		public void Write(bool value)
 		{
 			m_buffer.Add((byte)(value ? 1 : 0));
-		}
-
-		public void Write(int value)
-		{
-			m_buffer.AddRange(BitConverter.GetBytes(value));
 		}
 
 		public void Write(float value)
@@ -219,16 +195,6 @@ namespace UnityEngine.Networking
 		private readonly byte[] m_buffer;
 		private int m_position;
 
-		public NetworkReader(byte[] buffer)
-		{
-			m_buffer = buffer;
-		}
-
-		public NetworkReader(NetworkWriter writer)
-		{
-			m_buffer = writer.ToArray();
-		}
-
 		public byte ReadByte()
 		{
 			if (m_position >= m_buffer.Length)
@@ -241,12 +207,6 @@ namespace UnityEngine.Networking
 		public bool ReadBoolean()
 		{
 			return ReadByte() == 1;
-		}
-
-		public int ReadInt32()
-		{
-			int value = BitConverter.ToInt32(ReadBytes(4), 0);
-			return value;
 		}
 
 		public float ReadSingle()
@@ -330,11 +290,6 @@ namespace UnityEngine.Networking
 		internal bool m_isLocal;
 		internal NetworkClient m_client;
 		internal readonly List<GameObject> m_players = new List<GameObject>();
-
-		public bool isConnected
-		{
-			get { return m_client != null && m_client.isConnected; }
-		}
 	}
 
 	/// <summary>
@@ -369,11 +324,6 @@ namespace UnityEngine.Networking
 		public static bool active
 		{
 			get { return s_active; }
-		}
-
-		public static bool localClientActive
-		{
-			get { return s_localClientActive; }
 		}
 
 		/// <summary>
@@ -480,16 +430,6 @@ namespace UnityEngine.Networking
 		public bool isServer
 		{
 			get { return NetworkServer.active; }
-		}
-
-		public bool isClient
-		{
-			get { return netState.isClient; }
-		}
-
-		public bool isLocalPlayer
-		{
-			get { return netState.isLocalPlayer; }
 		}
 
 		public short playerControllerId
@@ -702,7 +642,6 @@ namespace UnityEngine.Networking
 		public static NetworkManager singleton;
 
 		public string networkAddress = "localhost";
-		public int networkPort = 7777;
 		public bool dontDestroyOnLoad = true;
 		public NetworkMatch matchMaker;
 		public NetworkClient client;
@@ -1047,11 +986,6 @@ namespace UnityEngine.Networking
 			}
 		}
 
-		public virtual void OnClientDisconnect(NetworkConnection conn)
-		{
-			StopClient();
-		}
-
 		public virtual void OnClientSceneChanged(NetworkConnection conn)
 		{
 			ClientReady(conn);
@@ -1219,12 +1153,6 @@ namespace UnityEngine.Networking
 			OnLobbyClientConnect(conn);
 			CallOnClientEnterLobby();
 			base.OnClientConnect(conn);
-		}
-
-		public override void OnClientDisconnect(NetworkConnection conn)
-		{
-			OnLobbyClientDisconnect(conn);
-			base.OnClientDisconnect(conn);
 		}
 
 		public override void OnClientSceneChanged(NetworkConnection conn)

@@ -56,13 +56,6 @@ namespace UnityEngine
 			m_slowTime = 0f;
 		}
 
-		/// <summary>Puts the body to sleep: velocity becomes zero.</summary>
-		public void Sleep()
-		{
-			m_velocity = Vector2.zero;
-			m_slowTime = Physics2D.TIME_TO_SLEEP;
-		}
-
 		/// <summary>One step of motion: forces, then position, for a live body.</summary>
 		internal void Integrate(float step)
 		{
@@ -204,12 +197,6 @@ namespace UnityEngine
 	{
 		internal Vector2 m_point;
 		internal Vector2 m_normal;
-
-		/// <summary>World point of contact.</summary>
-		public Vector2 point { get { return m_point; } }
-
-		/// <summary>Contact normal, pointing towards the receiver.</summary>
-		public Vector2 normal { get { return m_normal; } }
 	}
 
 	/// <summary>Stand-in for UnityEngine.Collision2D: what a receiver of OnCollision*2D is told about the other side.</summary>
@@ -218,12 +205,6 @@ namespace UnityEngine
 		internal Collider2D m_collider;
 		internal Rigidbody2D m_rigidbody;
 		internal ContactPoint2D[] m_contacts;
-
-		/// <summary>The other collider.</summary>
-		public Collider2D collider { get { return m_collider; } }
-
-		/// <summary>The other body, if any.</summary>
-		public Rigidbody2D rigidbody { get { return m_rigidbody; } }
 
 		/// <summary>The other body's GameObject, else the other collider's.</summary>
 		public GameObject gameObject
@@ -247,9 +228,6 @@ namespace UnityEngine
 				return go != null ? go.transform : null;
 			}
 		}
-
-		/// <summary>The contact point.</summary>
-		public ContactPoint2D[] contacts { get { return m_contacts; } }
 	}
 
 	/// <summary>Stand-in for UnityEngine.RaycastHit2D.</summary>
@@ -272,9 +250,6 @@ namespace UnityEngine
 		/// <summary>Distance from the origin (0 when the origin is inside the shape).</summary>
 		public float distance { get { return m_distance; } set { m_distance = value; } }
 
-		/// <summary>Transform of the collider hit.</summary>
-		public Transform transform { get { return m_collider != null ? m_collider.transform : null; } }
-
 		/// <summary>True when something was hit.</summary>
 		public static implicit operator bool(RaycastHit2D hit)
 		{
@@ -286,8 +261,6 @@ namespace UnityEngine
 	public struct LayerMask
 	{
 		private static readonly string[] s_layerNames = CreateLayerNames();
-
-		private int m_Mask;
 
 		private static string[] CreateLayerNames()
 		{
@@ -306,22 +279,6 @@ namespace UnityEngine
 			return names;
 		}
 
-		/// <summary>The bit mask.</summary>
-		public int value
-		{
-			get { return m_Mask; }
-			set { m_Mask = value; }
-		}
-
-		public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
-
-		public static implicit operator LayerMask(int intVal)
-		{
-			LayerMask mask;
-			mask.m_Mask = intVal;
-			return mask;
-		}
-
 		/// <summary>Layer index of a name, -1 when unknown.</summary>
 		public static int NameToLayer(string layerName)
 		{
@@ -330,16 +287,6 @@ namespace UnityEngine
 				return -1;
 			}
 			return Array.IndexOf(s_layerNames, layerName);
-		}
-
-		/// <summary>Name of a layer index, "" when unnamed.</summary>
-		public static string LayerToName(int layer)
-		{
-			if (layer < 0 || layer >= 32)
-			{
-				return "";
-			}
-			return s_layerNames[layer] ?? "";
 		}
 
 		/// <summary>Mask with the bits of the named layers set (unknown names ignored).</summary>

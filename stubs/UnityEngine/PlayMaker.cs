@@ -79,11 +79,6 @@ namespace HutongGames.PlayMaker
 		{
 			Value = value;
 		}
-
-		public static implicit operator FsmGameObject(GameObject value)
-		{
-			return new FsmGameObject(value);
-		}
 	}
 
 	/// <summary>
@@ -95,19 +90,6 @@ namespace HutongGames.PlayMaker
 		internal bool m_finished;
 
 		public Fsm Fsm { get; internal set; }
-
-		/// <summary>
-		/// GameObject of the PlayMakerFSM running this action.
-		/// </summary>
-		public GameObject Owner
-		{
-			get { return Fsm != null && Fsm.Owner != null ? Fsm.Owner.gameObject : null; }
-		}
-
-		public bool Finished
-		{
-			get { return m_finished; }
-		}
 
 		public virtual void OnEnter()
 		{
@@ -174,17 +156,10 @@ namespace HutongGames.PlayMaker
 
 		public MonoBehaviour Owner { get; set; }
 
-		public string Name { get; set; }
-
 		/// <summary>
 		/// State entered when the owner starts (if the FSM was not started by hand).
 		/// </summary>
 		public string StartState { get; set; }
-
-		public FsmState ActiveState
-		{
-			get { return m_activeState; }
-		}
 
 		public string ActiveStateName
 		{

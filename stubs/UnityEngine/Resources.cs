@@ -13,11 +13,6 @@ namespace UnityEngine
 
 		public TextAsset() { }
 
-		public TextAsset(string text)
-		{
-			m_bytes = Encoding.UTF8.GetBytes(text);
-		}
-
 		/// <summary>The file as UTF-8 text without a BOM.</summary>
 		public string text { get { return Resources.DecodeText(m_bytes); } }
 
@@ -36,10 +31,9 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>A silent clip named after its path; its length is 0.</summary>
+	/// <summary>A silent clip named after its path.</summary>
 	public class AudioClip : Object
 	{
-		public float length { get { return 0f; } }
 	}
 
 	/// <summary>Loads from the output's Resources/ folder (TextAsset), the host's prefabs (GameObject) or blank placeholders (Sprite, AudioClip, Texture2D).</summary>
@@ -133,8 +127,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-
-		public static Object[] LoadAll(string path) { return LoadAll<Object>(path); }
 
 		/// <summary>Forgets a cached placeholder.</summary>
 		public static void UnloadAsset(Object assetToUnload)
@@ -241,11 +233,7 @@ namespace UnityEngine
 			}
 		}
 
-		public bool isDone { get { return true; } }
-
 		public string text { get { return Resources.DecodeText(m_bytes); } }
-
-		public byte[] bytes { get { return m_bytes; } }
 
 		public void Dispose() { }
 	}

@@ -294,7 +294,7 @@ namespace UnityEngine.UI
 		}
 	}
 
-	/// <summary>A value between minValue and maxValue.</summary>
+	/// <summary>A value between its minimum and maximum.</summary>
 	public class Slider : Selectable
 	{
 		/// <summary>Event type of onValueChanged.</summary>
@@ -309,40 +309,7 @@ namespace UnityEngine.UI
 		private float m_value = 0f;
 		private SliderEvent m_onValueChanged = new SliderEvent();
 
-		/// <summary>Lowest value.</summary>
-		public float minValue
-		{
-			get { return m_minValue; }
-			set
-			{
-				m_minValue = value;
-				Set(m_value);
-			}
-		}
-
-		/// <summary>Highest value.</summary>
-		public float maxValue
-		{
-			get { return m_maxValue; }
-			set
-			{
-				m_maxValue = value;
-				Set(m_value);
-			}
-		}
-
-		/// <summary>Whether the value is rounded to whole numbers.</summary>
-		public bool wholeNumbers
-		{
-			get { return m_wholeNumbers; }
-			set
-			{
-				m_wholeNumbers = value;
-				Set(m_value);
-			}
-		}
-
-		/// <summary>The value, clamped to minValue..maxValue; setting it fires onValueChanged only when it changes.</summary>
+		/// <summary>The value, clamped to the minimum..maximum; setting it fires onValueChanged only when it changes.</summary>
 		public float value
 		{
 			get { return m_wholeNumbers ? (float)Math.Round(m_value) : m_value; }
@@ -437,12 +404,6 @@ namespace UnityEngine.UI
 			{
 			}
 
-			/// <summary>Creates an option with a label.</summary>
-			public OptionData(string text)
-			{
-				m_text = text;
-			}
-
 			/// <summary>Label of the option.</summary>
 			public string text
 			{
@@ -473,17 +434,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// <summary>Text that shows the chosen option (may be null).</summary>
-		public Text captionText
-		{
-			get { return m_captionText; }
-			set
-			{
-				m_captionText = value;
-				RefreshShownValue();
-			}
-		}
-
 		/// <summary>
 		/// Index of the chosen option, clamped to the options; a set with no options or to the current value is ignored, so
 		/// onValueChanged fires only on a change.
@@ -510,7 +460,7 @@ namespace UnityEngine.UI
 			set { m_onValueChanged = value; }
 		}
 
-		/// <summary>Shows the chosen option's label in captionText.</summary>
+		/// <summary>Shows the chosen option's label in the caption text.</summary>
 		public void RefreshShownValue()
 		{
 			if (m_captionText == null)
@@ -527,23 +477,6 @@ namespace UnityEngine.UI
 			}
 		}
 
-		/// <summary>Adds options with these labels.</summary>
-		public void AddOptions(List<string> options)
-		{
-			for (int i = 0; i < options.Count; i++)
-			{
-				m_options.Add(new OptionData(options[i]));
-			}
-			RefreshShownValue();
-		}
-
-		/// <summary>Adds these options.</summary>
-		public void AddOptions(List<OptionData> options)
-		{
-			m_options.AddRange(options);
-			RefreshShownValue();
-		}
-
 		/// <summary>Removes all options (the value is kept, as in Unity 5).</summary>
 		public void ClearOptions()
 		{
@@ -555,15 +488,7 @@ namespace UnityEngine.UI
 	/// <summary>Layout sizes the layout groups read.</summary>
 	public class LayoutElement : UIBehaviour
 	{
-		private float m_preferredWidth = -1f;
 		private float m_preferredHeight = -1f;
-
-		/// <summary>Preferred width (-1: unset).</summary>
-		public virtual float preferredWidth
-		{
-			get { return m_preferredWidth; }
-			set { m_preferredWidth = value; }
-		}
 
 		/// <summary>Preferred height (-1: unset).</summary>
 		public virtual float preferredHeight

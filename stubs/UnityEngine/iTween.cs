@@ -20,14 +20,6 @@ public class iTween : MonoBehaviour
 		linear
 	}
 
-	/// <summary>
-	/// Loop types (only none is supported).
-	/// </summary>
-	public enum LoopType
-	{
-		none
-	}
-
 	private const float DEFAULT_TIME = 1f;
 	private const float DEFAULT_DELAY = 0f;
 	private const EaseType DEFAULT_EASE = EaseType.easeOutExpo;

@@ -1,12 +1,13 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using MelmeRa;
+using MelmeRa.Actor;
+using MelmeRa.Manager;
 using MelmeRa.THStrike;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Bridavo.Tests
@@ -14,9 +15,10 @@ namespace Bridavo.Tests
 	/// <summary>
 	/// The game's main loop through the host's commands: quest selection, the battle on the GamePlay scene (flicks with
 	/// drag), the result and the way back to the hub, with what is saved. A save that needs earlier play is written
-	/// beforehand through the game's own save class.
+	/// beforehand through the game's own save class. Then the turn rules the battle rests on, in a battle built in this
+	/// process through the battle graph's own actions.
 	/// </summary>
-	public class BattleTests
+	public class BattleTests : InProcessBattle
 	{
 		/// <summary>Hub to the list of normal quest areas.</summary>
 		private const string NORMAL = "call MainScene.OnMenuButton PlayModeSelectPage\ncall PlayModeSelectPage.OnSinglePlay\n"
@@ -26,15 +28,6 @@ namespace Bridavo.Tests
 			+ "call TeamSelectPage.OnOkButtonClick\nwait 8\n";
 		/// <summary>Turns given to a battle: each a flick, then time for the balls, items, gimmicks and enemies.</summary>
 		private const int TURNS = 16;
-
-		/// <summary>Points persistentDataPath at a folder of the tests' own before the engine first reads it.</summary>
-		static BattleTests()
-		{
-			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
-			}
-		}
 
 		[Fact]
 		public void Quest_PlayedToWin_RewardsAndClearSavedAndNextQuestShown()
@@ -50,8 +43,7 @@ namespace Bridavo.Tests
 				+ "call GameScoreScene.OnOkButtonClick\nwait 2\nshow\n"
 				+ NORMAL + "tap QuestAreaItem#0\nshow\ntap QuestAreaItem#0\nshow\n");
 			Assert.DoesNotContain("Exception", output);
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == TURNS + 5, output);
+			string[] screens = HostRun.Screens(output, TURNS + 5);
 
 			// The battle: the team's four balls with their bomb charges, then hits with damage numbers and a combo.
 			string start = screens[0];
@@ -85,13 +77,12 @@ namespace Bridavo.Tests
 
 			// Saved: a new start shows the same header and quests; the clear, records and items are in the save.
 			output = run.RunFromHub("show\n" + NORMAL + "tap QuestAreaItem#0\nshow\ntap QuestAreaItem#0\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
+			screens = HostRun.Screens(output, 3);
 			Assert.Contains("Canvas/Header/Coin: " + (1000000 + coins) + "c", screens[0]);
 			Assert.Contains("Canvas/Header/Gold: " + (100 + gold) + "G", screens[0]);
 			Assert.Contains("QuestAreaItem(Clone)/text: Scarlet Gate", screens[1]);
 			Assert.Contains("QuestItem(Clone)/difficultyText: Normal", screens[2]);
-			SaveData saved = LoadSave(run).Data;
+			SaveData saved = run.LoadSave().Data;
 			QuestClearState clear = saved.questClearState.questClearStateList.Single(s => s.guid == "normal-meadow-easy");
 			Assert.True(clear.clear);
 			Assert.True(clear.clearTime > 0);
@@ -113,23 +104,21 @@ namespace Bridavo.Tests
 		{
 			// A fresh save: only what needs no earlier clear shows (no Bamboo Forest, no Scarlet Gate, only Easy).
 			string output = new HostRun().RunFromHub(NORMAL + "show\ntap QuestAreaItem#0\nshow\ntap QuestAreaItem#0\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
+			string[] screens = HostRun.Screens(output, 3);
 			Assert.Equal(new[] { "Misty Lake" }, Rows(screens[0], "QuestAreaItem(Clone)/text"));
 			Assert.Equal(new[] { "Fairy Meadow" }, Rows(screens[1], "QuestAreaItem(Clone)/text"));
 			Assert.Equal(new[] { "Easy" }, Rows(screens[2], "QuestItem(Clone)/difficultyText"));
 
 			// Scarlet Gate cleared and a rank 6 character in the team: Bamboo Path (rank limit 3) shows but refuses it.
 			HostRun run = new HostRun();
-			EditSave(run, data =>
+			run.EditSave(data =>
 			{
 				data.questClearState.questClearStateList.Add(new QuestClearState { guid = "normal-gate-normal", clear = true, clearTime = 60 });
 				data.characterBox.characterDataList[0].ID = 16;
 			});
 			output = run.RunFromHub(NORMAL + "show\ntap QuestAreaItem#0\nshow\ntap QuestAreaItem#0\nshow\ntap QuestItem#0\n"
 				+ "call TeamSelectPage.OnOkButtonClick\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Count == 4, output);
+			screens = HostRun.Screens(output, 4);
 			Assert.Contains("QuestAreaItem(Clone)/text: Bamboo Forest", screens[0]);
 			Assert.Equal(new[] { "Bamboo Path" }, Rows(screens[1], "QuestAreaItem(Clone)/text"));
 			Assert.Equal(new[] { "Hard" }, Rows(screens[2], "QuestItem(Clone)/difficultyText"));
@@ -159,8 +148,7 @@ namespace Bridavo.Tests
 			string output = run.RunFromHub(EVENT + turns + "show\n" + EVENT + "call GameUI.OnMenuButtonClick\n"
 				+ "call GameMenu.OnBackToTitle\nshow\ncall DialogBox.OnLeftButtonClick\nwait 3\nshow\n");
 			Assert.DoesNotContain("Exception", output);
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 4, output);
+			string[] screens = HostRun.Screens(output, 4);
 			// The shared life gauge goes down, then the battle is lost: back on the hub, no result.
 			Assert.StartsWith("GamePlay", screens[0]);
 			Assert.Matches(@"GameCanvas/PlayerLifeGage/lifeImage \[fill\]: 0\.\d+", screens[0]);
@@ -177,16 +165,70 @@ namespace Bridavo.Tests
 			Assert.Contains("Canvas/Header/Coin: 1000000c", screens[3]);
 
 			// Saved at the app's end: played twice, not cleared.
-			SaveData saved = LoadSave(run).Data;
+			SaveData saved = run.LoadSave().Data;
 			Assert.Equal(2, saved.score.LunaticPlayCount);
 			Assert.Equal(0, saved.score.LunaticClearCount);
 			Assert.DoesNotContain(saved.questClearState.questClearStateList, s => s.clear);
 		}
 
-		/// <summary>The screens `show` printed, each from its scene name on.</summary>
-		private static List<string> Screens(string output)
+		[Fact]
+		public void Turns_FourBallsInOrderThroughTheStages_BossFallWins()
 		{
-			return output.Replace("\r", "").Split("scene: ").Skip(1).ToList();
+			// Stage 1: an enemy of life 1 above the first ball; stage 2: one out of the balls' way; then the boss.
+			Battle(new[] { 5, 6, 7, 8 }, Enemy(-2.4f, -2f, 1));
+			GameMaster.Instance.levelData.stages.Add(new LevelFileData.Stage());
+			GameMaster.Instance.levelData.stages[1].objects.Add(Enemy(3.2f, 5.5f));
+
+			// The first ball clears stage 1: stage 2's enemy comes.
+			Turn(0, null);
+			Enemy second = Enemies().Single();
+			Assert.Equal(3.2f, second.transform.position.x, 2);
+			// The other three balls, then the first again; the stage stays while its enemy lives, its fall brings the boss.
+			Turn(1, null);
+			Turn(2, null);
+			Turn(3, null);
+			Assert.Same(second, Enemies().Single());
+			Turn(0, second);
+			Assert.Same(EnemyManager.Instance.boss, Enemies().Single());
+			// The boss falls: the win, then the result.
+			Turn(1, EnemyManager.Instance.boss);
+			Assert.Equal("GameWin", State());
+			Until(() => SceneManager.GetActiveScene().name == "GameResult");
+			Assert.Equal("GameResult", SceneManager.GetActiveScene().name);
+		}
+
+		[Fact]
+		public void Turns_SharedLifeAtZero_Loses()
+		{
+			Battle(new[] { 5, 6, 7, 8 }, Enemy(3.2f, 5.5f));
+			Flick(Ball.ballList[0]);
+			Until(() => State() != "PlayerTurn");
+			Ball.playerLife.life = 0;
+
+			Until(() => State() == "PlayerTurn" || State() == "GameLose");
+
+			Assert.Equal("GameLose", State());
+			Until(() => SceneManager.GetActiveScene().name == "Main");
+			Assert.Equal("Main", SceneManager.GetActiveScene().name);
+		}
+
+		/// <summary>
+		/// Checks that the active ball is that of the four, puts the target (if any) in its way with life 1, flicks it
+		/// and runs to the next player turn or the win.
+		/// </summary>
+		private static void Turn(int index, Enemy target)
+		{
+			Ball ball = Ball.ballList.Single(b => b.isActive);
+			Assert.Same(Ball.ballList[index], ball);
+			if (target != null)
+			{
+				ball.transform.position = new Vector3(ball.transform.position.x, -4f, 0f);
+				target.transform.position = ball.transform.position + new Vector3(0f, 2f, 0f);
+				target.life = 1;
+			}
+			Flick(ball);
+			Until(() => State() != "PlayerTurn");
+			Until(() => State() == "PlayerTurn" || State() == "GameWin");
 		}
 
 		/// <summary>The texts of the rows whose path ends with the given part, in order.</summary>
@@ -201,28 +243,6 @@ namespace Bridavo.Tests
 			Match m = Regex.Match(screen, "GameResultCanvas/" + name + @": \D*(\d+)");
 			Assert.True(m.Success, name + " in " + screen);
 			return int.Parse(m.Groups[1].Value);
-		}
-
-		/// <summary>The run's save read through the game's save class (a fresh save when the game wrote none yet).</summary>
-		private static MySave<SaveData> LoadSave(HostRun run)
-		{
-			MySave<SaveData> save = new MySave<SaveData>(MasterDB.SAVE_DATA_KEY);
-			string file = Path.Combine(run.dataPath, "Save.data");
-			if (File.Exists(file))
-			{
-				File.Copy(file, Path.Combine(Application.persistentDataPath, "Save.data"), true);
-				save.Load("Save.data", true);
-			}
-			return save;
-		}
-
-		/// <summary>Changes the run's save as earlier play would have, through the game's save class.</summary>
-		private static void EditSave(HostRun run, Action<SaveData> edit)
-		{
-			MySave<SaveData> save = LoadSave(run);
-			edit(save.Data);
-			save.Save("Save.data", true);
-			File.Copy(Path.Combine(Application.persistentDataPath, "Save.data"), Path.Combine(run.dataPath, "Save.data"), true);
 		}
 	}
 }

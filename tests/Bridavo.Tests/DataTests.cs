@@ -14,14 +14,6 @@ namespace Bridavo.Tests
 	/// </summary>
 	public class DataTests
 	{
-		static DataTests()
-		{
-			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
-			}
-		}
-
 		[Fact]
 		public void MasterDataAndQuests_LoadWithEveryReferenceResolved()
 		{

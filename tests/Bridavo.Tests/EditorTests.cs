@@ -42,8 +42,7 @@ namespace Bridavo.Tests
 				+ "call MainScene.OnMenuButton PlayModeSelectPage\ncall PlayModeSelectPage.OnSinglePlay\n"
 				+ "call QuestTypeSelect.OnUserEditQuestButton\ntap QuestAreaItem#0\ntap QuestAreaItem#0\nshow\n"
 				+ "tap QuestItem#0\ncall TeamSelectPage.OnOkButtonClick\nwait 8\nshow\n");
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 8, output);
+			string[] screens = HostRun.Screens(output, 8);
 			// No exception in the editor nor on the way to the battle.
 			Assert.DoesNotContain("Exception", output.Substring(0, output.LastIndexOf("scene: ")));
 
@@ -78,8 +77,7 @@ namespace Bridavo.Tests
 				+ "call LevelEditor.Menu_Save\ncall LevelEditor.OnSave\n" + YES
 				+ "call LevelEditor.OnNewLevel\n" + YES + OPEN_FIRST_FILE + "call LevelEditor.OnEditSetting\nshow\n"
 				+ "call LevelEditor.OnEditStage\n" + string.Concat(Enumerable.Repeat("call StageEditor.OnAddStage\n", 20)) + "show\n");
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 2, output);
+			string[] screens = HostRun.Screens(output, 2);
 			Assert.Contains("SettingEditor/editLock [toggle]: on", screens[0]);
 			Assert.DoesNotContain("編集できません", output);
 			Assert.Contains("StageItem(Clone)/stageText: ステージ[19]", screens[1]);
@@ -91,16 +89,24 @@ namespace Bridavo.Tests
 			Directory.CreateDirectory(Path.Combine(other.dataPath, "LevelData"));
 			File.Copy(Path.Combine(author.dataPath, "LevelData", "Untitled.level"), Path.Combine(other.dataPath, "LevelData", "Untitled.level"));
 			output = other.RunFromHub(EDITOR + OPEN_FIRST_FILE + "call LevelEditor.OnEditSetting\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Length == 1, output);
+			screens = HostRun.Screens(output, 1);
 			Assert.Contains("DialogBox(Clone)/messageText: 編集できません", screens[0]);
 			Assert.Contains("SettingEditor/editLock [toggle]: off", screens[0]);
 		}
 
-		/// <summary>The screens printed by show, each starting with its scene name.</summary>
-		private static string[] Screens(string output)
+		[Fact]
+		public void Save_EmptyFileNameRefused_NameWithDotsAndTypedBossPositionKept()
 		{
-			return output.Split("scene: ").Skip(1).ToArray();
+			// A cleared file name is refused; the file name and the boss's position typed in stay after saving and opening again.
+			string output = new HostRun().RunFromHub(EDITOR + "call LevelEditor.OnEditEnemy\ncall EnemyEditor.OnEditBoss\n"
+				+ "type Vector2InputField 1.5\ncall EnemyEditor.OnReturnButton\ncall LevelEditor.Menu_Save\n"
+				+ "type InputField#0\ncall LevelEditor.OnSave\nshow\n" + YES + "type InputField#0 boss.v2\ncall LevelEditor.OnSave\n" + YES
+				+ "call LevelEditor.OnNewLevel\n" + YES + OPEN_FIRST_FILE + "call LevelEditor.OnEditEnemy\ncall EnemyEditor.OnEditBoss\nshow\n"
+				+ "call LevelEditor.Menu_Save\nshow\n");
+			string[] screens = HostRun.Screens(output, 3);
+			Assert.Contains("DialogBox(Clone)/messageText: ファイル名が短すぎます", screens[0]);
+			Assert.Contains("EnemyEditor/enemyPropPanel/enemyPos/inputX [input]: 1.50", screens[1]);
+			Assert.Contains("SavePanel/fileName [input]: boss.v2", screens[2]);
 		}
 
 		/// <summary>The names in the enemy list of a screen.</summary>

@@ -1,11 +1,7 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
-using MelmeRa;
 using MelmeRa.THStrike;
-using UnityEngine;
 using Xunit;
 
 namespace Bridavo.Tests
@@ -25,30 +21,18 @@ namespace Bridavo.Tests
 			public bool selected;
 		}
 
-		/// <summary>Points persistentDataPath at a folder of the tests' own before the engine first reads it.</summary>
-		static HubCharacterTests()
-		{
-			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
-			}
-		}
-
 		[Fact]
 		public void CharacterBox_FilterSortAndView_LikeAndLockKept()
 		{
 			HostRun run = new HostRun();
 			// Reached from the team page (whose team boxes go away after the box page has started).
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 4,
 				"call MainScene.OnMenuButton TeamEditPage\ncall MainScene.OnMenuButton CharacterBoxPage\n" +
 				"call CharacterBox.OnFilterOptionButton\ntap Toggle#5\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"call CharacterBox.OnFilterOptionButton\ntap Toggle#6\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"call CharacterBox.OnSortOptionButton\ntap Toggle#6\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"tap CharacterCell#3\nshow\n" +
 				"call CharacterView.OnLockButtonClick\ncall CharacterView.OnLikeButtonClick\ncall CharacterView.OnReturnButton\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 4, output);
-			Assert.DoesNotContain("Exception", output);
 
 			// Rank 1 ticked: the two rank-1 starters; rank 2 ticked too: all five.
 			Assert.Equal(new[] { "River Kappa", "Light Fairy" }, Names(screens[0]));
@@ -70,13 +54,10 @@ namespace Bridavo.Tests
 			Assert.Single(Regex.Matches(view, "/Star: "));
 
 			// A new start: lock and like were saved; the Lock filter, then the Like filter, show only that one.
-			output = run.RunFromHub(
+			screens = Play(run, 2,
 				"call MainScene.OnMenuButton CharacterBoxPage\n" +
 				"call CharacterBox.OnFilterOptionButton\ntap Toggle#3\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"call CharacterBox.OnFilterOptionButton\ntap Toggle#3\ntap Toggle#2\ncall SortOptionDialog.OnOKButtonClick\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Count == 2, output);
-			Assert.DoesNotContain("Exception", output);
 			Assert.Equal(new[] { "River Kappa" }, Names(screens[0]));
 			Assert.Equal(new[] { "River Kappa" }, Names(screens[1]));
 		}
@@ -86,19 +67,16 @@ namespace Bridavo.Tests
 		{
 			HostRun run = new HostRun();
 			// Earlier play: a Coin Tanuki (tag Money, rank 2) and an Exp Spirit in the box.
-			EditSave(run, save =>
+			run.EditSave(save =>
 			{
 				save.characterBox.characterDataList.Add(new CharacterData { ID = 19 });
 				save.characterBox.characterDataList.Add(new CharacterData { ID = 21 });
 			});
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 3,
 				"call MainScene.OnMenuButton CharacterBuyPage\n" +
 				"tap CharacterCell#1\ntap CharacterCell#5\nshow\n" +
 				"call CharacterBuyPage.OnOkButtonClick\ncall DialogBox.OnLeftButtonClick\nshow\n" +
 				"call DialogBox.OnLeftButtonClick\ncall MainScene.OnMenuButton TeamEditPage\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
-			Assert.DoesNotContain("Exception", output);
 
 			// By attribute: the River Kappa (in team 1) and the Coin Tanuki picked.
 			List<Cell> cells = BoxCells(screens[0]);
@@ -112,30 +90,27 @@ namespace Bridavo.Tests
 			Assert.Equal(new[] { "Shrine Apprentice", "Exp Spirit", "Forest Witch", "Light Fairy", "Night Sparrow" }, Names(screens[1]));
 
 			// Team 1 held the first four starters: the sold one left its slot.
-			string team = string.Join("\n", screens[2].Split('\n').Where(l => l.Contains("TeamMemberBox")));
+			string team = Team(screens[2]);
 			Assert.Contains("iconParents0/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", team);
 			Assert.Contains("iconParents1/CharacterCell(Clone)/charaIconParent/6(Clone)/Name: Forest Witch", team);
 			Assert.DoesNotContain("iconParents2", team);
 			Assert.Contains("iconParents3/CharacterCell(Clone)/charaIconParent/8(Clone)/Name: Light Fairy", team);
 
 			// Saved: a new start shows the same box and coins.
-			output = run.RunFromHub("call MainScene.OnMenuButton CharacterBoxPage\nshow\n");
+			string output = run.RunFromHub("call MainScene.OnMenuButton CharacterBoxPage\nshow\n");
 			Assert.Contains("Canvas/Header/Coin: 1002100c", output);
-			Assert.Equal(new[] { "Shrine Apprentice", "Exp Spirit", "Forest Witch", "Light Fairy", "Night Sparrow" }, Names(Screens(output).Last()));
+			Assert.Equal(new[] { "Shrine Apprentice", "Exp Spirit", "Forest Witch", "Light Fairy", "Night Sparrow" }, Names(HostRun.Screens(output).Last()));
 		}
 
 		[Fact]
 		public void Sell_Refusals_LockedNotPickedAndFourKept()
 		{
 			// Reached from the box page (which goes away after the sell page has started).
-			string output = new HostRun().RunFromHub(
+			string[] screens = Play(new HostRun(), 2,
 				"call MainScene.OnMenuButton CharacterBoxPage\ncall MainScene.OnMenuButton CharacterBuyPage\n" +
 				"hold CharacterCell#1\ncall CharacterView.OnLockButtonClick\ncall CharacterView.OnReturnButton\n" +
 				"tap CharacterCell#1\ntap CharacterCell#0\ntap CharacterCell#2\nshow\n" +
 				"call CharacterBuyPage.OnOkButtonClick\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 2, output);
-			Assert.DoesNotContain("Exception", output);
 
 			// The locked River Kappa is not picked.
 			Assert.Equal(new[] { "Shrine Apprentice", "Forest Witch" }, BoxCells(screens[0]).Where(c => c.selected).Select(c => c.name));
@@ -150,20 +125,17 @@ namespace Bridavo.Tests
 		{
 			HostRun run = new HostRun();
 			// Earlier play: a second Shrine Apprentice (luck 3) and a Power Charm (a status-up material).
-			EditSave(run, save =>
+			run.EditSave(save =>
 			{
 				save.characterBox.characterDataList.Add(new CharacterData { ID = 5, luck = 3 });
 				save.characterBox.characterDataList.Add(new CharacterData { ID = 23 });
 			});
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 4,
 				"call MainScene.OnMenuButton ExpPage\n" +
 				"call ExpPage.OnTargetBoxClick\ntap CharacterCell#0\n" +
 				"call ExpPage.OnMaterialBoxClick\ncall CharacterBox.OnSortOptionButton\ntap Toggle#1\ncall SortOptionDialog.OnOKButtonClick\nshow\n" +
 				"tap CharacterCell#1\ntap CharacterCell#2\ncall ExpPage.OnOkButton\nshow\n" +
 				"call ExpPage.OnStartButton\nshow\ncall ExpResultPage.OnClick\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 4, output);
-			Assert.DoesNotContain("Exception", output);
 
 			// Level, low to high: the two Lv1 materials first (after the target's icon).
 			Assert.Equal(new[] { "Shrine Apprentice", "Power Charm" }, Names(screens[0]).Take(2));
@@ -180,7 +152,7 @@ namespace Bridavo.Tests
 
 			// Saved: the materials are gone, the target kept its new level, luck and status bonus (capped by its own
 			// AddLife 700, AddAttack 400, AddSpeed 12).
-			SaveData saved = LoadSave(run).Data;
+			SaveData saved = run.LoadSave().Data;
 			Assert.Equal(5, saved.characterBox.characterDataList.Count);
 			CharacterData chara = saved.characterBox.characterDataList.Single(c => c.ID == 5);
 			Assert.Equal(level, chara.level);
@@ -196,28 +168,49 @@ namespace Bridavo.Tests
 		public void Strengthen_Refusals_NoTargetAndTooFewCoins()
 		{
 			HostRun run = new HostRun();
-			EditSave(run, save =>
+			run.EditSave(save =>
 			{
 				save.user.CoinCount = 100;
 				save.characterBox.characterDataList.Add(new CharacterData { ID = 21 });
 			});
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 3,
 				"call MainScene.OnMenuButton ExpPage\n" +
 				"call ExpPage.OnMaterialBoxClick\nshow\ncall DialogBox.OnLeftButtonClick\n" +
 				"call ExpPage.OnStartButton\nshow\ncall DialogBox.OnLeftButtonClick\n" +
 				"call ExpPage.OnTargetBoxClick\ntap CharacterCell#0\n" +
 				"call ExpPage.OnMaterialBoxClick\ntap CharacterCell#6\ncall ExpPage.OnOkButton\n" +
 				"call ExpPage.OnStartButton\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
-			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("DialogBox(Clone)/messageText: Choose the character to strengthen first.", screens[0]);
 			Assert.Contains("DialogBox(Clone)/messageText: Choose a character and at least one material.", screens[1]);
 			Assert.Contains("ExpPage(Clone)/priceText: 1500", screens[2]);
 			Assert.Contains("DialogBox(Clone)/messageText: Not enough coins.", screens[2]);
 			Assert.Contains("Canvas/Header/Coin: 100c", screens[2]);
 			Assert.DoesNotContain("ExpResultPage", screens[2]);
-			Assert.Equal(6, LoadSave(run).Data.characterBox.characterDataList.Count);
+			Assert.Equal(6, run.LoadSave().Data.characterBox.characterDataList.Count);
+		}
+
+		[Fact]
+		public void Strengthen_PastMaxLevel_StopsAtMax()
+		{
+			HostRun run = new HostRun();
+			// Earlier play: the Light Fairy (rank 1, max level 15) at level 14 with 1600 exp, and two Exp Spirits
+			// (1000 exp each): 3600 to 5600 exp passes level 15 but not the next row.
+			run.EditSave(save =>
+			{
+				CharacterData fairy = save.characterBox.characterDataList.Single(c => c.ID == 8);
+				fairy.level = 14;
+				fairy.exp = 1600;
+				save.characterBox.characterDataList.Add(new CharacterData { ID = 21 });
+				save.characterBox.characterDataList.Add(new CharacterData { ID = 21 });
+			});
+			string output = run.RunFromHub(
+				"call MainScene.OnMenuButton ExpPage\ncall ExpPage.OnTargetBoxClick\ntap CharacterCell#5\n" +
+				"call ExpPage.OnMaterialBoxClick\ntap CharacterCell#3\ntap CharacterCell#4\ncall ExpPage.OnOkButton\n" +
+				"call ExpPage.OnStartButton\nshow\n");
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("ExpResultPage(Clone)/level.oldValue: 14", output);
+			Assert.Contains("ExpResultPage(Clone)/level.newValue: 15\n", output.Replace("\r", ""));
+			Assert.Equal(15, run.LoadSave().Data.characterBox.characterDataList.Single(c => c.ID == 8).level);
 		}
 
 		[Fact]
@@ -225,20 +218,17 @@ namespace Bridavo.Tests
 		{
 			HostRun run = new HostRun();
 			// Earlier play: the Light Fairy at its max level (15) and the items its evolution needs.
-			EditSave(run, save =>
+			run.EditSave(save =>
 			{
 				save.characterBox.characterDataList.Single(c => c.ID == 8).level = 15;
 				save.itemBox.itemDataList.Add(new ItemData(4, 3));
 				save.itemBox.itemDataList.Add(new ItemData(10, 1));
 			});
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 4,
 				"call MainScene.OnMenuButton EvolutionPage\n" +
 				"call EvolutionPage.OnTargetClick\ntap CharacterCell#3\nshow\n" +
 				"call EvolutionPage.OnStartButton\nshow\ncall DialogBox.OnLeftButtonClick\nshow\n" +
 				"call MainScene.OnMenuButton CharacterBoxPage\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 4, output);
-			Assert.DoesNotContain("Exception", output);
 
 			Assert.Contains("EvolutionPage(Clone)/iconParent/CharacterCell(Clone)/charaIconParent/8(Clone)/Name: Light Fairy", screens[0]);
 			Assert.Contains("Light Shard 3/2", screens[0]);
@@ -251,7 +241,7 @@ namespace Bridavo.Tests
 			Assert.Contains(BoxCells(screens[3]), c => c.name == "Radiant Fairy" && c.level == "Lv1");
 			Assert.DoesNotContain(BoxCells(screens[3]), c => c.name == "Light Fairy");
 
-			SaveData saved = LoadSave(run).Data;
+			SaveData saved = run.LoadSave().Data;
 			Assert.Equal(1, saved.characterBox.characterDataList.Count(c => c.ID == 18 && c.level == 1));
 			Assert.Contains(saved.gallery.list, g => g.ID == 18);
 			Assert.Equal(1, saved.itemBox.itemDataList.Single(i => i.ID == 4).Count);
@@ -264,18 +254,15 @@ namespace Bridavo.Tests
 		public void Evolve_Refusals_NoEvolutionAndNoItems()
 		{
 			HostRun run = new HostRun();
-			EditSave(run, save => save.characterBox.characterDataList.Single(c => c.ID == 8).level = 15);
-			string output = run.RunFromHub(
+			run.EditSave(save => save.characterBox.characterDataList.Single(c => c.ID == 8).level = 15);
+			string[] screens = Play(run, 2,
 				"call MainScene.OnMenuButton EvolutionPage\n" +
 				"call EvolutionPage.OnTargetClick\ntap CharacterCell#0\nshow\ncall DialogBox.OnLeftButtonClick\n" +
 				"tap CharacterCell#3\ncall EvolutionPage.OnStartButton\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 2, output);
-			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("DialogBox(Clone)/messageText: This character cannot evolve.", screens[0]);
 			Assert.Contains("DialogBox(Clone)/messageText: You do not have the materials to evolve.", screens[1]);
 			Assert.Contains("Canvas/Header/Coin: 1000000c", screens[1]);
-			Assert.Equal(1, LoadSave(run).Data.characterBox.characterDataList.Count(c => c.ID == 8));
+			Assert.Equal(1, run.LoadSave().Data.characterBox.characterDataList.Count(c => c.ID == 8));
 		}
 
 		[Fact]
@@ -286,7 +273,7 @@ namespace Bridavo.Tests
 				"call QuestTypeSelect.OnNormalQuestButton\ntap QuestAreaItem#0\ntap QuestAreaItem#0\ntap QuestItem#0\n" +
 				"call TeamSelectPage.OnOkButtonClick\n";
 			// Slide to the second team (empty), put the Night Sparrow in its first slot: the quest is refused.
-			string output = run.RunFromHub(
+			string[] screens = Play(run, 3,
 				"call MainScene.OnMenuButton TeamEditPage\ndrag 500 600 100 600\n" +
 				"call TeamMemberBox.OnClick 0\ntap CharacterCell#8\n" +
 				"call MainScene.OnMenuButton HomePage\nshow\n" + QUEST + "show\n" +
@@ -294,32 +281,37 @@ namespace Bridavo.Tests
 				"call TeamMemberBox.OnClick 1\ntap CharacterCell#1\n" +
 				"call TeamMemberBox.OnClick 2\ntap CharacterCell#3\n" +
 				"call TeamMemberBox.OnClick 3\ntap CharacterCell#5\nshow\n");
-			List<string> screens = Screens(output);
-			Assert.True(screens.Count == 3, output);
-			Assert.DoesNotContain("Exception", output);
 			Assert.Contains("HomePage(Clone)/characterName: Night Sparrow", screens[0]);
 			Assert.Contains("DialogBox(Clone)/messageText: A team needs 4 members.", screens[1]);
-			string team = string.Join("\n", screens[2].Split('\n').Where(l => l.Contains("TeamMemberBox")));
+			string team = Team(screens[2]);
 			Assert.Contains("iconParents0/CharacterCell(Clone)/charaIconParent/9(Clone)/Name: Night Sparrow", team);
 			Assert.Contains("iconParents1/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", team);
 			Assert.Contains("iconParents2/CharacterCell(Clone)/charaIconParent/7(Clone)/Name: River Kappa", team);
 			Assert.Contains("iconParents3/CharacterCell(Clone)/charaIconParent/6(Clone)/Name: Forest Witch", team);
 
 			// Saved, team and choice: a new start's home shows that team, and its quest starts.
-			output = run.RunFromHub("show\n" + QUEST + "show\n");
-			screens = Screens(output);
-			Assert.True(screens.Count == 2, output);
+			string output = run.RunFromHub("show\n" + QUEST + "show\n");
+			screens = HostRun.Screens(output, 2);
 			Assert.Contains("HomePage(Clone)/characterName: Night Sparrow", screens[0]);
 			Assert.DoesNotContain("A team needs 4 members.", output);
 			Assert.True(screens[1].StartsWith("NowLoading") || screens[1].StartsWith("GamePlay"), screens[1]);
-			SaveData saved = LoadSave(run).Data;
+			SaveData saved = run.LoadSave().Data;
 			Assert.Equal(1, saved.user.TeamID);
 		}
 
-		/// <summary>The screens `show` printed, each from its scene name on.</summary>
-		private static List<string> Screens(string output)
+		/// <summary>Boots the run to the hub, plays the commands, checks how many screens `show` printed and that nothing threw.</summary>
+		private static string[] Play(HostRun run, int count, string commands)
 		{
-			return output.Split("scene: ").Skip(1).ToList();
+			string output = run.RunFromHub(commands);
+			string[] screens = HostRun.Screens(output, count);
+			Assert.DoesNotContain("Exception", output);
+			return screens;
+		}
+
+		/// <summary>The team page's lines of a screen.</summary>
+		private static string Team(string screen)
+		{
+			return string.Join("\n", screen.Split('\n').Where(l => l.Contains("TeamMemberBox")));
 		}
 
 		/// <summary>The character box's visible cells, in order.</summary>
@@ -353,28 +345,6 @@ namespace Bridavo.Tests
 		private static string[] Names(string screen)
 		{
 			return BoxCells(screen).Select(c => c.name).ToArray();
-		}
-
-		/// <summary>The run's save read through the game's save class (a fresh save when the game wrote none yet).</summary>
-		private static MySave<SaveData> LoadSave(HostRun run)
-		{
-			MySave<SaveData> save = new MySave<SaveData>(MasterDB.SAVE_DATA_KEY);
-			string file = Path.Combine(run.dataPath, "Save.data");
-			if (File.Exists(file))
-			{
-				File.Copy(file, Path.Combine(Application.persistentDataPath, "Save.data"), true);
-				save.Load("Save.data", true);
-			}
-			return save;
-		}
-
-		/// <summary>Changes the run's save as earlier play would have, through the game's save class.</summary>
-		private static void EditSave(HostRun run, Action<SaveData> edit)
-		{
-			MySave<SaveData> save = LoadSave(run);
-			edit(save.Data);
-			save.Save("Save.data", true);
-			File.Copy(Path.Combine(Application.persistentDataPath, "Save.data"), Path.Combine(run.dataPath, "Save.data"), true);
 		}
 	}
 }

@@ -23,12 +23,6 @@ namespace Bridavo.Tests
 			return "call MainScene.OnMenuButton OtherPage\ncall OtherPage.OnPageChange " + page + "\n";
 		}
 
-		/// <summary>The output cut into screens, one per show (index 0: what came before the first).</summary>
-		private static string[] Screens(string output)
-		{
-			return output.Split("scene: ");
-		}
-
 		private static void AssertNoError(string output)
 		{
 			Assert.DoesNotContain("Exception", output);
@@ -47,27 +41,26 @@ namespace Bridavo.Tests
 				+ "call MainScene.OnMenuButton OtherPage\nshow\ncall OtherPage.OnPageChange VersionPage\nshow\nkey Escape\nshow\n"
 				+ "key Escape\nshow\n");
 			AssertNoError(output);
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 13, output);
+			string[] screens = HostRun.Screens(output, 12);
 			string[] buttons = { "QuestButton", "CharacterButton", "GatyaButton", "ShopButton" };
 			for (int i = 0; i < buttons.Length; i++)
 			{
 				// The menu page is open with its button marked (and only it), then return or Escape goes home.
-				Assert.Contains("MainMenu/" + buttons[i] + MARKED, screens[1 + 2 * i]);
-				Assert.Single(screens[1 + 2 * i].Split('\n'), l => l.Contains(MARKED));
-				Assert.Contains("HomePage(Clone)/characterName", screens[2 + 2 * i]);
-				Assert.Contains("MainMenu/HomeButton" + MARKED, screens[2 + 2 * i]);
-				Assert.DoesNotContain("MainMenu/" + buttons[i] + MARKED, screens[2 + 2 * i]);
+				Assert.Contains("MainMenu/" + buttons[i] + MARKED, screens[2 * i]);
+				Assert.Single(screens[2 * i].Split('\n'), l => l.Contains(MARKED));
+				Assert.Contains("HomePage(Clone)/characterName", screens[1 + 2 * i]);
+				Assert.Contains("MainMenu/HomeButton" + MARKED, screens[1 + 2 * i]);
+				Assert.DoesNotContain("MainMenu/" + buttons[i] + MARKED, screens[1 + 2 * i]);
 			}
-			Assert.Contains("Canvas/CharacterBox/boxCountText: 5", screens[3]);
-			Assert.DoesNotContain("CharacterBox/", screens[4]);
+			Assert.Contains("Canvas/CharacterBox/boxCountText: 5", screens[2]);
+			Assert.DoesNotContain("CharacterBox/", screens[3]);
 			// Other, one of its pages (still under Other), Escape back to Other, and Escape again home.
+			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[8]);
+			Assert.Contains("VersionPage(Clone)/versionText: Ver.1.0", screens[9]);
 			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[9]);
-			Assert.Contains("VersionPage(Clone)/versionText: Ver.1.0", screens[10]);
+			Assert.DoesNotContain("VersionPage", screens[10]);
 			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[10]);
-			Assert.DoesNotContain("VersionPage", screens[11]);
-			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[11]);
-			Assert.Contains("HomePage(Clone)/characterName", screens[12]);
+			Assert.Contains("HomePage(Clone)/characterName", screens[11]);
 		}
 
 		[Fact]
@@ -78,25 +71,24 @@ namespace Bridavo.Tests
 				+ "drag 500 600 450 600\nshow\n"
 				+ "key Escape\nshow\ncall DialogBox.OnRightButtonClick\nshow\nkey Escape\ncall DialogBox.OnLeftButtonClick\nshow\n");
 			AssertNoError(output);
-			string[] screens = Screens(output);
 			// The last show comes after quitting: the program has ended.
-			Assert.True(screens.Length == 7, output);
-			Assert.Contains("HomePage(Clone)/characterName: Shrine Apprentice", screens[1]);
-			Assert.Contains("HomePage(Clone)/level: Lv10", screens[1]);
-			Assert.Contains("HomePage(Clone)/power: Luck:5", screens[1]);
-			Assert.Contains("HomePage(Clone)/status/attackText: 1500", screens[1]);
-			Assert.Equal(2, screens[1].Split('\n').Count(l => l.Contains("HomePage(Clone)/rank/") && l.EndsWith("★")));
+			string[] screens = HostRun.Screens(output, 6);
+			Assert.Contains("HomePage(Clone)/characterName: Shrine Apprentice", screens[0]);
+			Assert.Contains("HomePage(Clone)/level: Lv10", screens[0]);
+			Assert.Contains("HomePage(Clone)/power: Luck:5", screens[0]);
+			Assert.Contains("HomePage(Clone)/status/attackText: 1500", screens[0]);
+			Assert.Equal(2, screens[0].Split('\n').Count(l => l.Contains("HomePage(Clone)/rank/") && l.EndsWith("★")));
 			// A slide to the left shows the next member, two to the right wrap to the last.
-			Assert.Contains("HomePage(Clone)/characterName: Forest Witch", screens[2]);
-			Assert.Contains("HomePage(Clone)/status/attackText: 1801", screens[2]);
-			Assert.Contains("HomePage(Clone)/characterName: Light Fairy", screens[3]);
-			Assert.Contains("HomePage(Clone)/status/speedText: 204.00km/h", screens[3]);
-			Assert.Equal(1, screens[3].Split('\n').Count(l => l.Contains("HomePage(Clone)/rank/") && l.EndsWith("★")));
+			Assert.Contains("HomePage(Clone)/characterName: Forest Witch", screens[1]);
+			Assert.Contains("HomePage(Clone)/status/attackText: 1801", screens[1]);
+			Assert.Contains("HomePage(Clone)/characterName: Light Fairy", screens[2]);
+			Assert.Contains("HomePage(Clone)/status/speedText: 204.00km/h", screens[2]);
+			Assert.Equal(1, screens[2].Split('\n').Count(l => l.Contains("HomePage(Clone)/rank/") && l.EndsWith("★")));
 			// A drag shorter than the box's sensitivity keeps the member.
-			Assert.Contains("HomePage(Clone)/characterName: Light Fairy", screens[4]);
-			Assert.Contains("DialogBox(Clone)/messageText: Quit the game?", screens[5]);
-			Assert.DoesNotContain("DialogBox", screens[6]);
-			Assert.Contains("HomePage(Clone)/characterName", screens[6]);
+			Assert.Contains("HomePage(Clone)/characterName: Light Fairy", screens[3]);
+			Assert.Contains("DialogBox(Clone)/messageText: Quit the game?", screens[4]);
+			Assert.DoesNotContain("DialogBox", screens[5]);
+			Assert.Contains("HomePage(Clone)/characterName", screens[5]);
 		}
 
 		[Fact]
@@ -105,15 +97,15 @@ namespace Bridavo.Tests
 			HostRun host = new HostRun();
 			string first = host.RunFromHub(Other("NamePage") + "show\ntype NamePage Alice\nshow\nkey Escape\nshow\n");
 			AssertNoError(first);
-			string[] screens = Screens(first);
-			Assert.Contains("NamePage(Clone)/name [input]: User", screens[1]);
-			Assert.Contains("Canvas/Header/UserName: Alice", screens[2]);
-			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[3]);
-			Assert.DoesNotContain("NamePage", screens[3]);
+			string[] screens = HostRun.Screens(first);
+			Assert.Contains("NamePage(Clone)/name [input]: User", screens[0]);
+			Assert.Contains("Canvas/Header/UserName: Alice", screens[1]);
+			Assert.Contains("MainMenu/OtherButton" + MARKED, screens[2]);
+			Assert.DoesNotContain("NamePage", screens[2]);
 
 			string second = host.RunFromHub("show\n" + Other("NamePage") + "show\n");
-			Assert.Contains("Canvas/Header/UserName: Alice", Screens(second)[1]);
-			Assert.Contains("NamePage(Clone)/name [input]: Alice", Screens(second)[2]);
+			Assert.Contains("Canvas/Header/UserName: Alice", HostRun.Screens(second)[0]);
+			Assert.Contains("NamePage(Clone)/name [input]: Alice", HostRun.Screens(second)[1]);
 		}
 
 		[Fact]
@@ -121,7 +113,7 @@ namespace Bridavo.Tests
 		{
 			HostRun host = new HostRun();
 			InProcessHost first = new InProcessHost();
-			string output = first.Run(host.dataPath, "wait 3\ncall TitleScene.OnTouch\nwait 2\n" + Other("SoundPage")
+			string output = first.Run(host.dataPath, HostRun.TO_HUB + Other("SoundPage")
 				+ "show\nslide Slider#0 0.25\nslide Slider#1 0.5\nkey Escape\n");
 			AssertNoError(output);
 			Assert.Contains("SoundPage(Clone)/bgmSlider [slider]: 0.9", output);
@@ -132,7 +124,7 @@ namespace Bridavo.Tests
 			first.Unload();
 
 			InProcessHost second = new InProcessHost();
-			output = second.Run(host.dataPath, "wait 3\ncall TitleScene.OnTouch\nwait 2\n");
+			output = second.Run(host.dataPath, HostRun.TO_HUB);
 			Assert.Equal(-60f, second.MixerLevel("BGMVol"), 3);
 			Assert.Equal(-40f, second.MixerLevel("SEVol"), 3);
 			second.Unload();
@@ -153,12 +145,12 @@ namespace Bridavo.Tests
 			string output = host.RunFromHub(Other("LanguagePage") + "show\ntap ImageTextMenuItem#0\nshow\n"
 				+ Other("LanguagePage") + "tap ImageTextMenuItem#1\nshow\n");
 			AssertNoError(output);
-			string[] screens = Screens(output);
-			string[] rows = screens[1].Split('\n').Where(l => l.Contains("ImageTextMenuItem(Clone)/text: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)).ToArray();
+			string[] screens = HostRun.Screens(output);
+			string[] rows = screens[0].Split('\n').Where(l => l.Contains("ImageTextMenuItem(Clone)/text: ")).Select(l => l.Substring(l.LastIndexOf(' ') + 1)).ToArray();
 			Assert.Equal(new[] { "Default", "English" }, rows.OrderBy(r => r).ToArray());
 			// Each choice closes the page and reopens the hub's home page in that language.
-			string english = screens[2 + Array.IndexOf(rows, "English")];
-			string defaultText = screens[2 + Array.IndexOf(rows, "Default")];
+			string english = screens[1 + Array.IndexOf(rows, "English")];
+			string defaultText = screens[1 + Array.IndexOf(rows, "Default")];
 			Assert.Contains("HomePage(Clone)/power: Fortune:5", english);
 			Assert.Contains("MainMenu/HomeButton" + MARKED, english);
 			Assert.DoesNotContain("LanguagePage", english);
@@ -171,16 +163,16 @@ namespace Bridavo.Tests
 		{
 			string output = new HostRun().RunFromHub(Other("ScorePage") + "show\nkey Escape\ncall OtherPage.OnPageChange TextPage\nshow\n");
 			AssertNoError(output);
-			string[] screens = Screens(output);
+			string[] screens = HostRun.Screens(output);
 			string today = DateTime.Now.ToString("MM/dd/yyyy");
-			Assert.Matches(@"ScorePage\(Clone\)/totalPlayTime: 00:00:\d\d", screens[1]);
-			Assert.Contains("ScorePage(Clone)/playStartDateTime: " + today, screens[1]);
-			Assert.Contains("ScorePage(Clone)/lastPlayDateTime: " + today, screens[1]);
-			Assert.Contains("ScorePage(Clone)/totalClearCount: 0", screens[1]);
-			Assert.Contains("ScorePage(Clone)/totalPlayCount: 0", screens[1]);
-			Assert.Contains("ScorePage(Clone)/maxHitCount: 0", screens[1]);
-			Assert.Contains("ScorePage(Clone)/evolutionCount: 0", screens[1]);
-			Assert.Contains("TextPage(Clone)/text: Flick your team's balls", screens[2]);
+			Assert.Matches(@"ScorePage\(Clone\)/totalPlayTime: 00:00:\d\d", screens[0]);
+			Assert.Contains("ScorePage(Clone)/playStartDateTime: " + today, screens[0]);
+			Assert.Contains("ScorePage(Clone)/lastPlayDateTime: " + today, screens[0]);
+			Assert.Contains("ScorePage(Clone)/totalClearCount: 0", screens[0]);
+			Assert.Contains("ScorePage(Clone)/totalPlayCount: 0", screens[0]);
+			Assert.Contains("ScorePage(Clone)/maxHitCount: 0", screens[0]);
+			Assert.Contains("ScorePage(Clone)/evolutionCount: 0", screens[0]);
+			Assert.Contains("TextPage(Clone)/text: Flick your team's balls", screens[1]);
 		}
 
 		[Fact]
@@ -189,7 +181,7 @@ namespace Bridavo.Tests
 			HostRun host = new HostRun();
 			InProcessHost watched = new InProcessHost();
 			watched.SetAdResult("Finished");
-			string output = watched.Run(host.dataPath, "wait 3\ncall TitleScene.OnTouch\nwait 2\n" + Other("AdsPage") + "call AdsPage.OnClick\nshow\n");
+			string output = watched.Run(host.dataPath, HostRun.TO_HUB + Other("AdsPage") + "call AdsPage.OnClick\nshow\n");
 			watched.Unload();
 			AssertNoError(output);
 			Assert.Contains("AdsPage(Clone)/text: 金貨 10枚、銅貨 10000枚 入手しました。", output);
@@ -199,12 +191,12 @@ namespace Bridavo.Tests
 			// A normal start: the stand-in has no ad, so the reward saved above stays and nothing is added.
 			output = host.RunFromHub("show\n" + Other("AdsPage") + "call AdsPage.OnClick\nshow\n");
 			AssertNoError(output);
-			string[] screens = Screens(output);
+			string[] screens = HostRun.Screens(output);
+			Assert.Contains("Canvas/Header/Coin: 1010000c", screens[0]);
+			Assert.Contains("Canvas/Header/Gold: 110G", screens[0]);
+			Assert.Contains("AdsPage(Clone)/text: 広告の在庫がありません。", screens[1]);
 			Assert.Contains("Canvas/Header/Coin: 1010000c", screens[1]);
 			Assert.Contains("Canvas/Header/Gold: 110G", screens[1]);
-			Assert.Contains("AdsPage(Clone)/text: 広告の在庫がありません。", screens[2]);
-			Assert.Contains("Canvas/Header/Coin: 1010000c", screens[2]);
-			Assert.Contains("Canvas/Header/Gold: 110G", screens[2]);
 		}
 
 		/// <summary>

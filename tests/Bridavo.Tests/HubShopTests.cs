@@ -24,8 +24,7 @@ namespace Bridavo.Tests
 				+ "tap CharacterCell#0\nshow\ncall CharacterView.OnReturnButton\ncall GatyaResultPage.OnButtonClick\n"
 				+ Draw("OnSingleMoney") + Draw("OnRapid10") + Draw("OnRapid10Money")
 				+ "call MainScene.OnMenuButton CharacterBoxPage\nwait 1\nshow\n");
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 8, output);
+			string[] screens = HostRun.Screens(output, 8);
 
 			Assert.Contains("ProbabilityDlg(Clone)/goldGacha.texts0: 30%", screens[0]);
 			Assert.Contains("ProbabilityDlg(Clone)/coinGacha.texts5: 2%", screens[0]);
@@ -61,8 +60,7 @@ namespace Bridavo.Tests
 				commands += Draw("OnRapid10Money");
 			}
 			commands += "call GatyaSelectPage.OnSingleMoney\nshow\n" + OK + "call MainScene.OnMenuButton CharacterBoxPage\nwait 1\nshow\n";
-			string[] screens = Screens(Play(new HostRun(), commands));
-			Assert.True(screens.Length == 13, string.Join("scene: ", screens));
+			string[] screens = HostRun.Screens(Play(new HostRun(), commands), 13);
 
 			Assert.Contains("Not enough gold coins.", screens[2]);
 			Assert.Contains("Canvas/Header/Gold: 0G", screens[2]);
@@ -79,8 +77,7 @@ namespace Bridavo.Tests
 			string output = Play(host, TRADE + "tap TradeItem#0\ntap CharacterCell#0\nshow\n" + OK
 				+ GATYA + "call GatyaSelectPage.OnSingle\n" + OK + "call GatyaPage.OnSkipButton\ncall GatyaResultPage.OnButtonClick\n"
 				+ TRADE + "tap TradeItem#2\nshow\n");
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 2, output);
+			string[] screens = HostRun.Screens(output, 2);
 			Assert.Contains("Too few characters would be left in the box.", screens[0]);
 			List<string> box = BoxCells(screens[1]);
 			Assert.Equal(6, box.Count);
@@ -94,8 +91,7 @@ namespace Bridavo.Tests
 			output = Play(host, TRADE + "tap TradeItem#2\n" + Tap(kappa) + "show\n" + OK + Tap(drawn) + "show\n" + OK
 				+ "hold CharacterCell#" + shrine + "\ncall CharacterView.OnLockButtonClick\ncall CharacterView.OnReturnButton\n" + Tap(shrine) + "show\n"
 				+ Tap(sparrow) + "show\n" + OK + "show\n" + OK + "tap TradeItem#1\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Length == 6, output);
+			screens = HostRun.Screens(output, 6);
 			Assert.Contains("This character's rank is too low.", screens[0]);
 			Assert.Contains("This character's luck is too low.", screens[1]);
 			Assert.DoesNotContain("DialogBox", screens[2]);
@@ -109,8 +105,7 @@ namespace Bridavo.Tests
 			// Rainbow Gem x1 wants rank 3: the drawn character goes, the gem shows in the item list.
 			output = Play(host, TRADE + "tap TradeItem#1\nshow\n" + Tap(box.FindIndex(c => c.EndsWith(" Lv1") && !c.StartsWith("Great"))) + OK + OK
 				+ "call MainScene.OnMenuButton ItemPage\nwait 1\nshow\ncall MainScene.OnMenuButton CharacterBoxPage\nwait 1\nshow\n");
-			screens = Screens(output);
-			Assert.True(screens.Length == 3, output);
+			screens = HostRun.Screens(output, 3);
 			Assert.Equal(box, BoxCells(screens[0]));
 			Assert.Contains("ItemListItam(Clone)/nameText: Rainbow Gem", screens[1]);
 			Assert.Contains("ItemListItam(Clone)/countText: x1", screens[1]);
@@ -122,8 +117,7 @@ namespace Bridavo.Tests
 		{
 			HostRun host = new HostRun();
 			string output = Play(host, "call MainScene.OnMenuButton MissionPage\nwait 1\nshow\ntap MissionItem#0\nshow\n" + OK + "wait 1\nshow\n");
-			string[] screens = Screens(output);
-			Assert.True(screens.Length == 3, output);
+			string[] screens = HostRun.Screens(output, 3);
 			// Only the met mission wears the clear mark.
 			Assert.Contains("MissionItem(Clone)/nameText: Reach rank 1", screens[0]);
 			Assert.Equal(1, Count(screens[0], "clearMark/Label: Clear!"));
@@ -151,8 +145,7 @@ namespace Bridavo.Tests
 				commands += "call BoxExtensionDlg.OnButton 10\n" + OK + OK;
 			}
 			commands += "call BoxExtensionDlg.OnButton 1\nshow\n";
-			string[] screens = Screens(Play(host, commands));
-			Assert.True(screens.Length == 4, string.Join("scene: ", screens));
+			string[] screens = HostRun.Screens(Play(host, commands), 4);
 			Assert.Contains("+5 slots for 1 gold coins", screens[0]);
 			Assert.Contains("+50 slots for 10 gold coins", screens[0]);
 			Assert.Contains("Add 50 slots to the box?", screens[1]);
@@ -223,12 +216,6 @@ namespace Bridavo.Tests
 		{
 			Assert.True(cell >= 0);
 			return "tap CharacterCell#" + cell + "\n";
-		}
-
-		/// <summary>The screens printed by show, each without its "scene: " prefix.</summary>
-		private static string[] Screens(string output)
-		{
-			return output.Split("scene: ").Skip(1).ToArray();
 		}
 
 		/// <summary>Names on the gacha result page's icons.</summary>

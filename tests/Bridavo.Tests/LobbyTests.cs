@@ -18,24 +18,23 @@ namespace Bridavo.Tests
 				+ "call QuestTypeSelect.OnNormalQuestButton\ntap QuestAreaItem\ntap QuestAreaItem\ntap QuestItem\n"
 				+ "call TeamSelectPage.OnOkButtonClick\nshow\ncall MultiRoomPage.OnGameStartButton\nshow\nwait 10\nshow\n"
 				+ "drag 360 640 410 440\nwait 1\nshow\n");
-			string[] screens = output.Split("scene: ");
-			Assert.True(screens.Length == 5, output);
+			string[] screens = HostRun.Screens(output, 4);
 
 			// The room: the host's own row with the name and team's first character sent through the commands.
-			Assert.StartsWith("Main", screens[1]);
-			Assert.Contains(ROW + "userNameText: User", screens[1]);
-			Assert.Contains(ROW + "statusText: Not ready", screens[1]);
-			Assert.Contains(ROW + "iconParent/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[1]);
-			Assert.Contains("MultiRoomPage(Clone)/StartButton/Label: Start", screens[1]);
-			Assert.Contains("MultiRoomPage(Clone)/ip: LocalIP:127.0.0.1", screens[1]);
+			Assert.StartsWith("Main", screens[0]);
+			Assert.Contains(ROW + "userNameText: User", screens[0]);
+			Assert.Contains(ROW + "statusText: Not ready", screens[0]);
+			Assert.Contains(ROW + "iconParent/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[0]);
+			Assert.Contains("MultiRoomPage(Clone)/StartButton/Label: Start", screens[0]);
+			Assert.Contains("MultiRoomPage(Clone)/ip: LocalIP:127.0.0.1", screens[0]);
 			// The only player is ready: the play scene loads the quest, the hub hidden.
-			Assert.StartsWith("NowLoading", screens[2]);
-			Assert.Contains("NowLoadingCanvas/title: Fairy Meadow", screens[2]);
-			Assert.DoesNotContain("Canvas/Header", screens[2]);
-			Assert.StartsWith("GamePlay", screens[3]);
-			Assert.Contains("ballIconObjects0/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[3]);
+			Assert.StartsWith("NowLoading", screens[1]);
+			Assert.Contains("NowLoadingCanvas/title: Fairy Meadow", screens[1]);
+			Assert.DoesNotContain("Canvas/Header", screens[1]);
+			Assert.StartsWith("GamePlay", screens[2]);
+			Assert.Contains("ballIconObjects0/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[2]);
 			// The host is the server, so its hits apply.
-			Assert.Contains("GameCanvas/uiObj/DamageCounter(Clone): 2,250", screens[4]);
+			Assert.Contains("GameCanvas/uiObj/DamageCounter(Clone): 2,250", screens[3]);
 			Assert.DoesNotContain("[Exception]", output);
 		}
 
@@ -45,23 +44,22 @@ namespace Bridavo.Tests
 			string output = new HostRun().RunFromHub(MULTI + "call MultiPlaySelectPage.OnConnectionButton\n"
 				+ "call TeamSelectPage.OnOkButtonClick\nshow\n"
 				+ "type ConnectPage 300.1.2.3\ncall ConnectPage.OnConnectButtonClick\nshow\ncall DialogBox.OnLeftButtonClick\n"
-				+ "type ConnectPage 192.168.0.9\ncall ConnectPage.OnConnectButtonClick\nwait 3\nshow\nwait 2\nshow\n"
+				+ "type ConnectPage 127.0.0.2\ncall ConnectPage.OnConnectButtonClick\nwait 3\nshow\nwait 2\nshow\n"
 				+ "call DialogBox.OnLeftButtonClick\ncall ConnectPage.OnReturnPage\nshow\n");
-			string[] screens = output.Split("scene: ");
-			Assert.True(screens.Length == 6, output);
+			string[] screens = HostRun.Screens(output, 5);
 
 			// A joining player has chosen no quest: the team page still leads to the connect page.
-			Assert.Contains("Canvas/UI_Parent/ConnectPage(Clone)/ipAddress [input]: 127.0.0.1", screens[1]);
-			Assert.Contains("DialogBox(Clone)/messageText: That IP address is not valid.", screens[2]);
-			Assert.DoesNotContain("WaitDialogBox", screens[2]);
+			Assert.Contains("Canvas/UI_Parent/ConnectPage(Clone)/ipAddress [input]: 127.0.0.1", screens[0]);
+			Assert.Contains("DialogBox(Clone)/messageText: That IP address is not valid.", screens[1]);
+			Assert.DoesNotContain("WaitDialogBox", screens[1]);
 			// No host is reachable: the wait goes on for its 5 seconds, then the error.
-			Assert.Contains("WaitDialogBox(Clone)/messageText: Connecting...", screens[3]);
-			Assert.DoesNotContain("Could not connect", screens[3]);
-			Assert.Contains("DialogBox(Clone)/messageText: Could not connect to the host.", screens[4]);
-			Assert.DoesNotContain("WaitDialogBox", screens[4]);
+			Assert.Contains("WaitDialogBox(Clone)/messageText: Connecting...", screens[2]);
+			Assert.DoesNotContain("Could not connect", screens[2]);
+			Assert.Contains("DialogBox(Clone)/messageText: Could not connect to the host.", screens[3]);
+			Assert.DoesNotContain("WaitDialogBox", screens[3]);
 			// Leaving returns to the hub's pages.
-			Assert.Contains("Canvas/UI_Parent/HomePage(Clone)/", screens[5]);
-			Assert.DoesNotContain("DialogBox", screens[5]);
+			Assert.Contains("Canvas/UI_Parent/HomePage(Clone)/", screens[4]);
+			Assert.DoesNotContain("DialogBox", screens[4]);
 			Assert.DoesNotContain("[Exception]", output);
 		}
 	}

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using MelmeRa;
 using MelmeRa.BridavoMath;
@@ -18,14 +16,6 @@ namespace Bridavo.Tests
 	[Collection("Engine")]
 	public class MenuPartsTests
 	{
-		static MenuPartsTests()
-		{
-			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
-			}
-		}
-
 		[Fact]
 		public void XorShift128_RepeatsItsSequenceFromASavedState()
 		{

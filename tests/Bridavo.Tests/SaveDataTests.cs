@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Linq;
 using MelmeRa;
 using MelmeRa.THStrike;
@@ -13,17 +11,6 @@ namespace Bridavo.Tests
 	/// </summary>
 	public class SaveDataTests
 	{
-		/// <summary>
-		/// Points persistentDataPath at a folder of the tests' own before the engine first reads it.
-		/// </summary>
-		static SaveDataTests()
-		{
-			if (Environment.GetEnvironmentVariable("BRIDAVO_DATA_PATH") == null)
-			{
-				Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-tests-" + Guid.NewGuid().ToString("N")));
-			}
-		}
-
 		[Fact]
 		public void SaveThenLoad_KeepsBoxCoinsAndTeams()
 		{

@@ -1,17 +1,12 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Bridavo.Host;
-using HutongGames.PlayMaker;
 using MelmeRa;
 using MelmeRa.Actor;
 using MelmeRa.Manager;
 using MelmeRa.THStrike;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Bridavo.Tests
@@ -20,10 +15,8 @@ namespace Bridavo.Tests
 	/// Every weapon, bomb, enemy weapon, gimmick, object and item, brought into a battle (scene GamePlay, built in this
 	/// process through the host's builders) by its master data row and the shipped quests' settings, acting there.
 	/// </summary>
-	public class WeaponTests
+	public class WeaponTests : InProcessBattle
 	{
-		private static Fsm s_fsm;
-
 		/// <summary>The shipped quests (src/Resources/Levels).</summary>
 		private static List<LevelFileData> Quests()
 		{
@@ -43,93 +36,19 @@ namespace Bridavo.Tests
 				.Where(l => l.Length > 0).Select(l => l.Split(',')).ToList();
 		}
 
-		private static LevelFileData.ObjectData Enemy(float x, float y, int life = 1000000)
-		{
-			LevelFileData.ObjectData o = new LevelFileData.ObjectData { tag = "Fairy", position = new Vector2(x, y), attack = 100 };
-			o.lifes[0].life = life;
-			return o;
-		}
-
-		/// <summary>Starts a battle of one stage holding the objects (boss far away) with these characters; runs to the first player turn.</summary>
-		private static void Battle(int[] characters, params LevelFileData.ObjectData[] objects)
-		{
-			EngineHost.Reset();
-			Static(typeof(Bullet), "g_bulletCount", 0);
-			Static(typeof(DropItem), "s_count", 0);
-			Static(typeof(Warp), "s_run", false);
-			((IList)Static(typeof(Warp), "s_warpList", null)).Clear();
-			((IList)Static(typeof(Block), "s_stayList", null)).Clear();
-			Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-weapon-tests"));
-			Prefabs.RegisterAll();
-			Scenes.RegisterAll();
-			TitleSceneBuilder.Boot();
-			MasterDB db = SingletonMonoBehaviour<MasterDB>.Instance;
-			db.OpenMasterData();
-			db.Load();
-			TeamID team = db.GetTeam(db.GetTeamID());
-			for (int i = 0; i < 4; i++)
-			{
-				db.GetBoxCharacter(team.guidArray[i]).ID = characters[i];
-			}
-			LevelFileData level = new LevelFileData { GUID = "weapon-tests" };
-			level.stages[0].objects.AddRange(objects);
-			level.boss = Enemy(0f, 5f);
-			SingletonMonoBehaviour<GameMaster>.Instance.levelData = level;
-			SceneManager.LoadSceneNow("GamePlay");
-			s_fsm = UnityEngine.Object.FindObjectOfType<PlayMakerFSM>().Fsm;
-			Until(() => s_fsm.ActiveStateName == "PlayerTurn");
-			EngineHost.Run(1f);
-		}
-
-		/// <summary>Reads a static field (and sets it when value is not null).</summary>
-		private static object Static(Type type, string name, object value)
-		{
-			FieldInfo f = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static);
-			if (value != null)
-			{
-				f.SetValue(null, value);
-			}
-			return f.GetValue(null);
-		}
-
-		/// <summary>Runs frames until the condition holds (at most 30 s of game time).</summary>
-		private static void Until(Func<bool> done)
-		{
-			for (int i = 0; i < 1800 && !done(); i++)
-			{
-				EngineHost.Step();
-			}
-		}
-
-		private static string State()
-		{
-			return s_fsm.ActiveStateName;
-		}
-
-		/// <summary>The player flicks the ball upwards (drags from it straight down), as the host's drag command does.</summary>
-		private static void Flick(Ball ball)
-		{
-			Vector2 p = (Vector2)ball.transform.position * 100f + new Vector2(360f, 640f);
-			typeof(Program).GetMethod("Drag", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { p, p - new Vector2(0f, 140f) });
-		}
-
-		private static List<Enemy> Enemies()
-		{
-			return UnityEngine.Object.FindObjectsOfType<Enemy>().ToList();
-		}
-
 		private static int Damage(Enemy e)
 		{
 			return e.maxLifes[e.maxLifeIndex] - e.life;
 		}
 
-		public static IEnumerable<object[]> WeaponRows()
+		/// <summary>The row numbers of a master data table, one test case each.</summary>
+		public static IEnumerable<object[]> RowNumbers(string table)
 		{
-			return Enumerable.Range(0, Rows("Weapon").Count).Select(i => new object[] { i });
+			return Enumerable.Range(0, Rows(table).Count).Select(i => new object[] { i });
 		}
 
 		[Theory]
-		[MemberData(nameof(WeaponRows))]
+		[MemberData(nameof(RowNumbers), "Weapon")]
 		public void PlayerWeapon_FiredByItsCharactersBall_StrikesTheEnemiesAroundIt(int row)
 		{
 			string[] chara = Rows("Characters").First(c => c[15] == row.ToString() || c[16] == row.ToString());
@@ -175,13 +94,8 @@ namespace Bridavo.Tests
 			Assert.False(other.weapon.shotFlag);
 		}
 
-		public static IEnumerable<object[]> BombRows()
-		{
-			return Enumerable.Range(0, Rows("Bomb").Count).Select(i => new object[] { i });
-		}
-
 		[Theory]
-		[MemberData(nameof(BombRows))]
+		[MemberData(nameof(RowNumbers), "Bomb")]
 		public void Bomb_FlickedByItsCharactersBall_DoesItsWork(int row)
 		{
 			string[] bombRow = Rows("Bomb")[row];
@@ -256,13 +170,8 @@ namespace Bridavo.Tests
 			return Quests().SelectMany(Patterns).SelectMany(p => p.weapons).First(w => w.id == id).Clone();
 		}
 
-		public static IEnumerable<object[]> EnemyWeaponRows()
-		{
-			return Enumerable.Range(0, Rows("EnemyWeapon").Count).Select(i => new object[] { i });
-		}
-
 		[Theory]
-		[MemberData(nameof(EnemyWeaponRows))]
+		[MemberData(nameof(RowNumbers), "EnemyWeapon")]
 		public void EnemyWeapon_AsAShippedQuestSetsIt_StrikesTheBallsOnTheEnemyTurn(int row)
 		{
 			string[] data = Rows("EnemyWeapon")[row];
@@ -301,13 +210,8 @@ namespace Bridavo.Tests
 			}
 		}
 
-		public static IEnumerable<object[]> GimmickRows()
-		{
-			return Enumerable.Range(0, Rows("Gimmicks").Count).Select(i => new object[] { i });
-		}
-
 		[Theory]
-		[MemberData(nameof(GimmickRows))]
+		[MemberData(nameof(RowNumbers), "Gimmicks")]
 		public void Gimmick_PlacedAsAShippedQuestSetsIt_ActsOnABallThatMeetsIt(int row)
 		{
 			LevelFileData.ObjectData owner = null;
@@ -402,13 +306,8 @@ namespace Bridavo.Tests
 			}
 		}
 
-		public static IEnumerable<object[]> ObjectRows()
-		{
-			return Enumerable.Range(0, Rows("Objects").Count).Select(i => new object[] { i });
-		}
-
 		[Theory]
-		[MemberData(nameof(ObjectRows))]
+		[MemberData(nameof(RowNumbers), "Objects")]
 		public void Object_MetByAFlickedBall_ActsOnIt(int row)
 		{
 			LevelFileData.ObjectData panel = Enemy(0f, 0f, 99999);
