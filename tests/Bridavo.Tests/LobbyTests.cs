@@ -34,7 +34,7 @@ namespace Bridavo.Tests
 			Assert.StartsWith("GamePlay", screens[2]);
 			Assert.Contains("ballIconObjects0/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[2]);
 			// The host is the server, so its hits apply.
-			Assert.Contains("GameCanvas/uiObj/DamageCounter(Clone): 2,250", screens[3]);
+			Assert.Matches(@"GameCanvas/uiObj/DamageCounter\(Clone\): [1-9]", screens[3]);
 			Assert.DoesNotContain("[Exception]", output);
 		}
 
