@@ -222,12 +222,9 @@ namespace UnityEngine
 		{
 			foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				foreach (Type req in new Type[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+				if (GetComponent(rc.m_Type0) == null)
 				{
-					if (req != null && GetComponent(req) == null)
-					{
-						AddComponent(req);
-					}
+					AddComponent(rc.m_Type0);
 				}
 			}
 			if (componentType == typeof(RectTransform) || componentType == typeof(Transform))
@@ -689,8 +686,6 @@ namespace UnityEngine
 	public sealed class RequireComponent : System.Attribute
 	{
 		public Type m_Type0;
-		public Type m_Type1;
-		public Type m_Type2;
 
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
 	}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's 2D physics (Box2D): Rigidbody2D, Collider2D, CircleCollider2D, BoxCollider2D, Collision2D,
-// ContactPoint2D, RaycastHit2D, Physics2D and LayerMask. A plain step: bodies move by their velocity, slow bodies fall
+// RaycastHit2D, Physics2D and LayerMask. A plain step: bodies move by their velocity, slow bodies fall
 // asleep to an exact zero, overlapping shapes (circles and axis-aligned boxes) get the trigger/collision messages and
 // solid contacts push a dynamic body out and reflect its velocity.
 using System;
@@ -192,19 +192,11 @@ namespace UnityEngine
 		}
 	}
 
-	/// <summary>Stand-in for UnityEngine.ContactPoint2D.</summary>
-	public struct ContactPoint2D
-	{
-		internal Vector2 m_point;
-		internal Vector2 m_normal;
-	}
-
 	/// <summary>Stand-in for UnityEngine.Collision2D: what a receiver of OnCollision*2D is told about the other side.</summary>
 	public class Collision2D
 	{
 		internal Collider2D m_collider;
 		internal Rigidbody2D m_rigidbody;
-		internal ContactPoint2D[] m_contacts;
 
 		/// <summary>The other body's GameObject, else the other collider's.</summary>
 		public GameObject gameObject
@@ -338,7 +330,6 @@ namespace UnityEngine
 			public Rigidbody2D bodyB;
 			public bool isTrigger;
 			public Vector2 normal;
-			public Vector2 point;
 		}
 
 		/// <summary>A live collider's shape for one step.</summary>
@@ -455,7 +446,6 @@ namespace UnityEngine
 					contact.bodyB = sb.body;
 					contact.isTrigger = sa.collider.isTrigger || sb.collider.isTrigger;
 					contact.normal = normal;
-					contact.point = point;
 					current[contact.key] = contact;
 					order.Add(contact);
 					if (!contact.isTrigger && Solve(sa.body, sb.body, normal, depth))
@@ -706,8 +696,8 @@ namespace UnityEngine
 			else
 			{
 				string method = enter ? "OnCollisionEnter2D" : "OnCollisionStay2D";
-				Send(contact.a, contact.bodyA, method, MakeCollision(contact.b, contact.bodyB, contact.point, contact.normal));
-				Send(contact.b, contact.bodyB, method, MakeCollision(contact.a, contact.bodyA, contact.point, -contact.normal));
+				Send(contact.a, contact.bodyA, method, MakeCollision(contact.b, contact.bodyB));
+				Send(contact.b, contact.bodyB, method, MakeCollision(contact.a, contact.bodyA));
 			}
 		}
 
@@ -720,20 +710,16 @@ namespace UnityEngine
 			}
 			else
 			{
-				Send(contact.a, contact.bodyA, "OnCollisionExit2D", MakeCollision(contact.b, contact.bodyB, contact.point, contact.normal));
-				Send(contact.b, contact.bodyB, "OnCollisionExit2D", MakeCollision(contact.a, contact.bodyA, contact.point, -contact.normal));
+				Send(contact.a, contact.bodyA, "OnCollisionExit2D", MakeCollision(contact.b, contact.bodyB));
+				Send(contact.b, contact.bodyB, "OnCollisionExit2D", MakeCollision(contact.a, contact.bodyA));
 			}
 		}
 
-		private static Collision2D MakeCollision(Collider2D other, Rigidbody2D otherBody, Vector2 point, Vector2 normal)
+		private static Collision2D MakeCollision(Collider2D other, Rigidbody2D otherBody)
 		{
 			Collision2D collision = new Collision2D();
 			collision.m_collider = other;
 			collision.m_rigidbody = otherBody;
-			ContactPoint2D cp = new ContactPoint2D();
-			cp.m_point = point;
-			cp.m_normal = normal;
-			collision.m_contacts = new ContactPoint2D[] { cp };
 			return collision;
 		}
 
