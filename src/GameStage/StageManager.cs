@@ -69,7 +69,9 @@ namespace MelmeRa.GameStage
 				m_leftWallObj.transform.position = Vector2.Lerp( new Vector2(-pos.x, m_leftPos.y), m_leftPos, t );
 				m_rightWallObj.transform.position = Vector2.Lerp( new Vector2(pos.x, m_rightPos.y), m_rightPos, t );
 				m_topWallObj.transform.position = Vector2.Lerp( new Vector2(m_topPos.x, pos.y), m_topPos, t );
-				m_bottomWallObj.transform.position = Vector2.Lerp( new Vector2(m_bottomPos.x, -pos.y), m_bottomPos, t );
+				// The bottom wall's x comes from the top wall's position, so the two should share
+				// x.
+				m_bottomWallObj.transform.position = Vector2.Lerp( new Vector2(m_topPos.x, -pos.y), m_bottomPos, t );
 
 				// A rate of 2 makes each animation last about 0.5 s.
 				t += Time.deltaTime * 2f;
@@ -108,7 +110,7 @@ namespace MelmeRa.GameStage
 				m_leftWallObj.transform.position =    Vector2.Lerp( m_leftPos, new Vector2(-pos.x, m_leftPos.y), t);
 				m_rightWallObj.transform.position =   Vector2.Lerp( m_rightPos, new Vector2(pos.x, m_rightPos.y), t );
 				m_topWallObj.transform.position =     Vector2.Lerp( m_topPos, new Vector2(m_topPos.x, pos.y), t );
-				m_bottomWallObj.transform.position =  Vector2.Lerp( m_bottomPos, new Vector2(m_bottomPos.x, -pos.y), t );
+				m_bottomWallObj.transform.position =  Vector2.Lerp( m_bottomPos, new Vector2(m_topPos.x, -pos.y), t );
 
 				t += Time.deltaTime * 2f;
 
@@ -119,7 +121,7 @@ namespace MelmeRa.GameStage
 					m_leftWallObj.transform.position = Vector2.Lerp( m_leftPos, new Vector2(-pos.x, m_leftPos.y), t);
 					m_rightWallObj.transform.position = Vector2.Lerp( m_rightPos, new Vector2(pos.x, m_rightPos.y), t );
 					m_topWallObj.transform.position = Vector2.Lerp( m_topPos, new Vector2(m_topPos.x, pos.y), t );
-					m_bottomWallObj.transform.position = Vector2.Lerp( m_bottomPos, new Vector2(m_bottomPos.x, -pos.y), t );
+					m_bottomWallObj.transform.position = Vector2.Lerp( m_bottomPos, new Vector2(m_topPos.x, -pos.y), t );
 					
 					yield break;
 				}
