@@ -164,8 +164,8 @@ namespace MelmeRa.Actor
 							damagePoint.Damage(attack, this);
 
 							var actor = damageable.gameObject.GetComponent<IActorInterface>();
-							// Assumes every object with a DamagePoint also has an IActorInterface.
-							actor.GrantStatusAilment(attackAilment);
+							// A weak point has a DamagePoint but no IActorInterface: it takes the damage only.
+							actor?.GrantStatusAilment(attackAilment);
 						}
 					}
 				}

@@ -212,6 +212,21 @@ namespace Bridavo.Tests
 			Assert.Equal("Main", SceneManager.GetActiveScene().name);
 		}
 
+		[Fact]
+		public void Meteor_LandingOnAnEnemysWeakPoint_DamagesAndEnds()
+		{
+			// The Oni Brawler's meteors fall on an enemy whose weak point lies on it; a meteor left over would hold the turn.
+			LevelFileData.ObjectData target = Enemy(0f, 2f);
+			target.patterns[0].weakPoints.Add(new LevelFileData.WeakPoint());
+			Battle(new[] { 12, 5, 6, 7 }, target);
+
+			Ball.ballList[0].weapon.Fire(Ball.ballList[1], 1f);
+			EngineHost.Run(4f);
+
+			Assert.True(Enemies().Single().life < 1000000);
+			Assert.Equal(0, Bullet.bulletCount);
+		}
+
 		/// <summary>
 		/// Checks that the active ball is that of the four, puts the target (if any) in its way with life 1, flicks it
 		/// and runs to the next player turn or the win.
