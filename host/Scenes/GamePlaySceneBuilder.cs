@@ -16,8 +16,6 @@ namespace Bridavo.Host
 	/// </summary>
 	public static class GamePlaySceneBuilder
 	{
-		/// <summary>The lobby's play scene.</summary>
-		public const string MULTI_PLAY_SCENE = "MultiGamePlay";
 		/// <summary>Half the visible width and height in world units (720x1280 at 100 pixels a unit).</summary>
 		public const float HALF_WIDTH = 3.6f;
 		public const float HALF_HEIGHT = 6.4f;

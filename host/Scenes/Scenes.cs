@@ -16,7 +16,6 @@ namespace Bridavo.Host
 			SceneManager.RegisterScene("GameResult", GameResultSceneBuilder.Build);
 			SceneManager.RegisterScene("StageEditor", StageEditorSceneBuilder.Build);
 			SceneManager.RegisterScene(NovelSceneBuilder.SCENE, NovelSceneBuilder.Build);
-			SceneManager.RegisterScene(GamePlaySceneBuilder.MULTI_PLAY_SCENE, GamePlaySceneBuilder.Build);
 		}
 
 		/// <summary>The scene's camera, tagged MainCamera (inactive until the scene is activated).</summary>
