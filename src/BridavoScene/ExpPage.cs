@@ -75,9 +75,7 @@ namespace MelmeRa.BridavoScene
 
         private void OnDestroy() {
             m_charaBox.DeselectAll();
-            // Only while the box is still this page's: the next page's Start runs before this.
-            if (m_charaBox.onReturnCallback != null && m_charaBox.onReturnCallback.Target == (object)this)
-                m_charaBox.VisibleCharacterBox(false);
+            m_charaBox.HideIfOwnedBy(this);
             m_charaBox.InteractableAll(true);
         }
 

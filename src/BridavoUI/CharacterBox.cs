@@ -285,6 +285,18 @@ namespace MelmeRa.BridavoUI
 			}
 		}
 
+		/// <summary>
+		/// Hides the box only while it is still owner's (owner set its return callback): a page being
+		/// destroyed after the next page took the box leaves it shown.
+		/// </summary>
+		public void HideIfOwnedBy( object owner )
+		{
+			if ( onReturnCallback != null && onReturnCallback.Target == owner )
+			{
+				VisibleCharacterBox( false );
+			}
+		}
+
 		public void VisibleCharacterBox( bool flag )
 		{
 			bool isActive = this.gameObject.activeSelf;

@@ -38,9 +38,7 @@ namespace MelmeRa.BridavoUI
         /// </summary>
         private void OnDestroy()
         {
-            // Only while the box is still this editor's: the next page's Start runs before this.
-            if (m_charaBox.onReturnCallback != null && m_charaBox.onReturnCallback.Target == (object)this)
-                m_charaBox.VisibleCharacterBox(false);
+            m_charaBox.HideIfOwnedBy(this);
             m_charaBox.InteractableAll(true);
         }
 
