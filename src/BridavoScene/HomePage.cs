@@ -125,6 +125,8 @@ namespace MelmeRa.BridavoScene
                     m_rank.SetRank(0);
                     m_characterName.text = string.Empty;
                     m_status.InitStatus(-1, 1, 0, 0, 0f, 0, 0, 0f);
+                    m_level.text = string.Empty;
+                    m_power.text = string.Empty;
                 }
                 else
                 {
@@ -166,6 +168,8 @@ namespace MelmeRa.BridavoScene
                         m_rank.SetRank(0);
                         m_characterName.text = string.Empty;
                         m_status.InitStatus(-1, 1, 0, 0, 0f, 0, 0, 0f);
+                        m_level.text = string.Empty;
+                        m_power.text = string.Empty;
                     }
                 }
             }
@@ -174,6 +178,8 @@ namespace MelmeRa.BridavoScene
             {
                 m_rank.SetRank(0);
                 m_status.InitStatus(-1, 1, 0, 0, 0f, 0, 0, 0f);
+                m_level.text = string.Empty;
+                m_power.text = string.Empty;
             }
         }
     }

@@ -66,13 +66,16 @@ namespace Bridavo.Tests
 		[Fact]
 		public void Home_TeamMembersSlideBy_EscapeAsksToQuitAndQuittingEnds()
 		{
-			string output = new HostRun().RunFromHub(
+			HostRun run = new HostRun();
+			// The third member was sold in earlier play: its slot is empty.
+			run.EditSave(save => save.team.team_1.guidArray[2] = string.Empty);
+			string output = run.RunFromHub(
 				"show\ndrag 500 600 200 600\nshow\ndrag 200 600 500 600\ndrag 200 600 500 600\nshow\n"
-				+ "drag 500 600 450 600\nshow\n"
+				+ "drag 500 600 450 600\nshow\ndrag 200 600 500 600\nshow\n"
 				+ "key Escape\nshow\ncall DialogBox.OnRightButtonClick\nshow\nkey Escape\ncall DialogBox.OnLeftButtonClick\nshow\n");
 			AssertNoError(output);
 			// The last show comes after quitting: the program has ended.
-			string[] screens = HostRun.Screens(output, 6);
+			string[] screens = HostRun.Screens(output, 7);
 			Assert.Contains("HomePage(Clone)/characterName: Shrine Apprentice", screens[0]);
 			Assert.Contains("HomePage(Clone)/level: Lv10", screens[0]);
 			Assert.Contains("HomePage(Clone)/power: Luck:5", screens[0]);
@@ -86,9 +89,14 @@ namespace Bridavo.Tests
 			Assert.Equal(1, screens[2].Split('\n').Count(l => l.Contains("HomePage(Clone)/rank/") && l.EndsWith("★")));
 			// A drag shorter than the box's sensitivity keeps the member.
 			Assert.Contains("HomePage(Clone)/characterName: Light Fairy", screens[3]);
-			Assert.Contains("DialogBox(Clone)/messageText: Quit the game?", screens[4]);
-			Assert.DoesNotContain("DialogBox", screens[5]);
-			Assert.Contains("HomePage(Clone)/characterName", screens[5]);
+			Assert.Contains("HomePage(Clone)/level: Lv", screens[3]);
+			// The empty slot after it shows no name, level or luck.
+			Assert.DoesNotContain("HomePage(Clone)/characterName", screens[4]);
+			Assert.DoesNotContain("HomePage(Clone)/level", screens[4]);
+			Assert.DoesNotContain("HomePage(Clone)/power", screens[4]);
+			Assert.Contains("DialogBox(Clone)/messageText: Quit the game?", screens[5]);
+			Assert.DoesNotContain("DialogBox", screens[6]);
+			Assert.Contains("HomePage(Clone)/", screens[6]);
 		}
 
 		[Fact]
