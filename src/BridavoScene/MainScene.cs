@@ -3,6 +3,7 @@ using UnityEngine.UI;
 using System.Collections;
 using MelmeRa.Manager;
 using MelmeRa.BridavoUI;
+using MelmeRa.NetworkLobby;
 using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.Audio;
@@ -121,6 +122,8 @@ namespace MelmeRa.BridavoScene
       yield return new WaitForEndOfFrame();
       if( SingletonMonoBehaviour<GameMaster>.Instance.isMultiPlay )
       {
+        // Back from a multiplay battle the room's session is over, as leaving the room ends it.
+        if (GameMaster.Instance.isClient) { LobbyManager.Instance.StopClient(); } else { LobbyManager.Instance.StopHost(); }
         SingletonMonoBehaviour<PageManager>.Instance.PageChange("MultiPlaySelectPage");
       }
       else

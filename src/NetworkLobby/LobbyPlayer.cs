@@ -150,11 +150,15 @@ namespace MelmeRa.NetworkLobby
             m_userNameText.text = m_userName;
         }
         /// <summary>
-        /// Every call adds another icon under m_iconParent, and none is removed here.
+        /// The row shows the current character only: the old icon goes when it changes.
         /// </summary>
         public void OnCharacter1(CharacterData info)
         {
             m_character1 = info;
+            foreach (Transform child in m_iconParent)
+            {
+                Destroy(child.gameObject);
+            }
             CreateIcon(info);
         }
         public void OnCharacter2(CharacterData info)

@@ -12,19 +12,29 @@ namespace Bridavo.Tests
 		private const string ROW = "Canvas/UI_Parent/MultiRoomPage(Clone)/LobbyPlayerList/playerListContents/LobbyPlayer(Clone)/";
 
 		[Fact]
-		public void HostRoom_ReadyStartsTheBattleInMultiplay()
+		public void HostRoom_ReadyStartsTheBattleInMultiplay_AndAgainAfterLeavingIt()
 		{
-			string output = new HostRun().RunFromHub(MULTI + "call MultiPlaySelectPage.OnCreateRoomButton\n"
+			const string ROOM = "call MultiPlaySelectPage.OnCreateRoomButton\n"
 				+ "call QuestTypeSelect.OnNormalQuestButton\ntap QuestAreaItem\ntap QuestAreaItem\ntap QuestItem\n"
-				+ "call TeamSelectPage.OnOkButtonClick\nshow\ncall MultiRoomPage.OnGameStartButton\nshow\nwait 10\nshow\n"
-				+ "drag 360 640 410 440\nwait 1\nshow\n");
-			string[] screens = HostRun.Screens(output, 4);
+				+ "call TeamSelectPage.OnOkButtonClick\nshow\ncall MultiRoomPage.OnGameStartButton\nshow\nwait 10\nshow\n";
+			string output = new HostRun().RunFromHub(MULTI + ROOM + "drag 360 640 410 440\nwait 1\nshow\n"
+				+ "call GameUI.OnMenuButtonClick\ncall GameMenu.OnBackToTitle\ncall DialogBox.OnLeftButtonClick\nwait 3\nshow\n" + ROOM);
+			string[] screens = HostRun.Screens(output, 8);
 
-			// The room: the host's own row with the name and team's first character sent through the commands.
-			Assert.StartsWith("Main", screens[0]);
-			Assert.Contains(ROW + "userNameText: User", screens[0]);
-			Assert.Contains(ROW + "statusText: Not ready", screens[0]);
-			Assert.Contains(ROW + "iconParent/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice", screens[0]);
+			// The room: the host's own row with the name and team's first character sent through the commands, its
+			// icon only.
+			foreach (string room in new[] { screens[0], screens[5] })
+			{
+				Assert.StartsWith("Main", room);
+				Assert.Single(room.Split('\n'), l => l.StartsWith(ROW + "userNameText: User"));
+				Assert.Contains(ROW + "statusText: Not ready", room);
+				Assert.Equal(ROW + "iconParent/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice",
+					Assert.Single(room.Split('\n'), l => l.StartsWith(ROW + "iconParent/") && l.Contains("/Name: ")));
+			}
+			// Left through the menu: the hub, where the room hosted again starts the battle again.
+			Assert.StartsWith("Main", screens[4]);
+			Assert.DoesNotContain("MultiRoomPage", screens[4]);
+			Assert.StartsWith("GamePlay", screens[7]);
 			Assert.Contains("MultiRoomPage(Clone)/StartButton/Label: Start", screens[0]);
 			Assert.Contains("MultiRoomPage(Clone)/ip: LocalIP:127.0.0.1", screens[0]);
 			// The only player is ready: the play scene loads the quest, the hub hidden.
