@@ -8,6 +8,7 @@ using MelmeRa.Actor;
 using MelmeRa.BridavoUI;
 using MelmeRa.Weapon;
 using MelmeRa.Weapon.Bomb;
+using Attribute = MelmeRa.THStrike.Attribute;
 
 namespace Bridavo.Host
 {
@@ -63,11 +64,11 @@ namespace Bridavo.Host
 
 			Resources.RegisterPrefabPrefix("Prefab/Enemys/", path => Enemy(Last(path), null));
 			Resources.RegisterPrefabPrefix("Prefab/Objects/", path => Object(Last(path)));
-			Resources.RegisterPrefabPrefix("Prefab/Weapon/", path => PlayerWeapon(Folder(path)));
-			Resources.RegisterPrefabPrefix("Prefab/Bomb/", path => Bomb(Folder(path)));
-			Resources.RegisterPrefabPrefix("Prefab/EnemyWeapons/Medical", path => EnemyWeapon(typeof(EnemyMedical)));
-			Resources.RegisterPrefabPrefix("Prefab/EnemyWeapons/", path => EnemyWeapon(WeaponType(Folder(path), typeof(ShotBase))));
-			Resources.RegisterPrefabPrefix("Prefab/Gimmicks/", path => Gimmick(Folder(path)));
+			Resources.RegisterPrefabPrefix("Prefab/Weapon/", path => PlayerWeapon(Folder(path), AttributeOf(path)));
+			Resources.RegisterPrefabPrefix("Prefab/Bomb/", path => Bomb(Folder(path), AttributeOf(path)));
+			Resources.RegisterPrefabPrefix("Prefab/EnemyWeapons/Medical", path => EnemyWeapon(typeof(EnemyMedical), Attribute.None));
+			Resources.RegisterPrefabPrefix("Prefab/EnemyWeapons/", path => EnemyWeapon(WeaponType(Folder(path), typeof(ShotBase)), AttributeOf(path)));
+			Resources.RegisterPrefabPrefix("Prefab/Gimmicks/", path => Gimmick(Folder(path), AttributeOf(path)));
 			Resources.RegisterPrefabPrefix("Prefab/Stage/Dropper/", path => Dropper());
 			Resources.RegisterPrefabPrefix("Prefab/Effect/", path => Effect(Last(path)));
 			Resources.RegisterPrefabPrefix("Prefab/Sprite/", Prefabs.Blank);
@@ -87,6 +88,14 @@ namespace Bridavo.Host
 		{
 			string[] parts = path.Split('/');
 			return parts.Length >= 2 ? parts[parts.Length - 2] : "";
+		}
+
+		/// <summary>The last part of "Prefab/Weapon/&lt;tag&gt;/&lt;attribute&gt;": the attribute of the prefab's shots.</summary>
+		private static Attribute AttributeOf(string path)
+		{
+			Attribute attribute;
+			Enum.TryParse(Last(path), out attribute);
+			return attribute;
 		}
 
 		/// <summary>The project class named by a tag (case ignored) that derives from baseType.</summary>
@@ -133,10 +142,13 @@ namespace Bridavo.Host
 			return go;
 		}
 
-		/// <summary>Gives a component's serialized prefab fields the prefabs its class uses, then wires the rest.</summary>
-		public static void Arm(Component c)
+		/// <summary>
+		/// Gives a component's serialized prefab fields the prefabs its class uses, then wires the rest; the component
+		/// and its shots hold the attribute.
+		/// </summary>
+		public static void Arm(Component c, Attribute attribute = Attribute.None)
 		{
-			List<object> overrides = new List<object>();
+			List<object> overrides = new List<object> { "m_attribute", attribute };
 			for (Type t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
@@ -146,7 +158,7 @@ namespace Bridavo.Host
 					{
 						continue;
 					}
-					GameObject prefab = PrefabFor(c.GetType(), n);
+					GameObject prefab = PrefabFor(c.GetType(), n, attribute);
 					if (f.FieldType == typeof(GameObject))
 					{
 						overrides.Add(f.Name);
@@ -178,30 +190,37 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>The prefab a field named n (lower case) of the class holds.</summary>
-		private static GameObject PrefabFor(Type owner, string n)
+		private static GameObject PrefabFor(Type owner, string n, Attribute attribute)
 		{
 			if (n.Contains("laser"))
 			{
-				return Bullet(typeof(LaserBullet));
+				return Bullet(typeof(LaserBullet), attribute);
 			}
 			if (n.Contains("meteor"))
 			{
-				return Bullet(typeof(MeteorBullet));
+				return Bullet(typeof(MeteorBullet), attribute);
 			}
 			if (n.Contains("bullet") || n.Contains("fist"))
 			{
 				if (owner.Name.Contains("Homing"))
 				{
-					return Bullet(typeof(HomingBullet));
+					return Bullet(typeof(HomingBullet), attribute);
 				}
 				if (owner == typeof(RangeExplosion))
 				{
-					return Bullet(typeof(RangeExplosionBullet));
+					return Bullet(typeof(RangeExplosionBullet), attribute);
 				}
-				GameObject b = Bullet(typeof(Bullet));
+				GameObject b = Bullet(typeof(Bullet), attribute);
 				if (owner == typeof(EnergyCircle))
 				{
 					UiKit.Child<ParticleSystem>(b.transform, "Particle");
+				}
+				else if (owner == typeof(BreathShot))
+				{
+					// The breath stays at its shooter: its hit area reaches out along its angle.
+					CircleCollider2D area = b.GetComponent<CircleCollider2D>();
+					area.offset = new Vector2(1.5f, 0f);
+					area.radius = 1f;
 				}
 				return b;
 			}
@@ -234,8 +253,8 @@ namespace Bridavo.Host
 			return s_effect;
 		}
 
-		/// <summary>A bullet of that class: sprite, trigger collider, body.</summary>
-		private static GameObject Bullet(Type type)
+		/// <summary>A bullet of that class and attribute: sprite, trigger collider, body.</summary>
+		private static GameObject Bullet(Type type, Attribute attribute)
 		{
 			GameObject go = Blank(type.Name);
 			go.layer = LayerMask.NameToLayer("Bullet");
@@ -247,7 +266,7 @@ namespace Bridavo.Host
 				// The beam starts at the shooter and is stretched along x: the circle spans it (boxes here do not turn).
 				collider.offset = new Vector2(0.5f, 0f);
 			}
-			UiKit.Wire(go.AddComponent(type), "m_hitEffectPrefab", s_effect);
+			UiKit.Wire(go.AddComponent(type), "m_hitEffectPrefab", s_effect, "m_attribute", attribute);
 			return go;
 		}
 
@@ -332,7 +351,7 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>A ball's weapon "Prefab/Weapon/&lt;tag&gt;/&lt;attribute&gt;": PlayerShotTrigger firing the tag's shot.</summary>
-		private static GameObject PlayerWeapon(string tag)
+		private static GameObject PlayerWeapon(string tag, Attribute attribute)
 		{
 			Type type = WeaponType(tag, typeof(ShotBase));
 			if (type == null)
@@ -343,7 +362,7 @@ namespace Bridavo.Host
 			go.AddComponent<Rigidbody2D>().isKinematic = true;
 			go.AddComponent<CircleCollider2D>().isTrigger = true;
 			Component shot = go.AddComponent(type);
-			Arm(shot);
+			Arm(shot, attribute);
 			if (type == typeof(Explosion))
 			{
 				// The burst sets off the weapons of a ball it meets (at half damage).
@@ -360,7 +379,7 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>A ball's bomb "Prefab/Bomb/&lt;tag&gt;/&lt;attribute&gt;": the tag's BombBase class (the ball hands it its enemy contacts).</summary>
-		private static GameObject Bomb(string tag)
+		private static GameObject Bomb(string tag, Attribute attribute)
 		{
 			Type type = WeaponType(tag, typeof(BombBase));
 			if (type == null)
@@ -369,7 +388,7 @@ namespace Bridavo.Host
 			}
 			GameObject go = EngineHost.CreatePrefab(tag);
 			Component bomb = go.AddComponent(type);
-			Arm(bomb);
+			Arm(bomb, attribute);
 			if (type == typeof(PhysicalChange))
 			{
 				// The physics the bomb switches the ball to.
@@ -379,7 +398,7 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>An enemy's weapon: EnemyTrigger (with its turn counter) and the shot.</summary>
-		private static GameObject EnemyWeapon(Type type)
+		private static GameObject EnemyWeapon(Type type, Attribute attribute)
 		{
 			if (type == null)
 			{
@@ -387,7 +406,7 @@ namespace Bridavo.Host
 			}
 			GameObject go = EngineHost.CreatePrefab(type.Name);
 			Component shot = go.AddComponent(type);
-			Arm(shot);
+			Arm(shot, attribute);
 			GameObject bullet = UiKit.Get(shot, "m_bulletPrefab") as GameObject;
 			if (bullet != null)
 			{
@@ -399,20 +418,20 @@ namespace Bridavo.Host
 		}
 
 		/// <summary>A gimmick "Prefab/Gimmicks/&lt;id&gt;/&lt;attribute&gt;" (Gimmicks.csv): a trap weapon placing the gimmick.</summary>
-		private static GameObject Gimmick(string id)
+		private static GameObject Gimmick(string id, Attribute attribute)
 		{
 			int n;
 			int.TryParse(id, out n);
 			GameObject go = EngineHost.CreatePrefab("Gimmick" + id);
 			TrapWeapon trap = (TrapWeapon)go.AddComponent(n == 5 || n == 6 ? typeof(WindWeapon) : typeof(TrapWeapon));
-			Arm(trap);
-			UiKit.Set(trap, "m_gimmickPrefab", GimmickPiece(n));
+			Arm(trap, attribute);
+			UiKit.Set(trap, "m_gimmickPrefab", GimmickPiece(n, attribute));
 			Arm(go.AddComponent<EnemyTrigger>());
 			return go;
 		}
 
 		/// <summary>The piece a trap places: damage wall, gravity area, warp, random warp, mine, wind, laser barrier.</summary>
-		private static GameObject GimmickPiece(int id)
+		private static GameObject GimmickPiece(int id, Attribute attribute)
 		{
 			Type[] kinds = { typeof(DamageWall), typeof(GravityArea), typeof(Warp), typeof(Warp), typeof(Mine), null, null, typeof(LaserBarrier), typeof(LaserBarrier) };
 			Type kind = id >= 0 && id < kinds.Length ? kinds[id] : null;
@@ -446,7 +465,7 @@ namespace Bridavo.Host
 				// The random warp sends the ball out in a random direction.
 				UiKit.Set(c, "m_randomAngle", true);
 			}
-			Arm(c);
+			Arm(c, attribute);
 			return go;
 		}
 

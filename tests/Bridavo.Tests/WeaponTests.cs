@@ -8,6 +8,7 @@ using MelmeRa.Manager;
 using MelmeRa.THStrike;
 using UnityEngine;
 using Xunit;
+using Attribute = MelmeRa.THStrike.Attribute;
 
 namespace Bridavo.Tests
 {
@@ -76,6 +77,31 @@ namespace Bridavo.Tests
 				Assert.True(Enemies().Sum(Damage) > 0, Rows("Weapon")[row][5] + " did no damage");
 			}
 			Assert.Equal(0, Bullet.bulletCount);
+		}
+
+		[Fact]
+		public void Shot_HoldsItsWeaponsAttribute_DamagesByTheAttributeRule()
+		{
+			// Shrine Apprentice's Fire shots among Wood fairies (Fire is strong against Wood) and Light ghosts (even).
+			List<LevelFileData.ObjectData> ring = new List<LevelFileData.ObjectData>();
+			for (int k = 0; k < 8; k++)
+			{
+				ring.Add(Enemy(0.85f * Mathf.Cos(k * Mathf.PI / 4f), 0.5f + 0.85f * Mathf.Sin(k * Mathf.PI / 4f)));
+				ring[k].id = k % 2 == 0 ? 0 : 4;
+			}
+			Battle(new[] { 5, 6, 7, 8 }, ring.ToArray());
+			Ball ball = Ball.ballList[0];
+			ball.transform.position = new Vector3(0f, 0.5f, 0f);
+			Dictionary<Attribute, int> hits = new Dictionary<Attribute, int>();
+			foreach (Enemy e in Enemies())
+			{
+				e.onDamage.AddListener((c, d) => hits[c.attribute] = d);
+			}
+
+			ball.weapon.Fire(Ball.ballList[1], 1f);
+			EngineHost.Run(4f);
+
+			Assert.Equal((int)(hits[Attribute.Light] * 1.5f), hits[Attribute.Wood]);
 		}
 
 		[Fact]
@@ -183,9 +209,10 @@ namespace Bridavo.Tests
 			Flick(Ball.ballList[0]);
 			Until(() => State() != "PlayerTurn");
 			// The balls stand around the shooter: next to it, above, below left, right (diagonally for the X laser).
+			// The breath's nearest ball stands in front of it, clear of the shooter.
 			Vector3[] spots = data[2] == "XLaser"
 				? new[] { new Vector3(-0.6f, 0.9f), new Vector3(2f, 3.5f), new Vector3(-2f, 3.5f), new Vector3(2f, -0.5f) }
-				: new[] { new Vector3(0f, 0.65f), new Vector3(0f, 4.5f), new Vector3(-2.5f, 1.5f), new Vector3(2.5f, 1.5f) };
+				: new[] { new Vector3(0f, data[2] == "BreathShot" ? -0.3f : 0.65f), new Vector3(0f, 4.5f), new Vector3(-2.5f, 1.5f), new Vector3(2.5f, 1.5f) };
 			for (int i = 0; i < 4; i++)
 			{
 				Ball.ballList[i].transform.position = spots[i];
