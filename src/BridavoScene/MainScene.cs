@@ -3,7 +3,6 @@ using UnityEngine.UI;
 using System.Collections;
 using MelmeRa.Manager;
 using MelmeRa.BridavoUI;
-using MelmeRa.NetworkLobby;
 using UnityEngine.SceneManagement;
 using System;
 using UnityEngine.Audio;
@@ -123,7 +122,7 @@ namespace MelmeRa.BridavoScene
       if( SingletonMonoBehaviour<GameMaster>.Instance.isMultiPlay )
       {
         // Back from a multiplay battle the room's session is over, as leaving the room ends it.
-        if (GameMaster.Instance.isClient) { LobbyManager.Instance.StopClient(); } else { LobbyManager.Instance.StopHost(); }
+        MultiRoomPage.NetworkStop();
         SingletonMonoBehaviour<PageManager>.Instance.PageChange("MultiPlaySelectPage");
       }
       else

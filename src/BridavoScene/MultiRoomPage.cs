@@ -105,9 +105,12 @@ namespace MelmeRa.BridavoScene
 			OnReturnPage();
 		}
 
-		private void NetworkStop()
+		/// <summary>
+		/// Ends the room's session: the host stops its host, a client its client.
+		/// </summary>
+		public static void NetworkStop()
 		{
-			if (m_gm.isClient)
+			if (GameMaster.Instance.isClient)
 			{
 				LobbyManager.Instance.StopClient();
 			}

@@ -48,17 +48,18 @@ namespace Bridavo.Tests
 			return Enumerable.Range(0, Rows(table).Count).Select(i => new object[] { i });
 		}
 
+		/// <summary>Eight enemies in a ring around (0, 0.5), where the firing ball is stood.</summary>
+		private static LevelFileData.ObjectData[] Ring()
+		{
+			return Enumerable.Range(0, 8).Select(k => Enemy(0.85f * Mathf.Cos(k * Mathf.PI / 4f), 0.5f + 0.85f * Mathf.Sin(k * Mathf.PI / 4f))).ToArray();
+		}
+
 		[Theory]
 		[MemberData(nameof(RowNumbers), "Weapon")]
 		public void PlayerWeapon_FiredByItsCharactersBall_StrikesTheEnemiesAroundIt(int row)
 		{
 			string[] chara = Rows("Characters").First(c => c[15] == row.ToString() || c[16] == row.ToString());
-			List<LevelFileData.ObjectData> ring = new List<LevelFileData.ObjectData>();
-			for (int k = 0; k < 8; k++)
-			{
-				ring.Add(Enemy(0.85f * Mathf.Cos(k * Mathf.PI / 4f), 0.5f + 0.85f * Mathf.Sin(k * Mathf.PI / 4f)));
-			}
-			Battle(new[] { int.Parse(chara[0]), 5, 6, 7 }, ring.ToArray());
+			Battle(new[] { int.Parse(chara[0]), 5, 6, 7 }, Ring());
 			Ball ball = Ball.ballList[0];
 			Ball mover = Ball.ballList[1];
 			ball.transform.position = new Vector3(0f, 0.5f, 0f);
@@ -83,13 +84,12 @@ namespace Bridavo.Tests
 		public void Shot_HoldsItsWeaponsAttribute_DamagesByTheAttributeRule()
 		{
 			// Shrine Apprentice's Fire shots among Wood fairies (Fire is strong against Wood) and Light ghosts (even).
-			List<LevelFileData.ObjectData> ring = new List<LevelFileData.ObjectData>();
-			for (int k = 0; k < 8; k++)
+			LevelFileData.ObjectData[] ring = Ring();
+			for (int k = 0; k < ring.Length; k++)
 			{
-				ring.Add(Enemy(0.85f * Mathf.Cos(k * Mathf.PI / 4f), 0.5f + 0.85f * Mathf.Sin(k * Mathf.PI / 4f)));
 				ring[k].id = k % 2 == 0 ? 0 : 4;
 			}
-			Battle(new[] { 5, 6, 7, 8 }, ring.ToArray());
+			Battle(new[] { 5, 6, 7, 8 }, ring);
 			Ball ball = Ball.ballList[0];
 			ball.transform.position = new Vector3(0f, 0.5f, 0f);
 			Dictionary<Attribute, int> hits = new Dictionary<Attribute, int>();
