@@ -39,7 +39,8 @@ namespace Bridavo.Tests
 			Static(typeof(Warp), "s_run", false);
 			((IList)Static(typeof(Warp), "s_warpList", null)).Clear();
 			((IList)Static(typeof(Block), "s_stayList", null)).Clear();
-			Environment.SetEnvironmentVariable("BRIDAVO_DATA_PATH", Path.Combine(Path.GetTempPath(), "bridavo-weapon-tests"));
+			// A new player's save: the process's data folder may hold one that another test wrote (HostRun.EditSave).
+			File.Delete(Path.Combine(Application.persistentDataPath, "Save.data"));
 			Prefabs.RegisterAll();
 			Scenes.RegisterAll();
 			TitleSceneBuilder.Boot();
