@@ -32,10 +32,12 @@ namespace MelmeRa.NetworkLobby
         public override void OnMatchCreate(bool success, string extendedInfo, MatchInfo matchInfo)
         {
             base.OnMatchCreate(success, extendedInfo, matchInfo);
-            // Reads networkId without checking success, so a failed create with no match info
-            // would throw here.
-            m_currentMatchID = (System.UInt64)matchInfo.networkId;
-            m_isMatch = true;
+            // A failed create brings no match info and makes no match.
+            if (success)
+            {
+                m_currentMatchID = (System.UInt64)matchInfo.networkId;
+                m_isMatch = true;
+            }
         }
 
         public override void OnDestroyMatch(bool success, string extendedInfo)

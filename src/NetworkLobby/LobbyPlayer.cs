@@ -74,8 +74,8 @@ namespace MelmeRa.NetworkLobby
 
         /// <summary>
         /// SyncVar hooks fire only on later changes, so they are run here by hand to show values
-        /// already present when this player appears in the lobby. The status shows the local
-        /// not-ready text whatever m_state holds.
+        /// already present when this player appears in the lobby. The status shows the synced
+        /// state, or the local not-ready text while m_state still holds its default key.
         /// </summary>
         public override void OnClientEnterLobby()
         {
@@ -86,7 +86,7 @@ namespace MelmeRa.NetworkLobby
             OnUserName(m_userName);
             OnCharacter1(m_character1);
             OnCharacter2(m_character2);
-            OnState(textManager.GetText("NotReady"));
+            OnState(textManager.GetText(m_state));
         }
 
         /// <summary>
@@ -150,7 +150,7 @@ namespace MelmeRa.NetworkLobby
             m_userNameText.text = m_userName;
         }
         /// <summary>
-        /// The row shows the current character only: the old icon goes when it changes.
+        /// The row shows the current pair: character 1 clears the old icons, character 2 follows it.
         /// </summary>
         public void OnCharacter1(CharacterData info)
         {
@@ -164,6 +164,7 @@ namespace MelmeRa.NetworkLobby
         public void OnCharacter2(CharacterData info)
         {
             m_character2 = info;
+            CreateIcon(info);
         }
         public void OnState(string newState)
         {

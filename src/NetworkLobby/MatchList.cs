@@ -42,6 +42,12 @@ namespace MelmeRa.NetworkLobby
                 Destroy(child.gameObject);
             }
 
+            // A failed request brings no match list: the old rows go and none are added.
+            if (!success)
+            {
+                return;
+            }
+
             for (int i = 0; i < matches.Count; ++i)
             {
                 // Create one list match prefab

@@ -1,3 +1,4 @@
+using System.Linq;
 using Xunit;
 
 namespace Bridavo.Tests
@@ -21,15 +22,16 @@ namespace Bridavo.Tests
 				+ "call GameUI.OnMenuButtonClick\ncall GameMenu.OnBackToTitle\ncall DialogBox.OnLeftButtonClick\nwait 3\nshow\n" + ROOM);
 			string[] screens = HostRun.Screens(output, 8);
 
-			// The room: the host's own row with the name and team's first character sent through the commands, its
-			// icon only.
+			// The room: the host's own row with the name and the team's two characters sent through the commands,
+			// their icons only.
 			foreach (string room in new[] { screens[0], screens[5] })
 			{
 				Assert.StartsWith("Main", room);
 				Assert.Single(room.Split('\n'), l => l.StartsWith(ROW + "userNameText: User"));
 				Assert.Contains(ROW + "statusText: Not ready", room);
-				Assert.Equal(ROW + "iconParent/CharacterCell(Clone)/charaIconParent/5(Clone)/Name: Shrine Apprentice",
-					Assert.Single(room.Split('\n'), l => l.StartsWith(ROW + "iconParent/") && l.Contains("/Name: ")));
+				Assert.Equal(new[] { "5(Clone)/Name: Shrine Apprentice", "6(Clone)/Name: Forest Witch" },
+					room.Split('\n').Where(l => l.StartsWith(ROW + "iconParent/") && l.Contains("/Name: "))
+					.Select(l => l.Substring((ROW + "iconParent/CharacterCell(Clone)/charaIconParent/").Length)));
 			}
 			// Left through the menu: the hub, where the room hosted again starts the battle again.
 			Assert.StartsWith("Main", screens[4]);
