@@ -64,6 +64,12 @@ namespace MelmeRa.BridavoScene
 		{
 			TextManager textMgr = TextManager.Instance;
 
+			// Nothing to evolve before a target is picked, or after an evolution cleared it.
+			if( m_target == null )
+			{
+				return;
+			}
+
 			// Checked before the level and material checks, so a player short on coins sees only
 			// the coin message.
 			if( m_masterDB.GetCoin() < m_price )

@@ -251,17 +251,20 @@ namespace Bridavo.Tests
 		}
 
 		[Fact]
-		public void Evolve_Refusals_NoEvolutionAndNoItems()
+		public void Evolve_Refusals_NoTargetNoEvolutionAndNoItems()
 		{
 			HostRun run = new HostRun();
 			run.EditSave(save => save.characterBox.characterDataList.Single(c => c.ID == 8).level = 15);
-			string[] screens = Play(run, 2,
-				"call MainScene.OnMenuButton EvolutionPage\n" +
+			string[] screens = Play(run, 3,
+				"call MainScene.OnMenuButton EvolutionPage\ncall EvolutionPage.OnStartButton\nshow\n" +
 				"call EvolutionPage.OnTargetClick\ntap CharacterCell#0\nshow\ncall DialogBox.OnLeftButtonClick\n" +
 				"tap CharacterCell#3\ncall EvolutionPage.OnStartButton\nshow\n");
-			Assert.Contains("DialogBox(Clone)/messageText: This character cannot evolve.", screens[0]);
-			Assert.Contains("DialogBox(Clone)/messageText: You do not have the materials to evolve.", screens[1]);
-			Assert.Contains("Canvas/Header/Coin: 1000000c", screens[1]);
+			// Start before a target is picked does nothing.
+			Assert.Contains("EvolutionPage(Clone)", screens[0]);
+			Assert.DoesNotContain("DialogBox", screens[0]);
+			Assert.Contains("DialogBox(Clone)/messageText: This character cannot evolve.", screens[1]);
+			Assert.Contains("DialogBox(Clone)/messageText: You do not have the materials to evolve.", screens[2]);
+			Assert.Contains("Canvas/Header/Coin: 1000000c", screens[2]);
 			Assert.Equal(1, run.LoadSave().Data.characterBox.characterDataList.Count(c => c.ID == 8));
 		}
 
