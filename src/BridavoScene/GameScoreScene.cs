@@ -169,7 +169,7 @@ namespace MelmeRa.BridavoScene
       foreach (Ball ball in Ball.ballList)
       {
         CharacterData playerChara = db.GetBoxCharacter(ball.GUID);
-        LevelUp(playerChara, (int)(lifePoint / 100f) * 20000);
+        LevelUp(playerChara, (int)(lifePoint / 100f * 20000));
       }
 
       // One save at the end persists every grant and record above together.

@@ -198,6 +198,25 @@ namespace Bridavo.Tests
 		}
 
 		[Fact]
+		public void Result_StageScoreBelow100_GivesTheTeamThatShareOfTheExp()
+		{
+			// A stage worth 80 points, as InitGamePlay rated it: the team gets 80% of 20000 exp.
+			Battle(new[] { 5, 6, 7, 8 }, Enemy(-2.4f, -2f, 1));
+			GameMaster.Instance.stageScore = 80;
+			Turn(0, null);
+			Turn(1, EnemyManager.Instance.boss);
+			Until(() => SceneManager.GetActiveScene().name == "GameResult");
+			Assert.Equal("GameResult", SceneManager.GetActiveScene().name);
+			EngineHost.Run(1f);
+
+			// The Shrine Apprentice, Lv10 with no exp: 16000 exp take it to Lv19 with 580 over.
+			MasterDB db = SingletonMonoBehaviour<MasterDB>.Instance;
+			CharacterData first = db.GetBoxCharacter(db.GetTeam(db.GetTeamID()).guidArray[0]);
+			Assert.Equal(19, first.level);
+			Assert.Equal(580, first.exp);
+		}
+
+		[Fact]
 		public void Turns_SharedLifeAtZero_Loses()
 		{
 			Battle(new[] { 5, 6, 7, 8 }, Enemy(3.2f, 5.5f));
