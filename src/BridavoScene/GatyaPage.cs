@@ -264,8 +264,11 @@ namespace MelmeRa.BridavoScene
             GatyaResult result = m_gatyaMethod();
             
             // Registering in the gallery happens at draw time, before any animation, so skipping
-            // the reveal does not lose it.
-            m_masterDB.RegistGallery(result.ID);
+            // the reveal does not lose it. A draw the coins did not cover made no character.
+            if (result.Data != null)
+            {
+                m_masterDB.RegistGallery(result.ID);
+            }
 
             // もし当たりなら金ゲート表示
             if (result.Flag)
@@ -288,11 +291,14 @@ namespace MelmeRa.BridavoScene
             {
                 GatyaResult result = m_gatyaMethod();
              
-                m_masterDB.RegistGallery(result.ID);
+                if (result.Data != null)
+                {
+                    m_masterDB.RegistGallery(result.ID);
+                }
             }
 
             // もし当たりなら金ゲート表示
-            if (m_result[0].Flag)
+            if (m_result.Count > 0 && m_result[0].Flag)
             {
                 m_gateImage.sprite = m_goldGate;
             }
@@ -314,12 +320,11 @@ namespace MelmeRa.BridavoScene
 
             GatyaResult result = new GatyaResult();
 
-            // The first gold-coin draw on a save uses a special probability of 100 and then sets
+            // The first gold-coin draw on a save uses a special probability of 100; the draw sets
             // the flag, so later draws use 1.
             if (!m_masterDB.GetGatyaFlag())
             {
                 m_gachaMachine.specialProbability = 100;
-                m_masterDB.SetGatyaFlag(true);
             }
             else
             {
@@ -337,6 +342,7 @@ namespace MelmeRa.BridavoScene
                  int ran = random.Range(0, characterList.Count);
                  result = new GatyaResult(characterList[ran].ID, rank, special);
                  NewCharacter(result);
+                 m_masterDB.SetGatyaFlag(true);
              });
 
             m_masterDB.SetGCoin(coin);
