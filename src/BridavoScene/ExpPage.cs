@@ -157,8 +157,8 @@ namespace MelmeRa.BridavoScene
             int upLife = target.addLife;
             int upAttack = target.addAttack;
             float upSpeed = target.addSpeed;
-            // Two separate rolls are made. Ultra has a 10/99 chance. Super is rolled only when
-            // Ultra fails, giving about (89/99)*(20/99) ≈ 18%.
+            // Two separate rolls are made. Ultra has a 10/100 chance. Super is rolled only when
+            // Ultra fails, giving (90/100)*(20/100) = 18%.
             if (DetectFromPercent(PERCENT_ULTRA)) {
                 successType = SuccessType.Ultra;
                 expMag = EXP_MAG_ULTRA;
@@ -519,9 +519,9 @@ namespace MelmeRa.BridavoScene
         }
 
         private bool DetectFromPercent(int percent) {
-            // The int overload excludes the upper bound, so the result is 0..98. The chance is
-            // therefore percent/99.
-            return Random.Range(0, 99) < percent;
+            // The int overload excludes the upper bound, so the result is 0..99. The chance is
+            // therefore percent/100.
+            return Random.Range(0, 100) < percent;
         }
     }
 }

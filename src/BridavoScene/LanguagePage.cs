@@ -44,12 +44,12 @@ namespace MelmeRa.BridavoScene
                     try
                     {
                         // If the chosen file fails to load, the built-in default text is loaded
-                        // instead, but the chosen name is still saved.
+                        // instead, but the chosen file's name (without .txt) is still saved.
                         if (!TextManager.Instance.LoadTextResource(menuItem.userData as string))
                         {
                             TextManager.Instance.LoadTextResourceFromResources("Language/Default");
                         }
-                        SingletonMonoBehaviour<MasterDB>.Instance.SetLanguage(menuItem.text.text);
+                        SingletonMonoBehaviour<MasterDB>.Instance.SetLanguage(Path.GetFileNameWithoutExtension(menuItem.userData as string));
                     }
                     catch(Exception e)
                     {

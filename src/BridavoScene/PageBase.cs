@@ -25,8 +25,9 @@ namespace MelmeRa.BridavoScene
 		protected virtual void Update()
 		{
 			// Escape goes back only when no dialog is open, so it doesn't close a page that has a
-			// dialog on top.
+			// dialog on top; an empty return name turns it off, as for the return button.
 			if (DialogBase.dialogCount == 0
+				&& m_returnPageName.Length > 0
 				&& Input.GetKeyDown(KeyCode.Escape))
 			{
 				PageManager.Instance.Return(m_returnPageName);
