@@ -135,6 +135,10 @@ namespace MelmeRa.BridavoUI
 		[SerializeField] private GameObject	m_waitDlgPrefab;
 
 		private Coroutine m_sort = null;
+		/// <summary>
+		/// The wait dialog of the pass now running, closed by SortFilter when it stops that pass.
+		/// </summary>
+		private WaitDialogBox m_sortWaitDlg = null;
 
 //-- MonoBehavior override methods --//
 		
@@ -469,11 +473,12 @@ namespace MelmeRa.BridavoUI
 		//---------------------------------------------------------------------
 		private void SortFilter()
 		{
-			// Stops any pass still running before starting a new one. Its wait dialog is not
-			// closed by that stop.
+			// Stops any pass still running before starting a new one, and closes its wait dialog,
+			// which the stopped pass no longer reaches.
 			if ( m_runSortFilter == true && m_sort != null )
 			{
 				StopCoroutine( m_sort );
+				m_sortWaitDlg.Close();
 			}
 			m_sort = StartCoroutine( _SortFilter() );
 		}
@@ -485,6 +490,7 @@ namespace MelmeRa.BridavoUI
 		private IEnumerator _SortFilter()
 		{
 			WaitDialogBox waitDlg = CreateWaitDialog( TextManager.Instance.GetText( "DlgMessage35" ) );
+			m_sortWaitDlg = waitDlg;
 
 			// The filters below return new lists. The list this call returns is only read here.
 			List<CharacterData> characters = m_masterDB.GetBoxCharacters();

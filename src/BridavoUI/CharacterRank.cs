@@ -36,9 +36,9 @@ namespace MelmeRa.BridavoUI {
 			// template's active state as it was.
 			if (rank <= 1)
 			{
-				if (rank == 0)
+				if (rank >= 0)
 				{
-					m_starObj.SetActive(false);
+					m_starObj.SetActive(rank == 1);
 				}
 				return;
 			}

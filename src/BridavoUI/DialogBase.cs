@@ -100,7 +100,7 @@ namespace	MelmeRa.BridavoUI
 				if (t > 1.0f)
 					t = 1.0f;
 				
-				m_contents.localScale = Vector2.Lerp(start, end, t);
+				m_contents.localScale = Vector3.Lerp(start, end, t);
 
 				yield return null;
 			}
@@ -118,7 +118,7 @@ namespace	MelmeRa.BridavoUI
 				if (t > 1.0f)
 					t = 1.0f;
 				
-				m_contents.localScale = Vector2.Lerp(start, end, t);
+				m_contents.localScale = Vector3.Lerp(start, end, t);
 				
 				yield return null;
 			}

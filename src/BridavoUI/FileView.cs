@@ -122,10 +122,19 @@ namespace MelmeRa.BridavoUI
 		/// <param name="path">読み取るパス.</param>
 		public	void		Reload(string path, ScaneOptions option = ScaneOptions.FullScan)
 		{
-			// A missing path logs a warning and leaves the current list as it is.
+			// A missing or unreadable path logs a warning and leaves the current list as it is.
 			if (!System.IO.Directory.Exists(path))
 			{
 				Debug.LogWarning("ディレクトリが見つかりません");
+				return;
+			}
+			try
+			{
+				System.IO.Directory.GetFileSystemEntries(path);
+			}
+			catch (System.UnauthorizedAccessException)
+			{
+				Debug.LogWarning("ディレクトリを読み込めません");
 				return;
 			}
 			m_nowDirPath	= path;
@@ -213,9 +222,17 @@ namespace MelmeRa.BridavoUI
 		public	void		MoveToParent()
 		{
 			//親ディレクトリを取得
+			// With no folder shown yet (the drive list) or at a drive root, the list stays as it is.
+			if (m_nowDirPath == null)
+			{
+				return;
+			}
 			var info		= System.IO.Directory.GetParent(m_nowDirPath);
 			
-			Reload(info.FullName);
+			if (info != null)
+			{
+				Reload(info.FullName);
+			}
 		}
 		
 		/// <summary>

@@ -29,8 +29,8 @@ namespace MelmeRa.BridavoUI
         public int index { get { return m_index; } }
 
         /// <summary>
-        /// Parks every page one width to the left and hidden, then shows only the page at m_index
-        /// modulo the child count, so a serialized index past the end still wraps.
+        /// Parks every page one width to the left and hidden, then wraps m_index to the child count
+        /// and shows only that page, so a serialized index past the end still wraps.
         /// </summary>
         private void Start()
         {
@@ -42,7 +42,8 @@ namespace MelmeRa.BridavoUI
                 child.gameObject.SetActive(false);
             }
             // With no children the modulo divides by zero and throws.
-            var m_child = transform.GetChild(m_index % transform.childCount) as RectTransform;
+            m_index = m_index % transform.childCount;
+            var m_child = transform.GetChild(m_index) as RectTransform;
             m_child.gameObject.SetActive(true);
         }
 
@@ -81,7 +82,7 @@ namespace MelmeRa.BridavoUI
 
                 // A rightward drag moves the current page with the finger and pulls the previous
                 // page in from one width to the left; the next page is hidden so it never shows on
-                // the wrong side.
+                // the wrong side, unless with two pages it is the previous page itself.
                 if (piv.x - m_beganPos.x > 0 )
                 {
                     if ( count > 0)
@@ -101,7 +102,7 @@ namespace MelmeRa.BridavoUI
                         }
 
                         _child = transform.GetChild((m_index + 1) % count) as RectTransform;
-                        if (_child)
+                        if (_child && count > 2)
                         {
                             _pos = _child.localPosition; _pos.x = -_child.sizeDelta.x;
                             _child.localPosition = _pos;
@@ -126,7 +127,7 @@ namespace MelmeRa.BridavoUI
                         }
 
                         _child = transform.GetChild((m_index + count - 1) % count) as RectTransform;
-                        if (_child)
+                        if (_child && count > 2)
                         {
                             _pos = _child.localPosition; _pos.x = _child.sizeDelta.x;
                             _child.localPosition = _pos;
@@ -139,7 +140,8 @@ namespace MelmeRa.BridavoUI
             {
                 // After release each visible page eases toward its rest position at a fraction
                 // m_inertia * deltaTime per frame; with inertia 10 at 60 fps about a sixth of the
-                // remaining gap closes each frame.
+                // remaining gap closes each frame. With two pages the previous and the next are the
+                // same page, which eases to the side it is on.
                 if (count > 0)
                 {
                     var _child = transform.GetChild(m_index) as RectTransform;
@@ -147,14 +149,14 @@ namespace MelmeRa.BridavoUI
                     _child.localPosition = _pos;
 
                     _child = transform.GetChild((m_index + count - 1) % count) as RectTransform;
-                    if (_child)
+                    if (_child && (count > 2 || _child.localPosition.x <= 0))
                     {
                         _pos = _child.localPosition; _pos.x += (-_child.sizeDelta.x - _pos.x) * m_inertia * Time.deltaTime;
                         _child.localPosition = _pos;
                     }
 
                     _child = transform.GetChild((m_index + 1) % count) as RectTransform;
-                    if (_child)
+                    if (_child && (count > 2 || _child.localPosition.x > 0))
                     {
                         _pos = _child.localPosition; _pos.x += (_child.sizeDelta.x - _pos.x) * m_inertia * Time.deltaTime;
                         _child.localPosition = _pos;
@@ -167,7 +169,7 @@ namespace MelmeRa.BridavoUI
         {
             // Ignores new presses while a pointer is held; the mouse uses id -1, so a mouse press
             // never blocks another.
-            if (m_pointerID > 0)
+            if (m_pointerID >= 0)
                 return;
             m_beganPos = e.position; m_pointerID = e.pointerId;
             m_draging = true;

@@ -56,12 +56,11 @@ namespace MelmeRa.BridavoUI
                 UpdateValue();
             }
 
-            // Iterates over all children but indexes renderList, so any extra child beyond the
-            // digit slots makes renderList[i] throw.
-            int length = transform.childCount;
+            // Places only the digit slots, so other children of the counter stay where they are.
+            int length = renderList.Count;
             for (int i = 0; i < length; ++i)
             {
-                transform.GetChild(i).localPosition = new Vector3(i * space, 0f, 0f);
+                renderList[i].transform.localPosition = new Vector3(i * space, 0f, 0f);
                 renderList[i].color = color;
             }
         }
@@ -76,7 +75,7 @@ namespace MelmeRa.BridavoUI
             // Each character of the decimal text selects its sprite; leading digits fill the first
             // slots and unused slots stay hidden.
             string insert = value.ToString();
-            for (int i = 0; i < insert.Length; ++i)
+            for (int i = 0; i < insert.Length && i < renderList.Count; ++i)
             {
                 renderList[i].gameObject.SetActive(true);
                 renderList[i].sprite = numbers[int.Parse(insert[i].ToString())];

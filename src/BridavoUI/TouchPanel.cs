@@ -92,8 +92,8 @@ namespace MelmeRa.BridavoUI
         {
             if (Input.touchCount > 0)
                 return;
-            // Mouse buttons 0, 1 and 2 map to ids 11, 12 and 13; only one button press or release
-            // is handled per frame because of the else chain.
+            // Mouse buttons 0, 1 and 2 map to ids 11, 12 and 13; only one button press is handled
+            // per frame because of the else chain, while every release is handled.
             if (Input.GetMouseButtonDown(0))
                 TouchBegan(11, Input.mousePosition);
             else if (Input.GetMouseButtonDown(1))
@@ -125,9 +125,9 @@ namespace MelmeRa.BridavoUI
 
             if (Input.GetMouseButtonUp(0))
                 TouchEnd(11, Input.mousePosition);
-            else if (Input.GetMouseButtonUp(1))
+            if (Input.GetMouseButtonUp(1))
                 TouchEnd(12, Input.mousePosition);
-            else if (Input.GetMouseButtonUp(2))
+            if (Input.GetMouseButtonUp(2))
                 TouchEnd(13, Input.mousePosition);
         }
 

@@ -36,9 +36,9 @@ namespace MelmeRa.BridavoUI
             }
 
             {
-                // The left-click check runs even while touches are present, so platforms that also
-                // report a touch as mouse button 0 spawn two effects.
-                if (Input.GetMouseButtonDown(0))
+                // The left-click check is skipped while touches are present, so platforms that also
+                // report a touch as mouse button 0 spawn one effect.
+                if (Input.touchCount == 0 && Input.GetMouseButtonDown(0))
                 {
                     GameObject obj = Instantiate(m_effectPrefab, Camera.main.ScreenToWorldPoint(Input.mousePosition), Quaternion.identity) as GameObject;
                     Destroy(obj, m_destroyTime);

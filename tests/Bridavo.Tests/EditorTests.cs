@@ -109,6 +109,22 @@ namespace Bridavo.Tests
 			Assert.Contains("SavePanel/fileName [input]: boss.v2", screens[2]);
 		}
 
+		[Fact]
+		public void OpenPanel_ParentAndUndo_ClimbToTheRootAndStayThere()
+		{
+			// From the level folder: up to the data folder, into a folder of it, Undo back, up to the folder holding the
+			// data folder, then up past the root.
+			HostRun host = new HostRun();
+			string parent = "call FileView.MoveToParent\n";
+			int depth = host.dataPath.Split('/', StringSplitOptions.RemoveEmptyEntries).Length;
+			string output = host.RunFromHub(EDITOR + "call LevelEditor.Menu_Open\n" + parent + "tap FileViewItem#0\ncall FileView.Undo\n"
+				+ parent + "show\n" + string.Concat(Enumerable.Repeat(parent, depth)) + "show\n");
+			string[] screens = HostRun.Screens(output, 2);
+			Assert.Contains("FileViewItem(Clone)/text: " + Path.GetFileName(host.dataPath) + "\n", screens[0]);
+			Assert.Contains("FileViewItem(Clone)/text: " + host.dataPath.Split('/', StringSplitOptions.RemoveEmptyEntries)[0] + "\n", screens[1]);
+			Assert.DoesNotContain("Exception", output);
+		}
+
 		/// <summary>The names in the enemy list of a screen.</summary>
 		private static string[] Rows(string screen)
 		{

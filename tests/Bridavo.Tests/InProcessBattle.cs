@@ -33,20 +33,12 @@ namespace Bridavo.Tests
 		/// <summary>Starts a battle of one stage holding the objects (boss far away) with these characters; runs to the first player turn.</summary>
 		protected static void Battle(int[] characters, params LevelFileData.ObjectData[] objects)
 		{
-			EngineHost.Reset();
 			Static(typeof(Bullet), "g_bulletCount", 0);
 			Static(typeof(DropItem), "s_count", 0);
 			Static(typeof(Warp), "s_run", false);
 			((IList)Static(typeof(Warp), "s_warpList", null)).Clear();
 			((IList)Static(typeof(Block), "s_stayList", null)).Clear();
-			// A new player's save: the process's data folder may hold one that another test wrote (HostRun.EditSave).
-			File.Delete(Path.Combine(Application.persistentDataPath, "Save.data"));
-			Prefabs.RegisterAll();
-			Scenes.RegisterAll();
-			TitleSceneBuilder.Boot();
-			MasterDB db = SingletonMonoBehaviour<MasterDB>.Instance;
-			db.OpenMasterData();
-			db.Load();
+			MasterDB db = BootNewPlayer();
 			TeamID team = db.GetTeam(db.GetTeamID());
 			for (int i = 0; i < 4; i++)
 			{
@@ -60,6 +52,21 @@ namespace Bridavo.Tests
 			s_fsm = UnityEngine.Object.FindObjectOfType<PlayMakerFSM>().Fsm;
 			Until(() => s_fsm.ActiveStateName == "PlayerTurn");
 			EngineHost.Run(1f);
+		}
+
+		/// <summary>A new engine with the title's kept objects booted and a new player's save loaded.</summary>
+		internal static MasterDB BootNewPlayer()
+		{
+			EngineHost.Reset();
+			// A new player's save: the process's data folder may hold one that another test wrote (HostRun.EditSave).
+			File.Delete(Path.Combine(Application.persistentDataPath, "Save.data"));
+			Prefabs.RegisterAll();
+			Scenes.RegisterAll();
+			TitleSceneBuilder.Boot();
+			MasterDB db = SingletonMonoBehaviour<MasterDB>.Instance;
+			db.OpenMasterData();
+			db.Load();
+			return db;
 		}
 
 		/// <summary>Reads a static field (and sets it when value is not null).</summary>

@@ -1,17 +1,21 @@
 using System.Collections.Generic;
 using System.Linq;
+using Bridavo.Host;
 using MelmeRa;
 using MelmeRa.BridavoMath;
 using MelmeRa.BridavoUI;
 using MelmeRa.THStrike;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Bridavo.Tests
 {
 	/// <summary>
 	/// Rules of the menu parts: the gacha generator, the strengthen materials and the evolution
-	/// items, on the shipped master data.
+	/// items, on the shipped master data; the rank stars, the slide box, the touch panel and the
+	/// character box's refresh.
 	/// </summary>
 	[Collection("Engine")]
 	public class MenuPartsTests
@@ -88,6 +92,79 @@ namespace Bridavo.Tests
 				Assert.Equal(2, Owned(db, need.Key));
 			}
 			Assert.Equal(5, Owned(db, OTHER_ITEM));
+		}
+
+		[Fact]
+		public void CharacterRank_RankOneAfterRankZero_ShowsTheStar()
+		{
+			CharacterRank rank = new GameObject("Rank").AddComponent<CharacterRank>();
+			GameObject star = UiKit.Child(rank.transform, "Star");
+			UiKit.Set(rank, "m_starObj", star);
+			rank.SetRank(0);
+			rank.SetRank(1);
+			Assert.True(star.activeSelf);
+		}
+
+		[Fact]
+		public void SlideBox_TwoPages_DragShowsTheOtherPageAndReleaseParksItBeside()
+		{
+			EngineHost.Reset();
+			SlideBox box = UiKit.Child<SlideBox>(new GameObject("Canvas").transform, "SlideBox");
+			Transform first = UiKit.Child(box.transform, "Page0").transform;
+			Transform second = UiKit.Child(box.transform, "Page1").transform;
+			EngineHost.Step();
+
+			// A drag of 60 to the left, short of the 100 that turns the page: the next page comes in from the right.
+			box.OnPointerDown(new PointerEventData(EventSystem.current) { position = new Vector2(300f, 500f) });
+			Input.SetMousePosition(new Vector2(240f, 500f));
+			EngineHost.Step();
+			Assert.True(second.gameObject.activeSelf);
+			Assert.Equal(40f, second.localPosition.x, 3);
+
+			box.OnPointerUp(new PointerEventData(EventSystem.current) { position = new Vector2(240f, 500f) });
+			EngineHost.Run(2f);
+			Assert.Equal(0, box.index);
+			Assert.Equal(0f, first.localPosition.x, 1);
+			Assert.Equal(100f, second.localPosition.x, 1);
+		}
+
+		[Fact]
+		public void TouchPanel_TwoButtonsReleasedInOneFrame_BothEnd()
+		{
+			EngineHost.Reset();
+			TouchPanel panel = new GameObject("TouchPanel").AddComponent<TouchPanel>();
+			List<int> ends = new List<int>();
+			TouchPanel._TouchEvent end = new TouchPanel._TouchEvent();
+			end.AddListener(e => ends.Add(e.touchID));
+			UiKit.Set(panel, "m_OnTouchEndCallback", end);
+
+			Input.SetMouseButton(0, true);
+			EngineHost.Step();
+			Input.SetMouseButton(1, true);
+			EngineHost.Step();
+			Input.SetMouseButton(0, false);
+			Input.SetMouseButton(1, false);
+			EngineHost.Step();
+			Assert.Equal(new[] { 11, 12 }, ends);
+		}
+
+		[Fact]
+		public void CharacterBox_SortConfirmedDuringALargeRefresh_LeavesNoWaitDialog()
+		{
+			// A box of more than 20 characters takes more than one frame to refresh.
+			List<CharacterData> characters = InProcessBattle.BootNewPlayer().GetBoxCharacters();
+			for (int i = 0; i < 30; i++)
+			{
+				characters.Add(new CharacterData(characters[0]));
+			}
+			SceneManager.LoadSceneNow("Main");
+			EngineHost.Run(1f);
+
+			CharacterBox.Instance.VisibleCharacterBox(true);
+			CharacterBox.Instance.OnSortOptionButton();
+			Object.FindObjectOfType<SortOptionDialog>().OnOKButtonClick();
+			EngineHost.Run(1f);
+			Assert.Empty(Object.FindObjectsOfType<WaitDialogBox>());
 		}
 
 		private static MasterDB OpenMasterDB()
