@@ -885,6 +885,9 @@ namespace MelmeRa.Actor
             {
                 m_touchID = id;
                 m_touchBegan = (Vector2)pos;
+                // A new touch counts as cancelled until a move leaves the cancel zone, so a tap
+                // with no move launches nothing.
+                m_cancel = true;
 
 
                 // ゲージアビリティを持っている場合矢印を付ける
@@ -1269,7 +1272,7 @@ namespace MelmeRa.Actor
             // attribute.
             if (m_ballMaterial == BallMaterial.Metal)
             {
-                ConstantDamage(damage: 1);
+                base.ConstantDamage(damage: 1);
 
                 playerDamageTarget.ConstantDamage(1);
             }
@@ -1298,7 +1301,7 @@ namespace MelmeRa.Actor
             }
             if (m_ballMaterial == BallMaterial.Metal)
             {
-                ConstantDamage(damage: 1);
+                base.ConstantDamage(damage: 1);
 
                 playerDamageTarget.ConstantDamage(1);
             }
@@ -1325,7 +1328,7 @@ namespace MelmeRa.Actor
             }
             if (m_ballMaterial == BallMaterial.Metal)
             {
-                ConstantDamage(damage: 1);
+                base.ConstantDamage(damage: 1);
 
                 playerDamageTarget.ConstantDamage(1);
             }
@@ -1354,7 +1357,7 @@ namespace MelmeRa.Actor
             }
             if (m_ballMaterial == BallMaterial.Metal)
             {
-                ConstantDamage(damage: 1);
+                base.ConstantDamage(damage: 1);
 
                 playerDamageTarget.ConstantDamage(1);
             }

@@ -304,6 +304,10 @@ namespace MelmeRa.Actor
             List<Weapon.EnemyTrigger> weapons = patternList[patternIndexList[maxLifeIndex]].weapons;
             foreach (Weapon.EnemyTrigger weapon in weapons)
             {
+                if (weapon == null)
+                {
+                    continue;
+                }
                 weapon.CountDown();
                 yield return StartCoroutine(weapon.UpdateTurnCounter());
             }
@@ -494,7 +498,7 @@ namespace MelmeRa.Actor
                         bool shotEndWait = false;
                         foreach (Weapon.EnemyTrigger weapon in weapons)
                         {
-                            if (weapon.shot.shotEndFlag == false)
+                            if (weapon != null && weapon.shot.shotEndFlag == false)
                             {
                                 shotEndWait = true;
                             }
@@ -683,6 +687,10 @@ namespace MelmeRa.Actor
                 // Each weapon's death shot finishes before the next one fires.
                 foreach (Weapon.EnemyTrigger weapon in currentPattern.weapons)
                 {
+                    if (weapon == null)
+                    {
+                        continue;
+                    }
                     weapon.DeathShotFire();
                     while (weapon.shot.shotEndFlag == false)
                     {
@@ -709,6 +717,10 @@ namespace MelmeRa.Actor
             {
                 foreach (Weapon.EnemyTrigger weapon in pattern.weapons)
                 {
+                    if (weapon == null)
+                    {
+                        continue;
+                    }
                     weapon.shot.shotEndFlag = true;
                     weapon.SetActive(false);
                 }
@@ -784,6 +796,10 @@ namespace MelmeRa.Actor
             {
                 foreach (Weapon.EnemyTrigger weapon in pattern.weapons)
                 {
+                    if (weapon == null)
+                    {
+                        continue;
+                    }
                     weapon.SetActive(true);
                 }
                 foreach (Weapon.EnemyTrigger medical in pattern.medicalDatas)
@@ -909,6 +925,10 @@ namespace MelmeRa.Actor
                     Pattern currentPattern = patternList[patternIndexList[maxLifeIndex]];
                     foreach (Weapon.EnemyTrigger weapon in currentPattern.weapons)
                     {
+                        if (weapon == null)
+                        {
+                            continue;
+                        }
                         weapon.MoveShotFire();
                         while (false == weapon.shot.shotEndFlag)
                         {

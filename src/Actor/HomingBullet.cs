@@ -169,9 +169,9 @@ namespace MelmeRa.Actor
 						m_hitCount++;
 					}
 				}
-				// After one second of contact a hit is counted above and again inside
-				// OnTriggerEnter2D, so each repeat adds two.
-				OnTriggerEnter2D(col);
+				// After one second of contact a hit is counted above, and the base hit is dealt
+				// again without counting it a second time.
+				base.OnTriggerEnter2D(col);
 
 				m_stayTime = 0.0f;
 			}

@@ -227,10 +227,10 @@ namespace MelmeRa.Actor
 
 			// まだ跳ね返りの回数が残っていて、反射地点に跳ね返りの数を使い切ったレーザー跳ね返り地点が存在する場合、
 			// レーザーを反射させる
-			if(!m_laserBarrierFlag && reflectionCount > m_reflectionCount)
+			if(!m_laserBarrierFlag && m_ray && reflectionCount > m_reflectionCount)
 			{
-				// The reflection is made only after the beam has fully appeared, and never when a
-				// barrier stopped it.
+				// The reflection is made only after the beam has fully appeared, only off a wall the
+				// ray recorded, and never when a barrier stopped it.
 				StartCoroutine(ReflectLaser(m_ray));
 			}
 

@@ -36,7 +36,7 @@ namespace MelmeRa.Actor {
                 float x = Mathf.Cos(r) * power;
                 float y = Mathf.Sin(r) * power;
 
-                Camera.main.transform.position = new Vector3(x,y,cameraPosBackup.z);
+                Camera.main.transform.position = new Vector3(cameraPosBackup.x + x,cameraPosBackup.y + y,cameraPosBackup.z);
 
                 yield return new WaitForSeconds(delay);
 

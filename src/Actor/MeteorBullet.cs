@@ -1,3 +1,4 @@
+using MelmeRa.GameStage;
 using MelmeRa.THStrike;
 
 using UnityEngine;
@@ -186,15 +187,17 @@ namespace MelmeRa.Actor
 		}
 
 		/// <summary>
-		/// Stops any shake already running before starting a new one, so shakes never stack.
+		/// Stops any shake already running before starting a new one, so shakes never stack. The
+		/// shake runs on the stage manager, so it ends and puts the camera back even when the
+		/// meteor is destroyed first.
 		/// </summary>
 		protected void Vibration(float power, float delay, int count)
 		{
 			if (_m_cameraVibration != null)
 			{
-				StopCoroutine(_m_cameraVibration);
+				StageManager.Instance.StopCoroutine(_m_cameraVibration);
 			}
-			_m_cameraVibration = StartCoroutine(MainCamera.Instance.Vibration(power, delay, count));
+			_m_cameraVibration = StageManager.Instance.StartCoroutine(MainCamera.Instance.Vibration(power, delay, count));
 		}
 
 		public enum MeteorAnimationType

@@ -239,9 +239,8 @@ namespace MelmeRa.Actor
 				float x = Mathf.Cos(radian);
 				float y = Mathf.Sin(radian);
 
-				// Speed is the x part plus half the y part, not the vector length; for (4, 2) it
-				// is 5, and a negative sum reverses direction.
-				float speed = velocity.x + velocity.y / 2f;
+				// The ball keeps its speed (the vector length); only the direction is random.
+				float speed = velocity.magnitude;
 
 				body.velocity = new Vector2(x * speed, y * speed);	// ランダムな値代入
 			}

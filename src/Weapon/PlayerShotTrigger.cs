@@ -102,6 +102,7 @@ namespace MelmeRa.Weapon{
                             shot.targetBall = ball;
                             //ダメージのスケールを1にする
                             shot.damageScale = 1.0f;
+							shot.shotOwner = player;
 							//射撃
 							shot.Fire ();
 
@@ -122,6 +123,7 @@ namespace MelmeRa.Weapon{
                 shot.targetBall = ball;
                 //引数のスケールを使う
                 shot.damageScale = damageScale;
+                shot.shotOwner = player;
                 //射撃
                 shot.Fire ();
 			}

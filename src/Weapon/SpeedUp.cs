@@ -17,8 +17,9 @@ namespace MelmeRa.Weapon {
 		}
 
 		private IEnumerator _Fire() {
-			// With no ball set, the coroutine returns without setting shotEndFlag to true.
+			// With no ball set there is nothing to boost: the shot ends at once.
 			if (targetBall == null) {
+				shotEndFlag = true;
 				yield break;
 			}
 			// One boost scaled by rapidShotCount. An accel of 10 with 3 shots adds 30.

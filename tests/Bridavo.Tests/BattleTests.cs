@@ -219,12 +219,44 @@ namespace Bridavo.Tests
 			LevelFileData.ObjectData target = Enemy(0f, 2f);
 			target.patterns[0].weakPoints.Add(new LevelFileData.WeakPoint());
 			Battle(new[] { 12, 5, 6, 7 }, target);
+			Vector3 camera = Camera.main.transform.position;
 
 			Ball.ballList[0].weapon.Fire(Ball.ballList[1], 1f);
 			EngineHost.Run(4f);
 
 			Assert.True(Enemies().Single().life < 1000000);
 			Assert.Equal(0, Bullet.bulletCount);
+			// The landing shook the camera and put it back.
+			Assert.Equal(camera, Camera.main.transform.position);
+		}
+
+		[Fact]
+		public void MetalBall_HitHard_SharedLifeLosesOne()
+		{
+			// The Power Charm is Metal: any hit costs it, and the shared life, 1.
+			Battle(new[] { 23, 5, 6, 7 }, Enemy(3.2f, 5.5f));
+			int life = Ball.playerLife.life;
+
+			Ball.ballList[0].Damage(500, Attribute.Fire);
+
+			Assert.Equal(life - 1, Ball.playerLife.life);
+		}
+
+		[Fact]
+		public void EnemyTurn_WeaponSlotLeftEmpty_RunsToItsEnd()
+		{
+			// A weapon whose prefab is missing leaves an empty slot in its pattern (NextStage.CreateWeapon); the enemy's
+			// turn goes on to its end, where it escapes after its one turn.
+			LevelFileData.ObjectData target = Enemy(3.2f, 5.5f);
+			target.escapeTurn = 1;
+			Battle(new[] { 5, 6, 7, 8 }, target);
+			Enemy enemy = Enemies().Single();
+			enemy.patternList[0].weapons.Add(null);
+
+			Flick(Ball.ballList[0]);
+			Until(() => enemy.isEscape);
+
+			Assert.True(enemy.isEscape);
 		}
 
 		/// <summary>

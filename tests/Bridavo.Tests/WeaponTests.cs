@@ -333,6 +333,41 @@ namespace Bridavo.Tests
 			}
 		}
 
+		[Fact]
+		public void RandomWarp_BallFlickedIntoIt_LeavesAtTheSpeedItCameIn()
+		{
+			LevelFileData.GimmickData warp = Quests().SelectMany(Patterns).SelectMany(p => p.gimmicks).First(g => g.id == 3).Clone();
+			warp.firstTurn = 1;
+			LevelFileData.ObjectData owner = Enemy(2.5f, 4f);
+			owner.patterns[0].gimmicks.Add(warp);
+			Battle(new[] { 5, 6, 7, 8 }, owner);
+			Flick(Ball.ballList[0]);
+			Until(() => State() != "PlayerTurn");
+			Until(() => State() == "PlayerTurn");
+			Ball ball = Ball.ballList[1];
+			ball.transform.position = UnityEngine.Object.FindObjectOfType<Warp>().transform.position + new Vector3(0f, -1.5f, 0f);
+			float entry = 0f, exit = 0f;
+			bool warped = false;
+
+			Flick(ball);
+			Until(() =>
+			{
+				warped |= ball.inGimmick;
+				if (!warped)
+				{
+					entry = ball.body.velocity.magnitude;
+				}
+				else if (!ball.inGimmick)
+				{
+					exit = ball.body.velocity.magnitude;
+				}
+				return exit > 0f || State() != "PlayerTurn";
+			});
+
+			Assert.True(warped);
+			Assert.InRange(exit / entry, 0.9f, 1.1f);
+		}
+
 		[Theory]
 		[MemberData(nameof(RowNumbers), "Objects")]
 		public void Object_MetByAFlickedBall_ActsOnIt(int row)

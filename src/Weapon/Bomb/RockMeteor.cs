@@ -54,7 +54,8 @@ namespace MelmeRa.Weapon.Bomb
 					for (int waveCount = 0; waveCount < rapidShotCount; waveCount++)
                     {
 						// 当たった相手に隕石を落とす
-						foreach(GameObject target in m_hits) {
+						// A copy: a contact during a wave's wait still adds to m_hits.
+						foreach(GameObject target in new List<GameObject>(m_hits)) {
 							SingletonMonoBehaviour<GameAudioManager>.Instance.rockMeteorSE.Play();
 							MeteorBullet bullet = CreateBullet (m_meteorPrefab, new Vector2 (10.0f, 10.0f)) as MeteorBullet;
 							bullet.targetObject = target;

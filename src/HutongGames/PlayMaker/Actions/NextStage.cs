@@ -170,10 +170,13 @@ namespace HutongGames.PlayMaker.Actions
                     if (target == null || owner == null)
                         continue;
 
-                    // Assumes the owner carries a DamagePoint; GetComponent returns null when it
-                    // does not.
+                    // An owner without a DamagePoint has nothing to pass its damage on with, so
+                    // the link is skipped.
                     var dp = owner.GetComponent<DamagePoint>();
-                    dp.targets.Add(target.gameObject);
+                    if (dp)
+                    {
+                        dp.targets.Add(target.gameObject);
+                    }
                 }
             }
 
@@ -231,7 +234,8 @@ namespace HutongGames.PlayMaker.Actions
             enemy.maxLifes = new List<int>();
             enemy.patternIndexList = new List<int>();
             // Total life is the sum of every life segment, and each segment's pattern index is
-            // clamped to 0..patterns.Count. A sum below zero is raised to 0.
+            // clamped to the patterns there are (0 when there are none). A sum below zero is
+            // raised to 0.
             if (enemyData.lifes.Count > 0)
             {
                 enemy.life = 0;
@@ -239,7 +243,7 @@ namespace HutongGames.PlayMaker.Actions
                 {
                     enemy.life += enemyData.lifes[i].life;
                     enemy.maxLifes.Add(enemyData.lifes[i].life);
-                    enemy.patternIndexList.Add(Mathf.Clamp(enemyData.lifes[i].pattern, 0, enemyData.patterns.Count));
+                    enemy.patternIndexList.Add(Mathf.Clamp(enemyData.lifes[i].pattern, 0, Mathf.Max(enemyData.patterns.Count - 1, 0)));
                 }
                 if (enemy.life < 0)
                 {
