@@ -283,7 +283,10 @@ namespace MelmeRa
 			int offset = 0;
 			while ( count < talk.Length )
 			{
-				if ( talk[ count ] == '<' )
+				// A '<' that starts no tag up to the next '>' (no '>' after it, or no lowercase tag
+				// name in between) is typed as plain text.
+				int tagEnd = talk.IndexOf( '>', count );
+				if ( talk[ count ] == '<' && tagEnd > count && g_tagPattern.IsMatch( talk.Substring( count, tagEnd + 1 - count ) ) )
 				{
 					int nextCount = count;
 					string tagText = string.Empty;

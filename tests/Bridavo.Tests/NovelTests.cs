@@ -41,6 +41,18 @@ namespace Bridavo.Tests
 			Assert.DoesNotContain(screens, s => s.Contains("The forest it is"));
 		}
 
+		[Fact]
+		public void Dialogue_WithAngleBracketsThatStartNoTag_IsTypedAsText()
+		{
+			string script = Path.Combine(new HostRun().dataPath, "brackets.txt");
+			File.WriteAllText(script, "Two < three.\n[clear]\n<Hello> there.\n");
+			List<string> screens = RunHost(script, "show", "call NovelEngine.OnNextButton", "show");
+
+			Assert.Equal(2, screens.Count);
+			Assert.Contains("NovelCanvas/Talk: Two < three.", screens[0]);
+			Assert.Contains("NovelCanvas/Talk: <Hello> there.", screens[1]);
+		}
+
 		/// <summary>The folder holding Bridavo.sln, above the test's output folder.</summary>
 		private static string RepoRoot()
 		{
