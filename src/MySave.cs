@@ -153,7 +153,7 @@ namespace MelmeRa
                 rijndael.GenerateIV();
 
                 // streamに初期化ベクターとソルトを書き込み
-                stream.Write(rijndael.IV, 0, keySize);
+                stream.Write(rijndael.IV, 0, rijndael.IV.Length);
                 stream.Write(deriveBytes.Salt, 0, keySize);
 
                 // 暗号化smからObjectをストリームへ書き込むストリームを作成
@@ -184,8 +184,8 @@ namespace MelmeRa
                 rijndael.Padding = m_padding;
 
                 // streamから初期化ベクターを抽出
-                byte[] rijIV = new byte[keySize];
-                stream.Read(rijIV, 0, keySize);
+                byte[] rijIV = new byte[m_blockSize / 8];
+                stream.Read(rijIV, 0, rijIV.Length);
 
                 // streamからソルトを抽出し共有キーを作成
                 byte[] rijSalt = new byte[keySize];

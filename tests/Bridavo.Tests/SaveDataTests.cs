@@ -41,5 +41,17 @@ namespace Bridavo.Tests
 			Assert.Equal(4321, db.GetCoin());
 			Assert.Equal(chara.GUID, db.GetTeam(1).guidArray[2]);
 		}
+
+		[Fact]
+		public void SaveThenLoad_KeyLargerThanBlock_ReadsBackTheData()
+		{
+			var save = new MySave<SaveData>(MasterDB.SAVE_DATA_KEY, 256, 128);
+			save.Data.user.CoinCount = 4321;
+			save.Save("key256.dat");
+
+			var load = new MySave<SaveData>(MasterDB.SAVE_DATA_KEY, 256, 128);
+			load.Load("key256.dat");
+			Assert.Equal(4321, load.Data.user.CoinCount);
+		}
 	}
 }
