@@ -4,6 +4,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MelmeRa
 {
@@ -536,10 +537,10 @@ namespace MelmeRa
 					string[] colors = str_color.Split( ',' );
 					var color = Color.white;
 
-					color.r = float.Parse( colors[ 0 ] );
-					color.g = float.Parse( colors[ 1 ] );
-					color.b = float.Parse( colors[ 2 ] );
-					color.a = float.Parse( colors[ 3 ] );
+					color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+					color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+					color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
+					color.a = float.Parse( colors[ 3 ], CultureInfo.InvariantCulture );
 
 					character_go.GetComponent<SpriteRenderer>().color = color;
 				}
@@ -549,9 +550,9 @@ namespace MelmeRa
 					string[] colors = str_color.Split( ',' );
 					var color = Color.white;
 
-					color.r = float.Parse( colors[ 0 ] );
-					color.g = float.Parse( colors[ 1 ] );
-					color.b = float.Parse( colors[ 2 ] );
+					color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+					color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+					color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
 					color.a = 1;
 
 					character_go.GetComponent<SpriteRenderer>().color = color;
@@ -562,13 +563,13 @@ namespace MelmeRa
 				// width and height replace localScale directly and are not multiplied.
 				if ( hash.ContainsKey( "width" ) )
 				{
-					float width = float.Parse( ( string )hash[ "width" ] );
+					float width = float.Parse( ( string )hash[ "width" ], CultureInfo.InvariantCulture );
 					scale.x = width;
 				}
 
 				if ( hash.ContainsKey( "height" ) )
 				{
-					float height = float.Parse( ( string )hash[ "height" ] );
+					float height = float.Parse( ( string )hash[ "height" ], CultureInfo.InvariantCulture );
 					scale.y = height;
 				}
 
@@ -617,12 +618,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			// Only x and y are read, so z is always moved to 0 in local space.
@@ -630,8 +631,8 @@ namespace MelmeRa
 			{
 				string str = ( ( string )hash[ "position" ] ).Trim();
 				string[] arr = str.Split( ',' );
-				pos.x = float.Parse( arr[ 0 ] );
-				pos.y = float.Parse( arr[ 1 ] );
+				pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+				pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.MoveTo( targetGameObject, iTween.Hash( "position", pos, "delay", delay, "time", time, "islocal", true ) );
@@ -657,12 +658,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "position" ) )
@@ -672,14 +673,14 @@ namespace MelmeRa
 				// Accepts two or three values. Any other count moves by zero.
 				if ( arr.Length == 3 )
 				{
-					pos.x = float.Parse( arr[ 0 ] );
-					pos.y = float.Parse( arr[ 1 ] );
-					pos.z = float.Parse( arr[ 2 ] );
+					pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+					pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
+					pos.z = float.Parse( arr[ 2 ], CultureInfo.InvariantCulture );
 				}
 				else if ( arr.Length == 2 )
 				{
-					pos.x = float.Parse( arr[ 0 ] );
-					pos.y = float.Parse( arr[ 1 ] );
+					pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+					pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
 				}
 			}
 
@@ -706,27 +707,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				angle.x = float.Parse( ( string )hash[ "x" ] );
+				angle.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				angle.y = float.Parse( ( string )hash[ "y" ] );
+				angle.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				angle.z = float.Parse( ( string )hash[ "z" ] );
+				angle.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.RotateTo( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", angle.x, "y", angle.y, "z", angle.z ) );
@@ -752,27 +753,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				angle.x = float.Parse( ( string )hash[ "x" ] );
+				angle.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				angle.y = float.Parse( ( string )hash[ "y" ] );
+				angle.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				angle.z = float.Parse( ( string )hash[ "z" ] );
+				angle.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.RotateBy( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", angle.x, "y", angle.y, "z", angle.z ) );
@@ -799,27 +800,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ScaleTo( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -845,27 +846,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ScaleBy( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -891,12 +892,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "rgba" ) )
@@ -904,19 +905,19 @@ namespace MelmeRa
 				string str_color = ( ( string )hash[ "rgba" ] ).Trim();
 				string[] colors = str_color.Split( ',' );
 
-				color.r = float.Parse( colors[ 0 ] );
-				color.g = float.Parse( colors[ 1 ] );
-				color.b = float.Parse( colors[ 2 ] );
-				color.a = float.Parse( colors[ 3 ] );
+				color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+				color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+				color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
+				color.a = float.Parse( colors[ 3 ], CultureInfo.InvariantCulture );
 			}
 			else if ( hash.ContainsKey( "rgb" ) )
 			{
 				string str_color = ( ( string )hash[ "rgb" ] ).Trim();
 				string[] colors = str_color.Split( ',' );
 
-				color.r = float.Parse( colors[ 0 ] );
-				color.g = float.Parse( colors[ 1 ] );
-				color.b = float.Parse( colors[ 2 ] );
+				color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+				color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+				color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
 				color.a = 1;
 			}
 
@@ -964,27 +965,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				pos.x = float.Parse( ( string )hash[ "x" ] );
+				pos.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				pos.y = float.Parse( ( string )hash[ "y" ] );
+				pos.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				pos.z = float.Parse( ( string )hash[ "z" ] );
+				pos.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakePosition( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", pos.x, "y", pos.y, "z", pos.z ) );
@@ -1010,27 +1011,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakeScale( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -1056,27 +1057,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				rotate.x = float.Parse( ( string )hash[ "x" ] );
+				rotate.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				rotate.y = float.Parse( ( string )hash[ "y" ] );
+				rotate.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				rotate.z = float.Parse( ( string )hash[ "z" ] );
+				rotate.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakeRotation( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", rotate.x, "y", rotate.y, "z", rotate.z ) );
@@ -1093,7 +1094,7 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			StartCoroutine( _Wait( time ) );

@@ -3,6 +3,7 @@ using UnityEngine;
 using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Globalization;
 
 namespace MelmeRa.CSVData {
     /// <summary>
@@ -69,7 +70,7 @@ namespace MelmeRa.CSVData {
                                 prop.SetValue(element, (string)values[i], null);
                                 break;
                             case "float":
-                                prop.SetValue(element, float.Parse(values[i]), null);
+                                prop.SetValue(element, float.Parse(values[i], CultureInfo.InvariantCulture), null);
                                 break;
                             default:
                                 type.GetProperty(propertyNames[i]).SetValue(element, (string)values[i], null);

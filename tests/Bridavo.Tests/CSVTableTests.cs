@@ -1,3 +1,4 @@
+using System.Globalization;
 using MelmeRa;
 using MelmeRa.CSVData;
 using Xunit;
@@ -21,6 +22,28 @@ namespace Bridavo.Tests
 		{
 			var table = new CSVTable<StageTable>();
 			Assert.Throws<CSVDatabaseException>(() => table.ParseCSVFromResource("CSV/TestBroken"));
+		}
+
+		[Fact]
+		public void ParseCSV_OnACommaDecimalLocale_ReadsPointDecimals()
+		{
+			// A device locale that writes 0,5 and groups thousands with '.', as many do.
+			CultureInfo device = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+			device.NumberFormat.NumberDecimalSeparator = ",";
+			device.NumberFormat.NumberGroupSeparator = ".";
+			CultureInfo old = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = device;
+			try
+			{
+				var table = new CSVTable<AbilityTable>();
+				table.ParseCSV("int,text,text,float,float,float\nID,Name,Tag,Value1,Value2,Value3\n1,Guard,Guard,0.5,1.25,2\n");
+				Assert.Equal(0.5f, table.list[0].Value1);
+				Assert.Equal(1.25f, table.list[0].Value2);
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = old;
+			}
 		}
 	}
 }
