@@ -257,7 +257,8 @@ namespace MelmeRa
 							talk = talk.Replace( "<r>", System.Environment.NewLine );
 						}
 
-						if ( talk.Length > 0 ) {
+						// A [click] on a command line waits for a press there too.
+						if ( talk.Length > 0 || m_clickWait ) {
 							yield return StartCoroutine( Talk( talk ) );
 						}
 
@@ -369,7 +370,7 @@ namespace MelmeRa
 			// typing and does not also end the wait.
 			m_next = false;
 
-			// talk is never empty here, so every line waits for a press.
+			// Every dialogue line waits for a press, and so does the empty talk of a [click].
 			if ( talk.Length > 0 || m_clickWait )
 			{
 				m_clickWait = false;
@@ -440,7 +441,8 @@ namespace MelmeRa
 		private IEnumerator Load( Hashtable hash )
 		{
 			// Set first so that RunScript stops after this line and Next restarts it on the new
-			// data. An empty name clears the flag, and the script carries on.
+			// data. An empty name, or no type or an unknown one, clears the flag, and the script
+			// carries on.
 			m_loading = true;
 
 			string fileName = string.Empty;
@@ -469,7 +471,14 @@ namespace MelmeRa
 					// Only the web load is waited on. The other two types finish at once.
 					yield return StartCoroutine( LoadFromWWW( fileName ) );
 					break;
+				default:
+					m_loading = false;
+					break;
 				}
+			}
+			else
+			{
+				m_loading = false;
 			}
 
 			yield break;

@@ -38,8 +38,9 @@ namespace MelmeRa.Manager{
 						case "string":
 							
 							// When several strings share a name, the first one read is kept and
-							// later ones are ignored.
-							if(!m_textMap.ContainsKey(reader.GetAttribute("name")))
+							// later ones are ignored. A closing tag (reached when the text holds
+							// child markup) or a string with no name has no name and is skipped.
+							if(reader.GetAttribute("name")!=null && !m_textMap.ContainsKey(reader.GetAttribute("name")))
 							{
 								m_textMap.Add(reader.GetAttribute("name"),reader.ReadString());
 							}
@@ -69,7 +70,7 @@ namespace MelmeRa.Manager{
 					switch (reader.LocalName) {
 					case "string" :
 						
-						if(!m_textMap.ContainsKey(reader.GetAttribute("name")))
+						if(reader.GetAttribute("name")!=null && !m_textMap.ContainsKey(reader.GetAttribute("name")))
 						{
 							m_textMap.Add(reader.GetAttribute("name"),reader.ReadString());
 						}
