@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using MelmeRa;
 using MelmeRa.CSVData;
@@ -27,7 +28,18 @@ namespace Bridavo.Tests
 		[Fact]
 		public void ParseCSV_OnACommaDecimalLocale_ReadsPointDecimals()
 		{
-			// A device locale that writes 0,5 and groups thousands with '.', as many do.
+			OnACommaDecimalDevice(() =>
+			{
+				var table = new CSVTable<AbilityTable>();
+				table.ParseCSV("int,text,text,float,float,float\nID,Name,Tag,Value1,Value2,Value3\n1,Guard,Guard,0.5,1.25,2\n");
+				Assert.Equal(0.5f, table.list[0].Value1);
+				Assert.Equal(1.25f, table.list[0].Value2);
+			});
+		}
+
+		/// <summary>Runs the action with the current culture of a device that writes 0,5 and groups thousands with '.'.</summary>
+		internal static void OnACommaDecimalDevice(Action action)
+		{
 			CultureInfo device = (CultureInfo)CultureInfo.InvariantCulture.Clone();
 			device.NumberFormat.NumberDecimalSeparator = ",";
 			device.NumberFormat.NumberGroupSeparator = ".";
@@ -35,10 +47,7 @@ namespace Bridavo.Tests
 			CultureInfo.CurrentCulture = device;
 			try
 			{
-				var table = new CSVTable<AbilityTable>();
-				table.ParseCSV("int,text,text,float,float,float\nID,Name,Tag,Value1,Value2,Value3\n1,Guard,Guard,0.5,1.25,2\n");
-				Assert.Equal(0.5f, table.list[0].Value1);
-				Assert.Equal(1.25f, table.list[0].Value2);
+				action();
 			}
 			finally
 			{

@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Bridavo.Host;
+using MelmeRa;
+using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 namespace Bridavo.Tests
@@ -51,6 +56,22 @@ namespace Bridavo.Tests
 			Assert.Equal(2, screens.Count);
 			Assert.Contains("NovelCanvas/Talk: Two < three.", screens[0]);
 			Assert.Contains("NovelCanvas/Talk: <Hello> there.", screens[1]);
+		}
+
+		[Fact]
+		public void Example_OnACommaDecimalLocale_ShowsTomaInTheScriptsColour()
+		{
+			CSVTableTests.OnACommaDecimalDevice(() =>
+			{
+				EngineHost.Reset();
+				Scenes.RegisterAll();
+				SceneManager.LoadSceneNow(NovelSceneBuilder.SCENE);
+				EngineHost.Run(2f);
+				UnityEngine.Object.FindObjectOfType<NovelEngine>().OnNextButton();
+				EngineHost.Run(2f);
+				// [show name="toma" rgb="0.8,0.8,1"]
+				Assert.Contains(0.8f, UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Select(r => r.color.r));
+			});
 		}
 
 		/// <summary>The folder holding Bridavo.sln, above the test's output folder.</summary>
