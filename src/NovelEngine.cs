@@ -4,6 +4,7 @@ using System;
 using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace MelmeRa
 {
@@ -256,7 +257,8 @@ namespace MelmeRa
 							talk = talk.Replace( "<r>", System.Environment.NewLine );
 						}
 
-						if ( talk.Length > 0 ) {
+						// A [click] on a command line waits for a press there too.
+						if ( talk.Length > 0 || m_clickWait ) {
 							yield return StartCoroutine( Talk( talk ) );
 						}
 
@@ -283,7 +285,10 @@ namespace MelmeRa
 			int offset = 0;
 			while ( count < talk.Length )
 			{
-				if ( talk[ count ] == '<' )
+				// A '<' that starts no tag up to the next '>' (no '>' after it, or no lowercase tag
+				// name in between) is typed as plain text.
+				int tagEnd = talk.IndexOf( '>', count );
+				if ( talk[ count ] == '<' && tagEnd > count && g_tagPattern.IsMatch( talk.Substring( count, tagEnd + 1 - count ) ) )
 				{
 					int nextCount = count;
 					string tagText = string.Empty;
@@ -365,7 +370,7 @@ namespace MelmeRa
 			// typing and does not also end the wait.
 			m_next = false;
 
-			// talk is never empty here, so every line waits for a press.
+			// Every dialogue line waits for a press, and so does the empty talk of a [click].
 			if ( talk.Length > 0 || m_clickWait )
 			{
 				m_clickWait = false;
@@ -436,7 +441,8 @@ namespace MelmeRa
 		private IEnumerator Load( Hashtable hash )
 		{
 			// Set first so that RunScript stops after this line and Next restarts it on the new
-			// data. An empty name clears the flag, and the script carries on.
+			// data. An empty name, or no type or an unknown one, clears the flag, and the script
+			// carries on.
 			m_loading = true;
 
 			string fileName = string.Empty;
@@ -465,7 +471,14 @@ namespace MelmeRa
 					// Only the web load is waited on. The other two types finish at once.
 					yield return StartCoroutine( LoadFromWWW( fileName ) );
 					break;
+				default:
+					m_loading = false;
+					break;
 				}
+			}
+			else
+			{
+				m_loading = false;
 			}
 
 			yield break;
@@ -533,10 +546,10 @@ namespace MelmeRa
 					string[] colors = str_color.Split( ',' );
 					var color = Color.white;
 
-					color.r = float.Parse( colors[ 0 ] );
-					color.g = float.Parse( colors[ 1 ] );
-					color.b = float.Parse( colors[ 2 ] );
-					color.a = float.Parse( colors[ 3 ] );
+					color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+					color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+					color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
+					color.a = float.Parse( colors[ 3 ], CultureInfo.InvariantCulture );
 
 					character_go.GetComponent<SpriteRenderer>().color = color;
 				}
@@ -546,9 +559,9 @@ namespace MelmeRa
 					string[] colors = str_color.Split( ',' );
 					var color = Color.white;
 
-					color.r = float.Parse( colors[ 0 ] );
-					color.g = float.Parse( colors[ 1 ] );
-					color.b = float.Parse( colors[ 2 ] );
+					color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+					color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+					color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
 					color.a = 1;
 
 					character_go.GetComponent<SpriteRenderer>().color = color;
@@ -559,13 +572,13 @@ namespace MelmeRa
 				// width and height replace localScale directly and are not multiplied.
 				if ( hash.ContainsKey( "width" ) )
 				{
-					float width = float.Parse( ( string )hash[ "width" ] );
+					float width = float.Parse( ( string )hash[ "width" ], CultureInfo.InvariantCulture );
 					scale.x = width;
 				}
 
 				if ( hash.ContainsKey( "height" ) )
 				{
-					float height = float.Parse( ( string )hash[ "height" ] );
+					float height = float.Parse( ( string )hash[ "height" ], CultureInfo.InvariantCulture );
 					scale.y = height;
 				}
 
@@ -614,12 +627,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			// Only x and y are read, so z is always moved to 0 in local space.
@@ -627,8 +640,8 @@ namespace MelmeRa
 			{
 				string str = ( ( string )hash[ "position" ] ).Trim();
 				string[] arr = str.Split( ',' );
-				pos.x = float.Parse( arr[ 0 ] );
-				pos.y = float.Parse( arr[ 1 ] );
+				pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+				pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.MoveTo( targetGameObject, iTween.Hash( "position", pos, "delay", delay, "time", time, "islocal", true ) );
@@ -654,12 +667,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "position" ) )
@@ -669,14 +682,14 @@ namespace MelmeRa
 				// Accepts two or three values. Any other count moves by zero.
 				if ( arr.Length == 3 )
 				{
-					pos.x = float.Parse( arr[ 0 ] );
-					pos.y = float.Parse( arr[ 1 ] );
-					pos.z = float.Parse( arr[ 2 ] );
+					pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+					pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
+					pos.z = float.Parse( arr[ 2 ], CultureInfo.InvariantCulture );
 				}
 				else if ( arr.Length == 2 )
 				{
-					pos.x = float.Parse( arr[ 0 ] );
-					pos.y = float.Parse( arr[ 1 ] );
+					pos.x = float.Parse( arr[ 0 ], CultureInfo.InvariantCulture );
+					pos.y = float.Parse( arr[ 1 ], CultureInfo.InvariantCulture );
 				}
 			}
 
@@ -703,27 +716,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				angle.x = float.Parse( ( string )hash[ "x" ] );
+				angle.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				angle.y = float.Parse( ( string )hash[ "y" ] );
+				angle.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				angle.z = float.Parse( ( string )hash[ "z" ] );
+				angle.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.RotateTo( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", angle.x, "y", angle.y, "z", angle.z ) );
@@ -749,27 +762,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				angle.x = float.Parse( ( string )hash[ "x" ] );
+				angle.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				angle.y = float.Parse( ( string )hash[ "y" ] );
+				angle.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				angle.z = float.Parse( ( string )hash[ "z" ] );
+				angle.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.RotateBy( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", angle.x, "y", angle.y, "z", angle.z ) );
@@ -796,27 +809,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ScaleTo( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -842,27 +855,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ScaleBy( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -888,12 +901,12 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "rgba" ) )
@@ -901,19 +914,19 @@ namespace MelmeRa
 				string str_color = ( ( string )hash[ "rgba" ] ).Trim();
 				string[] colors = str_color.Split( ',' );
 
-				color.r = float.Parse( colors[ 0 ] );
-				color.g = float.Parse( colors[ 1 ] );
-				color.b = float.Parse( colors[ 2 ] );
-				color.a = float.Parse( colors[ 3 ] );
+				color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+				color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+				color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
+				color.a = float.Parse( colors[ 3 ], CultureInfo.InvariantCulture );
 			}
 			else if ( hash.ContainsKey( "rgb" ) )
 			{
 				string str_color = ( ( string )hash[ "rgb" ] ).Trim();
 				string[] colors = str_color.Split( ',' );
 
-				color.r = float.Parse( colors[ 0 ] );
-				color.g = float.Parse( colors[ 1 ] );
-				color.b = float.Parse( colors[ 2 ] );
+				color.r = float.Parse( colors[ 0 ], CultureInfo.InvariantCulture );
+				color.g = float.Parse( colors[ 1 ], CultureInfo.InvariantCulture );
+				color.b = float.Parse( colors[ 2 ], CultureInfo.InvariantCulture );
 				color.a = 1;
 			}
 
@@ -961,27 +974,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				pos.x = float.Parse( ( string )hash[ "x" ] );
+				pos.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				pos.y = float.Parse( ( string )hash[ "y" ] );
+				pos.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				pos.z = float.Parse( ( string )hash[ "z" ] );
+				pos.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakePosition( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", pos.x, "y", pos.y, "z", pos.z ) );
@@ -1007,27 +1020,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				scale.x = float.Parse( ( string )hash[ "x" ] );
+				scale.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				scale.y = float.Parse( ( string )hash[ "y" ] );
+				scale.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				scale.z = float.Parse( ( string )hash[ "z" ] );
+				scale.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakeScale( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", scale.x, "y", scale.y, "z", scale.z ) );
@@ -1053,27 +1066,27 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "delay" ) )
 			{
-				delay = float.Parse( ( string )hash[ "delay" ] );
+				delay = float.Parse( ( string )hash[ "delay" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "x" ) )
 			{
-				rotate.x = float.Parse( ( string )hash[ "x" ] );
+				rotate.x = float.Parse( ( string )hash[ "x" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "y" ) )
 			{
-				rotate.y = float.Parse( ( string )hash[ "y" ] );
+				rotate.y = float.Parse( ( string )hash[ "y" ], CultureInfo.InvariantCulture );
 			}
 
 			if ( hash.ContainsKey( "z" ) )
 			{
-				rotate.z = float.Parse( ( string )hash[ "z" ] );
+				rotate.z = float.Parse( ( string )hash[ "z" ], CultureInfo.InvariantCulture );
 			}
 
 			iTween.ShakeRotation( targetGameObject, iTween.Hash( "time", time, "delay", delay, "x", rotate.x, "y", rotate.y, "z", rotate.z ) );
@@ -1090,7 +1103,7 @@ namespace MelmeRa
 
 			if ( hash.ContainsKey( "time" ) )
 			{
-				time = float.Parse( ( string )hash[ "time" ] );
+				time = float.Parse( ( string )hash[ "time" ], CultureInfo.InvariantCulture );
 			}
 
 			StartCoroutine( _Wait( time ) );
