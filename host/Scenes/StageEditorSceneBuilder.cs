@@ -98,6 +98,8 @@ namespace Bridavo.Host
 			conditionTemp.SetActive(false);
 			SettingEditor setting = UiKit.Child<SettingEditor>(settingPanel.transform, "SettingEditor");
 			UiKit.Wire(setting, "m_editEnemyStatus", status, "m_conditionItemTemp", conditionTemp);
+			// The condition row template sits under the rows' parent, as SettingEditor.UpdateConditionList says.
+			conditionTemp.transform.SetParent((Transform)UiKit.Get(setting, "m_conditionItemParent"), false);
 			UiKit.Options((Dropdown)UiKit.Get(setting, "m_gridSize"), GRID_SIZES);
 			UiKit.Options((Dropdown)UiKit.Get(setting, "m_maxRank"), RANKS);
 			UiKit.MethodButtons(setting);

@@ -246,13 +246,13 @@ namespace MelmeRa.UserLevelEditor
         /// <returns></returns>
         private int StrToInt(string value)
         {
-            // An empty string gives 0; any other text that is not a number throws from Parse.
+            // An empty string, or text that is not a number, gives 0.
             if (value.Length == 0)
             {
                 return 0;
             }
 
-            return int.Parse(value);
+            return int.TryParse(value, out int result) ? result : 0;
         }
 
         private float StrToSingle(string value)
@@ -262,7 +262,7 @@ namespace MelmeRa.UserLevelEditor
                 return 0;
             }
 
-            return float.Parse(value);
+            return float.TryParse(value, out float result) ? result : 0f;
         }
         #endregion
     }

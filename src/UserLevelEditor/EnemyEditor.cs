@@ -396,13 +396,13 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         int StrToInt(string value)
         {
-            // An empty field reads as 0 instead of throwing. Any other text goes through a plain
-            // parse.
+            // An empty field, or text that is not a number (a lone minus sign, an overlong
+            // number), reads as 0 instead of throwing.
             if ( value.Length == 0 )
             {
                 return 0;
             }
-            return int.Parse(value);
+            return int.TryParse(value, out int result) ? result : 0;
         }
 
         //文字列→数値変換処理
@@ -412,7 +412,7 @@ namespace MelmeRa.UserLevelEditor
             {
                 return 0.0f;
             }
-            return float.Parse(value);
+            return float.TryParse(value, out float result) ? result : 0f;
         }
 
         //=============================================================================
@@ -950,7 +950,7 @@ namespace MelmeRa.UserLevelEditor
             if (newID.Length > 0)
             {
                 // A negative entry is taken by its size, so "-3" becomes 3 before the upper clamp.
-                id = Mathf.Abs(int.Parse(newID));
+                id = Mathf.Abs(StrToInt(newID));
             }
 
             // Clamps to the last character. With 10 characters, 25 becomes 9.
@@ -1103,9 +1103,9 @@ namespace MelmeRa.UserLevelEditor
             }
 
             // The preview sprite is looked up by folder plus ID, the same way as in the list and
-            // the scene.
+            // the scene. If no prefab exists, the preview keeps its image.
             GameObject tmpObj = Resources.Load<GameObject>(path + enemyData.id);
-            m_enemyImage.sprite = tmpObj.GetComponentInChildren<SpriteRenderer>().sprite;
+            if (tmpObj) m_enemyImage.sprite = tmpObj.GetComponentInChildren<SpriteRenderer>().sprite;
             //Editシーンに配置されたオブジェクトのリロードを行なう
             UpdateEditEnemy();
         }

@@ -47,7 +47,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		public void OnDelete()

@@ -189,7 +189,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -201,7 +201,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnButtonClick_SetMedicalPosition()

@@ -64,7 +64,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -76,7 +76,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnClose()

@@ -55,7 +55,7 @@ namespace MelmeRa.UserLevelEditor
 
 		public void OnEndEdit_DamageScale( string value )
 		{
-			// An empty field stores 0; any other text must parse as a float.
+			// An empty field, or text that is not a number, stores 0.
 			weakPoint.damageScale = StrToSingle( value );
 		}
 
@@ -91,7 +91,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnClose()

@@ -455,23 +455,23 @@ namespace MelmeRa.UserLevelEditor
         }
 
         /// <summary>
-        /// Empty text maps to 0 so that clamps apply. Any other non-numeric text throws a
-        /// FormatException from int.Parse.
+        /// Empty or non-numeric text (a lone minus sign, an overlong number) maps to 0 so that
+        /// clamps apply.
         /// </summary>
         private int StrToInt(string value)
         {
             if (value.Length <= 0) { return 0; }
-            return int.Parse(value);
+            return int.TryParse(value, out int result) ? result : 0;
         }
 
         /// <summary>
-        /// float.Parse uses the current culture, so the decimal separator depends on the system
-        /// locale.
+        /// Empty or non-numeric text maps to 0. The current culture is used, so the decimal
+        /// separator depends on the system locale.
         /// </summary>
         private float StrToSingle(string value)
         {
             if (value.Length <= 0) { return 0; }
-            return float.Parse(value);
+            return float.TryParse(value, out float result) ? result : 0f;
         }
 
         /// <summary>

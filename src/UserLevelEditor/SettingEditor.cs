@@ -197,6 +197,8 @@ namespace MelmeRa.UserLevelEditor
 			// 一度全部削除.
 			foreach (Transform item in m_conditionItemParent.transform)
 			{
+				// The template lives under the same parent and is kept for the next rebuild.
+				if (item.gameObject == m_conditionItemTemp) continue;
 				// Destroy is deferred to the end of the frame, so the old rows still exist while
 				// the new ones are created below.
 				Destroy(item.gameObject);
@@ -205,8 +207,6 @@ namespace MelmeRa.UserLevelEditor
 			// ゲーム内の条件項目作成.
 			for (int i = 0; i < LevelEditor.Instance.levelData.conditions.Count; i++)
 			{
-				// The template lives under the same parent, so it is destroyed by the loop above
-				// on the next rebuild.
 				var obj = Instantiate(m_conditionItemTemp, m_conditionItemParent, false);
 				obj.SetActive(true);
 
@@ -263,7 +263,7 @@ namespace MelmeRa.UserLevelEditor
 		/// <param name="value"></param>
 		public void OnEndEdit_Sort(string value)
 		{
-			// An empty field stores 0; any other text goes to int.Parse.
+			// An empty field, or text that is not a number, stores 0.
 			LevelEditor.Instance.levelData.sort = StrToInt(value);
 		}
 		
@@ -482,23 +482,21 @@ namespace MelmeRa.UserLevelEditor
 		#region private method.
 
 		/// <summary>
-		/// An empty string gives 0; any other text is passed to int.Parse, which throws on
-		/// non-numeric input.
+		/// An empty string, or text that is not a number, gives 0.
 		/// </summary>
 		private int StrToInt(string value)
 		{
 			if (value.Length == 0) return 0;
-			return int.Parse(value);
+			return int.TryParse(value, out int result) ? result : 0;
 		}
 
 		/// <summary>
-		/// An empty string gives 0; any other text is passed to float.Parse, which depends on the
-		/// current culture.
+		/// An empty string, or text that is not a number, gives 0; the current culture is used.
 		/// </summary>
 		private float StrToSingle(string value)
 		{
 			if (value.Length == 0) return 0;
-			return float.Parse(value);
+			return float.TryParse(value, out float result) ? result : 0f;
 		}
 
 		#endregion

@@ -109,6 +109,24 @@ namespace Bridavo.Tests
 			Assert.Contains("SavePanel/fileName [input]: boss.v2", screens[2]);
 		}
 
+		[Fact]
+		public void Edits_ChildPlacementFromItsOwner_LifeOfALoneMinus_ConditionsAddedTwice()
+		{
+			// The enemy stands at (1.5, 2) and the cursor at (-1.5, 1): a child placement set there is stored from the
+			// enemy; a life ended as a lone minus sign stores the least life; each added condition gets its row.
+			string output = new HostRun().Run("call LevelEditor.OnEditEnemy\ndrag 360 640 560 940\ncall EnemyEditor.OnAddEnemy\ntap EnemyItem#0\n"
+				+ "drag 360 640 160 770\ncall EnemyEditor.OnAddEnemyGimmick\ncall EnemyGimmickItem.OnValueChange_GimmickType 1\n"
+				+ "call EnemyGimmickItem.OnClick_AddGimmickProp\ncall EnemyGimmickItem.OnValueChange_IsChild true\n"
+				+ "call EnemyGimmickItem.OnClick_SetSetupPosition\ntype EnemyLifeItem#0 -\nshow\n"
+				+ "call LevelEditor.OnEditSetting\ncall SettingEditor.OnClick_AddCondition\ncall SettingEditor.OnClick_AddCondition\nshow\n", "StageEditor");
+			string[] screens = HostRun.Screens(output, 2);
+			Assert.DoesNotContain("Exception", output);
+			Assert.Contains("gimmickItem/mainPanel/setupPositionX [input]: -3.00", screens[0]);
+			Assert.Contains("gimmickItem/mainPanel/setupPositionY [input]: -1.00", screens[0]);
+			Assert.Contains("EnemyLifeItem(Clone)/valueText [input]: 1\n", screens[0]);
+			Assert.Equal(2, screens[1].Split('\n').Count(l => l.Contains("conditionItemParent/ConditionItemTemp(Clone)/guidInputField")));
+		}
+
 		/// <summary>The names in the enemy list of a screen.</summary>
 		private static string[] Rows(string screen)
 		{
