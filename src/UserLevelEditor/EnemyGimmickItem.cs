@@ -112,6 +112,12 @@ namespace MelmeRa.UserLevelEditor
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
 			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
+			}
 		}
 
 		public void OnValueChange_OneTime( bool value )
@@ -231,6 +237,7 @@ namespace MelmeRa.UserLevelEditor
 			m_setupPositionX.text = gimmickData.gimmickProps[value].setupPosition.x.ToString( "0.00" );
 			m_setupPositionY.text = gimmickData.gimmickProps[value].setupPosition.y.ToString( "0.00" );
 			m_isChild.isOn = gimmickData.gimmickProps[m_gimmickProps.value].isChild;
+			m_syncToOwnerLife.isOn = gimmickData.gimmickProps[value].syncToOwnerLife;
 		}
 
 		public void OnClick_AddGimmickProp()

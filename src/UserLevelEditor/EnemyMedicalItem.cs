@@ -54,8 +54,6 @@ namespace MelmeRa.UserLevelEditor
 
 			gameObject.SetActive( true );
 
-			// Only the closed state is applied here, so the prefab's default layout must be the
-			// open one.
 			m_position.inputX.text = medicalData.position.x.ToString( "0.00" );
 			m_position.inputY.text = medicalData.position.y.ToString( "0.00" );
 			m_counterPosition.inputX.text = medicalData.counterPosition.x.ToString( "0.00" );
@@ -79,6 +77,12 @@ namespace MelmeRa.UserLevelEditor
 				m_mainPanel.SetActive( false );
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
+			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
 			}
 		}
 

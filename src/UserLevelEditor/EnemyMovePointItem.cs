@@ -53,6 +53,12 @@ namespace MelmeRa.UserLevelEditor
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
 			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
+			}
 		}
 
 		/// <summary>

@@ -209,13 +209,19 @@ namespace MelmeRa.UserLevelEditor
             m_buffTurn.text             = weaponData.buffTurn.ToString();
             
 
-            // Only the folded state is applied here. The open state relies on the panel's scene
-            // defaults matching m_openHeight and the "閉じる" caption.
+            // The panel is reused for each weapon, so both the folded and the open state are
+            // applied here.
             if (!weaponData.foldout)
             {
                 m_mainPanel.SetActive(false);
                 m_layoutElement.preferredHeight = m_closeHeight;
                 m_closeButtonText.text = "開く";
+            }
+            else
+            {
+                m_mainPanel.SetActive(true);
+                m_layoutElement.preferredHeight = m_openHeight;
+                m_closeButtonText.text = "閉じる";
             }
 
             

@@ -232,7 +232,7 @@ namespace MelmeRa.UserLevelEditor
                 var size = trans.sizeDelta;
                 while (size.y < m_dropdownMax)
                 {
-                    size.y += 5000 * Time.fixedDeltaTime;
+                    size.y = Mathf.Min(size.y + 5000 * Time.deltaTime, m_dropdownMax);
                     trans.sizeDelta = size;
                     yield return new WaitForEndOfFrame();
                 }
@@ -242,7 +242,7 @@ namespace MelmeRa.UserLevelEditor
                 var size = trans.sizeDelta;
                 while (size.y > m_dropdownMin)
                 {
-                    size.y -= 5000 * Time.fixedDeltaTime;
+                    size.y = Mathf.Max(size.y - 5000 * Time.deltaTime, m_dropdownMin);
                     trans.sizeDelta = size;
                     yield return new WaitForEndOfFrame();
                 }
@@ -628,8 +628,11 @@ namespace MelmeRa.UserLevelEditor
                 ChangeBackgroundImage(levelData.stageID);
 
                 // エディタ更新
-                EnemyEditor.Instance.editTarget = null;
-                EnemyEditor.Instance.UpdateEnemyParameter();
+                if (EnemyEditor.Instance)
+                {
+                    EnemyEditor.Instance.editTarget = null;
+                    EnemyEditor.Instance.UpdateEnemyParameter();
+                }
             };
         }
 

@@ -132,6 +132,9 @@ namespace MelmeRa.UserLevelEditor
 			{
 				m_index = data.stages.Count - 1;
 				this.editStage = data.stages[m_index];
+				// The old rows are destroyed at the end of the frame, so the last child is the new last row.
+				m_oldSelectItem = m_stageItemParent.transform.GetChild(m_stageItemParent.transform.childCount - 1).GetComponent<StageItem>();
+				m_oldSelectItem.image.color = m_selectColor;
 			}
 		}
 		
