@@ -54,8 +54,6 @@ namespace MelmeRa.UserLevelEditor
 
 			gameObject.SetActive( true );
 
-			// Only the closed state is applied here, so the prefab's default layout must be the
-			// open one.
 			m_position.inputX.text = medicalData.position.x.ToString( "0.00" );
 			m_position.inputY.text = medicalData.position.y.ToString( "0.00" );
 			m_counterPosition.inputX.text = medicalData.counterPosition.x.ToString( "0.00" );
@@ -79,6 +77,12 @@ namespace MelmeRa.UserLevelEditor
 				m_mainPanel.SetActive( false );
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
+			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
 			}
 		}
 
@@ -189,7 +193,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -201,7 +205,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnButtonClick_SetMedicalPosition()

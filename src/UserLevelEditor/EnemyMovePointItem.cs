@@ -53,6 +53,12 @@ namespace MelmeRa.UserLevelEditor
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
 			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
+			}
 		}
 
 		/// <summary>
@@ -64,7 +70,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -76,7 +82,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnClose()

@@ -51,11 +51,17 @@ namespace MelmeRa.UserLevelEditor
 				m_layoutElement.preferredHeight = m_closeHeight;
 				m_closeButtonText.text = "開く";
 			}
+			else
+			{
+				m_mainPanel.SetActive( true );
+				m_layoutElement.preferredHeight = m_openHeight;
+				m_closeButtonText.text = "閉じる";
+			}
 		}
 
 		public void OnEndEdit_DamageScale( string value )
 		{
-			// An empty field stores 0; any other text must parse as a float.
+			// An empty field, or text that is not a number, stores 0.
 			weakPoint.damageScale = StrToSingle( value );
 		}
 
@@ -91,7 +97,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0;
 			}
-			return int.Parse( value );
+			return int.TryParse( value, out int result ) ? result : 0;
 		}
 
 		/// <summary>
@@ -103,7 +109,7 @@ namespace MelmeRa.UserLevelEditor
 			{
 				return 0f;
 			}
-			return float.Parse( value );
+			return float.TryParse( value, out float result ) ? result : 0f;
 		}
 
 		public void OnClose()
