@@ -83,8 +83,6 @@ namespace MelmeRa.NetworkLobby
             // it.
             playerID = playerControllerId;
             GameObject lobbyPlayer = Instantiate(base.lobbyPlayerPrefab.gameObject);
-            LobbyPlayer lPlayer = lobbyPlayer.GetComponent<LobbyPlayer>();
-            
             return lobbyPlayer;
         }
 
