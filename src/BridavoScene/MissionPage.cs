@@ -160,7 +160,7 @@ namespace MelmeRa.BridavoScene
 
 		private MissionItem CreateItem()
 		{
-			GameObject obj = Instantiate(m_missionItemPrefab, m_itemParent, false) as GameObject;
+			GameObject obj = Instantiate(m_missionItemPrefab, m_itemParent, false);
 
 			return obj.GetComponent<MissionItem>();
 		}

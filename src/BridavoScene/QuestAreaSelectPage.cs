@@ -44,7 +44,7 @@ namespace MelmeRa.BridavoScene
 			// クエストエリアのアイテムを作成
 			foreach(var tag in levelTags)
 			{
-				GameObject obj = Instantiate(m_questAreaItemPrefab) as GameObject;
+				GameObject obj = Instantiate(m_questAreaItemPrefab);
 				QuestAreaItem item = obj.GetComponent<QuestAreaItem>();
 				item.areaName = tag.Key;
 				item.onClickCallback = OnClick;

@@ -15,7 +15,7 @@ namespace MelmeRa.BridavoScene
         /// </summary>
         public void OnExtensionBox()
         {
-            GameObject box = Instantiate(m_boxExtensionPrefab) as GameObject;
+            Instantiate(m_boxExtensionPrefab);
         }
     }
 }

@@ -80,7 +80,7 @@ namespace MelmeRa.BridavoScene
                 //越えていたら、ダイアログ表示
                 if (gm.levelData != null && user2.Rank > gm.levelData.maxRank + 1)
                 {
-                    GameObject dlg = Instantiate(m_dialogPrefab) as GameObject;
+                    GameObject dlg = Instantiate(m_dialogPrefab);
                     DialogBox dialog = dlg.GetComponent<DialogBox>();
 
                     dialog.message = string.Format(textMng.GetText("DlgMessage38"), gm.levelData.maxRank + 2);
@@ -95,7 +95,7 @@ namespace MelmeRa.BridavoScene
 
             if (memberCount < 4)
             {
-                GameObject dlg = Instantiate(m_dialogPrefab) as GameObject;
+                GameObject dlg = Instantiate(m_dialogPrefab);
                 DialogBox dialog = dlg.GetComponent<DialogBox>();
                 dialog.message = textMng.GetText("DlgMessage24");
                 dialog.caption = textMng.GetText("Error");
