@@ -97,8 +97,7 @@ namespace MelmeRa.BridavoScene
                         m_gatyaMethod = GoldCoinGatya;
                         // GoldCoinGatya casts m_random to RandomXorShift128, so this type must
                         // match the method chosen above.
-                        var random = new RandomXorShift128();
-                        m_random = random;
+                        m_random = new RandomXorShift128();
                     }   break;
 
                 case GatyaType.Coin:
@@ -106,8 +105,7 @@ namespace MelmeRa.BridavoScene
                         // CoinGatya casts m_random to DefaultRandom, so this pairing must stay in
                         // step with the generator created here.
                         m_gatyaMethod = CoinGatya;
-                        var random = new DefaultRandom();
-                        m_random = random;
+                        m_random = new DefaultRandom();
                     }   break;
             }
             
