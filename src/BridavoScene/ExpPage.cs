@@ -227,10 +227,10 @@ namespace MelmeRa.BridavoScene
 
             //     ★しるしのもの以外は消費される
             for (int i = 0; i < m_materialBox.materialList.Count; i++) {
-                var chara2 = m_materialBox.materialList[i];
-                if (!chara2.data.lockFlag) {
-                    m_masterDB.RemoveTeam(chara2.data);
-                    m_masterDB.DeleteBoxCharacter(chara2.data.GUID);
+                var material = m_materialBox.materialList[i];
+                if (!material.data.lockFlag) {
+                    m_masterDB.RemoveTeam(material.data);
+                    m_masterDB.DeleteBoxCharacter(material.data.GUID);
                 }
             }
             m_materialBox.RemoveAll();
@@ -502,14 +502,14 @@ namespace MelmeRa.BridavoScene
         /// materials at level 5 with luck 2 gives 300*5 + 300*2 = 2100.
         /// </summary>
         private void UpdatePrice() {
-            int price2 = 0;
+            int materialPrice = 0;
             m_price = 0;
             for (int i = 0; i < m_materialBox.materialList.Count; i++) {
-                price2 += EXP_PRICE;
+                materialPrice += EXP_PRICE;
             }
             var charaData = m_masterDB.GetBoxCharacter(m_target.data.GUID);
-            m_price += price2 * charaData.level;
-            m_price += price2 * charaData.luck;
+            m_price += materialPrice * charaData.level;
+            m_price += materialPrice * charaData.luck;
             m_priceText.text = m_price.ToString();
             if (m_masterDB.GetCoin() < m_price) {
                 m_priceText.color = Color.red;

@@ -381,10 +381,10 @@ namespace MelmeRa.BridavoScene
         CharacterData NewCharacter(GatyaResult result)
         {
             // UnityEngine.Random int Range excludes the max, so luck is 1 to 4.
-            int level = UnityEngine.Random.Range(1, 5);     // キャラクターの運はここでランダムに決める
+            int luck = UnityEngine.Random.Range(1, 5);     // キャラクターの運はここでランダムに決める
             CharacterData data = new CharacterData();
             data.ID = result.ID;
-            data.luck = level;
+            data.luck = luck;
             m_masterDB.AddBoxCharacter(data);
             // Adding to m_result here is what fills the list used by both draw methods and the
             // reveal.

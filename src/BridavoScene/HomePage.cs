@@ -91,8 +91,8 @@ namespace MelmeRa.BridavoScene
         void ExitApplication()
         {
             var textManager = TextManager.Instance;
-            var buttonPrefab = Resources.Load<GameObject>("Prefab/Dlg/DialogBox");
-            GameObject obj = GameObject.Instantiate(buttonPrefab, Vector3.zero, Quaternion.identity);
+            var dialogPrefab = Resources.Load<GameObject>("Prefab/Dlg/DialogBox");
+            GameObject obj = GameObject.Instantiate(dialogPrefab, Vector3.zero, Quaternion.identity);
             DialogBox dlg = obj.GetComponent<DialogBox>();
             dlg.caption = textManager.GetText("Confirmation");
             dlg.message = textManager.GetText("DlgMessage1");
@@ -112,7 +112,7 @@ namespace MelmeRa.BridavoScene
         /// <summary>
         /// The parameter is a team slot index, not a character ID, and must be within guidArray.
         /// </summary>
-        void CharacterStatusUpdate(int id)
+        void CharacterStatusUpdate(int slot)
         {
             TextManager textMgr = TextManager.Instance;
 
@@ -120,7 +120,7 @@ namespace MelmeRa.BridavoScene
 
             if (team != null)
             {
-                if (team.guidArray[id] == "0")
+                if (team.guidArray[slot] == "0")
                 {
                     m_rank.SetRank(0);
                     m_characterName.text = string.Empty;
@@ -134,7 +134,7 @@ namespace MelmeRa.BridavoScene
                     int atk = 0;
                     float speed = 0f;
 
-                    var charaData = m_masterDB.GetBoxCharacter(team.guidArray[id]);
+                    var charaData = m_masterDB.GetBoxCharacter(team.guidArray[slot]);
                     if (charaData != null)
                     {
                         var tableData = m_masterDB.GetCharacter(charaData.ID);

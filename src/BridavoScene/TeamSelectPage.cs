@@ -75,10 +75,10 @@ namespace MelmeRa.BridavoScene
                 // member-count error instead.
                 if (user == null) break;
 
-                CharacterTable user2 = SingletonMonoBehaviour<MasterDB>.Instance.GetCharacter(user.ID);
+                CharacterTable userTable = SingletonMonoBehaviour<MasterDB>.Instance.GetCharacter(user.ID);
 
                 //越えていたら、ダイアログ表示
-                if (gm.levelData != null && user2.Rank > gm.levelData.maxRank + 1)
+                if (gm.levelData != null && userTable.Rank > gm.levelData.maxRank + 1)
                 {
                     GameObject dlg = Instantiate(m_dialogPrefab);
                     DialogBox dialog = dlg.GetComponent<DialogBox>();
