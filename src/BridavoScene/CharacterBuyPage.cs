@@ -135,7 +135,7 @@ namespace MelmeRa.BridavoScene
       }
 
       // Rank 4 or higher adds a warning dialog before the normal confirmation.
-      if (rank >= BOX_MIN_COUNT)
+      if (rank >= RANK_4)
       {
         GameObject t = GameObject.Instantiate(m_dialogPrefab);
         DialogBox dlg = t.GetComponent<DialogBox>();

@@ -149,7 +149,7 @@ namespace MelmeRa.BridavoScene
             CharacterTable targetTable = m_masterDB.GetCharacter(m_target.data.ID);
             CharacterData target = m_masterDB.GetBoxCharacter(m_target.data.GUID);
             SuccessType successType = SuccessType.Normal;
-            float expMag = 1.0f;
+            float expMag = EXP_MAG_NORMAL;
             int exp = 0;
 
             // These start from the stored stat bonuses. CalcStatusUp later adds to them by ref, so

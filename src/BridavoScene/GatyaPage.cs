@@ -121,7 +121,7 @@ namespace MelmeRa.BridavoScene
         {
             // Six ranks, each added in order Rank1 to Rank6; the list position is the rank, so the
             // order of the Adds below matters.
-            m_gachaMachine.maxRank = 6;
+            m_gachaMachine.maxRank = Rank_6;
             // The table is looked up by the enum's integer value, so reordering GatyaType changes
             // which table each page loads.
             ProbabilityTable table = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)m_gatyaType);
