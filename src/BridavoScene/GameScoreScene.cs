@@ -193,7 +193,6 @@ namespace MelmeRa.BridavoScene
       int newLevel = 1;
       int lessExp = 0;
       SingletonMonoBehaviour<MasterDB>.Instance.LevelUp(target.GUID, exp, ref newLevel, ref lessExp);
-      CharacterData newData = SingletonMonoBehaviour<MasterDB>.Instance.GetBoxCharacter(target.GUID);
 
       target.level = newLevel;      
       target.exp = lessExp;
