@@ -97,8 +97,7 @@ namespace MelmeRa.BridavoScene
                         m_gatyaMethod = GoldCoinGatya;
                         // GoldCoinGatya casts m_random to RandomXorShift128, so this type must
                         // match the method chosen above.
-                        var random = new RandomXorShift128();
-                        m_random = random;
+                        m_random = new RandomXorShift128();
                     }   break;
 
                 case GatyaType.Coin:
@@ -106,8 +105,7 @@ namespace MelmeRa.BridavoScene
                         // CoinGatya casts m_random to DefaultRandom, so this pairing must stay in
                         // step with the generator created here.
                         m_gatyaMethod = CoinGatya;
-                        var random = new DefaultRandom();
-                        m_random = random;
+                        m_random = new DefaultRandom();
                     }   break;
             }
             
@@ -123,7 +121,7 @@ namespace MelmeRa.BridavoScene
         {
             // Six ranks, each added in order Rank1 to Rank6; the list position is the rank, so the
             // order of the Adds below matters.
-            m_gachaMachine.maxRank = 6;
+            m_gachaMachine.maxRank = Rank_6;
             // The table is looked up by the enum's integer value, so reordering GatyaType changes
             // which table each page loads.
             ProbabilityTable table = SingletonMonoBehaviour<MasterDB>.Instance.GetProbability((int)m_gatyaType);
@@ -383,10 +381,10 @@ namespace MelmeRa.BridavoScene
         CharacterData NewCharacter(GatyaResult result)
         {
             // UnityEngine.Random int Range excludes the max, so luck is 1 to 4.
-            int level = UnityEngine.Random.Range(1, 5);     // キャラクターの運はここでランダムに決める
+            int luck = UnityEngine.Random.Range(1, 5);     // キャラクターの運はここでランダムに決める
             CharacterData data = new CharacterData();
             data.ID = result.ID;
-            data.luck = level;
+            data.luck = luck;
             m_masterDB.AddBoxCharacter(data);
             // Adding to m_result here is what fills the list used by both draw methods and the
             // reveal.
