@@ -135,14 +135,14 @@ namespace MelmeRa.Weapon.Bomb
 			ball.AddForce(angle);
 
 			// 分裂ボールをはじき出す
-			foreach (Ball ine in divisionBalls)
+			foreach (Ball divBall in divisionBalls)
 			{
-				ine.moveTimeCount = 0.0f;
-				ine.isMoved = true;
-				ine.isActive = true;
-				ine.ballForce.isRun = true;
+				divBall.moveTimeCount = 0.0f;
+				divBall.isMoved = true;
+				divBall.isActive = true;
+				divBall.ballForce.isRun = true;
 				// Each copy flies off in a random whole-degree direction from 0 to 359.
-				ine.AddForce(Random.Range(0, 360));
+				divBall.AddForce(Random.Range(0, 360));
 			}
 
             yield return StartCoroutine(WaitForBallStop(ball));

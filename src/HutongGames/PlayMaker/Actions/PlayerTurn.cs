@@ -38,9 +38,9 @@ namespace HutongGames.PlayMaker.Actions
 
             // Any paralysis, sleep or swoon makes the active player skip the turn and play a shake
             // in its place.
-            foreach (var am in Ball.ballList[m_playerIndex].statusAilments)
+            foreach (var ailment in Ball.ballList[m_playerIndex].statusAilments)
             {
-                switch (am.statusAilmentType)
+                switch (ailment.statusAilmentType)
                 {
                     case MelmeRa.THStrike.StatusAilment.Paralysis:
                         skip = true;
