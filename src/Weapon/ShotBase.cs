@@ -145,7 +145,7 @@ namespace MelmeRa.Weapon {
 		}
 		protected Bullet CreateBullet(GameObject prefab, Vector2 pos, float angle) {
 			// Rotation is about Z in degrees, the same unit CalcAimAngle returns.
-			GameObject bulletObject = (GameObject)Instantiate(prefab, pos, Quaternion.Euler(0, 0, angle));
+			GameObject bulletObject = Instantiate(prefab, pos, Quaternion.Euler(0, 0, angle));
 			Bullet bullet = bulletObject.GetComponent<Bullet>();
 			InitBullet(bullet);
 			// Spawn runs only on the server. Elsewhere the instantiated bullet stays local to this
@@ -159,7 +159,7 @@ namespace MelmeRa.Weapon {
 		protected GameObject CreateLaser(GameObject laserPrefab, int angle) {
 			// The laser always starts at this weapon's position, and its distance is fixed at 999
 			// rather than taken from shotDistance.
-			GameObject laserObject = (GameObject)Instantiate(laserPrefab);
+			GameObject laserObject = Instantiate(laserPrefab);
 			laserObject.transform.position = transform.position;
 			laserObject.transform.rotation = Quaternion.Euler(0, 0, angle);
 			LaserBullet laser = laserObject.GetComponent<LaserBullet>();

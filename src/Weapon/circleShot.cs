@@ -33,7 +33,7 @@ namespace MelmeRa.Weapon
         {
             // Angular gap between bullets; for example shotRange 360 and shotCount 8 gives 45
             // degrees.
-            float r = shotRange / (float)shotCount;
+            float r = shotRange / shotCount;
             float shiftAngle = 0;
 
             // The aim is taken once, so every volley keeps the first direction and only

@@ -171,7 +171,7 @@ namespace MelmeRa.Weapon
         {
             SingletonMonoBehaviour<GameAudioManager>.Instance.shotSE.Play();
 
-            GameObject newGimmick = Instantiate(gimmickPrefab, transform.position, Quaternion.identity) as GameObject;
+            GameObject newGimmick = Instantiate(gimmickPrefab, transform.position, Quaternion.identity);
             GimmickBase gimmick = newGimmick.GetComponent<GimmickBase>();
 
             gimmick.lifeTimeTurn = lifeTurn;

@@ -34,7 +34,7 @@ namespace MelmeRa.Weapon.Bomb
 			int prefabIdx	= 0;
 
 			// Angle step in degrees; shotCount 8 gives 45 degrees between bullets.
-			float r = (360f / (float)(this.shotCount));
+			float r = 360f / this.shotCount;
 			float shiftAngle = 0;
 
 			for (int i = 0; i < rapidShotCount; i++)

@@ -56,7 +56,7 @@ namespace MelmeRa.Weapon.Bomb
         /// </summary>
         private IEnumerator _ShotEffectAnimation(Vector2 pos)
         {
-            GameObject target = Instantiate(m_shotEffectPrefab, pos, Quaternion.identity) as GameObject;
+            GameObject target = Instantiate(m_shotEffectPrefab, pos, Quaternion.identity);
 
             float t = 0;
 

@@ -204,7 +204,7 @@ namespace HutongGames.PlayMaker.Actions
                     break;
             }
 
-            GameObject obj = GameObject.Instantiate(enemyPrefab) as GameObject;
+            GameObject obj = GameObject.Instantiate(enemyPrefab);
             obj.transform.SetParent(parent, false);
 
             Enemy enemy = obj.GetComponent<Enemy>();
@@ -306,7 +306,7 @@ namespace HutongGames.PlayMaker.Actions
         private DamagePoint CreateWeak(string objName, LevelFileData.WeakPoint weakData, Transform parent, GameObject target)
         {
             GameObject weakPointPrefab = Resources.Load<GameObject>("Prefab/Game/WeakPoint");
-            GameObject weakPoint = GameObject.Instantiate(weakPointPrefab, parent, false) as GameObject;
+            GameObject weakPoint = GameObject.Instantiate(weakPointPrefab, parent, false);
 
             DamagePoint dp = weakPoint.GetComponent<DamagePoint>();
             dp.damageScale = weakData.damageScale;
@@ -334,7 +334,7 @@ namespace HutongGames.PlayMaker.Actions
                 return null;
             }
 
-            GameObject medicalObj = GameObject.Instantiate(medicalPrefab, parent, false) as GameObject;
+            GameObject medicalObj = GameObject.Instantiate(medicalPrefab, parent, false);
             medicalObj.transform.localPosition = medicalData.position * (1f / parent.localScale.x);
 
             EnemyMedical shot = medicalObj.GetComponent<EnemyMedical>();
@@ -379,7 +379,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            GameObject gimmickObj = GameObject.Instantiate(gimmickPrefab, parent, false) as GameObject;
+            GameObject gimmickObj = GameObject.Instantiate(gimmickPrefab, parent, false);
             EnemyTrigger trigger = gimmickObj.GetComponent<EnemyTrigger>();
             TrapWeapon shot = gimmickObj.GetComponent<TrapWeapon>();
 
@@ -434,7 +434,7 @@ namespace HutongGames.PlayMaker.Actions
                 }
             }
 
-            GameObject weaponObj = GameObject.Instantiate(weaponPrefab, parent, false) as GameObject;
+            GameObject weaponObj = GameObject.Instantiate(weaponPrefab, parent, false);
             weaponObj.transform.localPosition = weaponData.position * (1f / parent.localScale.x);
             ShotBase shot = weaponObj.GetComponent<ShotBase>();
             EnemyTrigger trigger = weaponObj.GetComponent<EnemyTrigger>();
