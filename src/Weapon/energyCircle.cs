@@ -74,12 +74,12 @@ namespace MelmeRa.Weapon
                 pos.x += Mathf.Cos(r * Mathf.Deg2Rad * i) * m_circleRad * scale;
                 pos.y += Mathf.Sin(r * Mathf.Deg2Rad * i) * m_circleRad * scale;
 
-                GameObject bulletPrefab = Instantiate(m_bulletPrefab, pos, Quaternion.identity);
+                GameObject bulletObject = Instantiate(m_bulletPrefab, pos, Quaternion.identity);
 
                 // Passing false as the second argument makes pos local to the ring's centre.
-                bulletPrefab.transform.SetParent(newObject.transform, false);
+                bulletObject.transform.SetParent(newObject.transform, false);
 
-                ParticleSystem particle = bulletPrefab.transform.GetComponentInChildren<ParticleSystem>();
+                ParticleSystem particle = bulletObject.transform.GetComponentInChildren<ParticleSystem>();
 
                 ParticleSystem.MainModule particleMain = particle.main;
 
