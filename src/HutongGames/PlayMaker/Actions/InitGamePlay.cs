@@ -51,7 +51,7 @@ namespace HutongGames.PlayMaker.Actions
 			MelmeRa.THStrike.TeamID team = SingletonMonoBehaviour<MasterDB>.Instance. GetTeam(db.GetTeamID());
 			// Exactly four balls are created, so m_player_positions and team.guidArray must each
 			// hold at least four entries.
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < MelmeRa.THStrike.TeamID.COUNT; i++)
 			{
 				GameObject obj = GameObject.Instantiate(m_ballPrefab.Value, m_player_positions[i].Value.transform.position, Quaternion.identity);
 				Ball ball = obj.GetComponent<Ball>();
@@ -85,7 +85,7 @@ namespace HutongGames.PlayMaker.Actions
 			// プレイヤーライフ計算
             m_playerLife.maxLifes.Add(0);
 
-			for(int i = 0; i < 4; i++)
+			for(int i = 0; i < MelmeRa.THStrike.TeamID.COUNT; i++)
 			{
 				// Shared life is the sum of the four balls, e.g. 120 + 100 + 90 + 150 gives 460.
 				m_playerLife.maxLifes[0] += Ball.ballList[i].life;

@@ -195,7 +195,7 @@ namespace HutongGames.PlayMaker.Actions
 
             switch (enemyData.objectType)
             {
-                case 0:
+                case ObjectType.Deck:
                     enemyPrefab = Resources.Load<GameObject>("Prefab/Enemys/" + enemyData.id);
                     break;
 
