@@ -61,7 +61,7 @@ namespace MelmeRa.BridavoUI
 			//最大数だった場合は拡張不可
 			if (masterDB.GetBoxSize() == 3000)
 			{
-				var dlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();
 				dlg.leftButtonText = textMgr.GetText("OK");
 				dlg.rightButtonEnable = false;
@@ -74,7 +74,7 @@ namespace MelmeRa.BridavoUI
 			//ゴールドコイン不足
 			if (masterDB.GetGCoin() < coin)	
 			{
-				var dlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();
 				dlg.leftButtonText = textMgr.GetText("OK");
 				dlg.rightButtonEnable = false;
@@ -87,7 +87,7 @@ namespace MelmeRa.BridavoUI
 			//拡張したとき最大値を超えてしまうのか
 			if (masterDB.GetBoxSize() + addBox > 3000)
 			{
-				var dlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();
 				dlg.leftButtonText = textMgr.GetText("OK");
 				dlg.rightButtonEnable = false;
@@ -100,7 +100,7 @@ namespace MelmeRa.BridavoUI
 			//購入確認ダイアログをだす
 			if (masterDB.GetGCoin() >= coin)
 			{
-				var dlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();
 				dlg.leftButtonText = textMgr.GetText("OK");
 				dlg.rightButtonText = textMgr.GetText("Cancel");
@@ -116,7 +116,7 @@ namespace MelmeRa.BridavoUI
 						masterDB.AddBoxSize(addBox);
 						SingletonMonoBehaviour<MainScene>.Instance.UpdateGatyaCoinCount();
 
-						var lastDlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+						var lastDlgObj = GameObject.Instantiate(m_dialogPrefab);
 						var lastDlg = lastDlgObj.GetComponent<DialogBox>();
 						lastDlg.leftButtonText = textMgr.GetText("OK");
 						lastDlg.rightButtonEnable = false;

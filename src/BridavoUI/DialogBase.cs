@@ -48,13 +48,13 @@ namespace	MelmeRa.BridavoUI
 		/// <returns>生成したオブジェクトのDialogBase</returns>
 		public static DialogBase Create(GameObject prefab)
 		{
-			var obj = GameObject.Instantiate(prefab) as GameObject;
+			var obj = GameObject.Instantiate(prefab);
 			return	obj.GetComponent<DialogBase>();
 		}
 
 		public static T Create<T>(GameObject prefab)
 		{
-			var obj = GameObject.Instantiate(prefab) as GameObject;
+			var obj = GameObject.Instantiate(prefab);
 			return	obj.GetComponent<T>();
 		}
 

@@ -106,7 +106,7 @@ namespace MelmeRa.BridavoUI
 			var driveList = System.IO.Directory.GetLogicalDrives();
 			for (int i = 0; i < driveList.Length; i++)
 			{
-				var itemObj							= GameObject.Instantiate(m_itemPrefab) as GameObject;
+				var itemObj							= GameObject.Instantiate(m_itemPrefab);
 				var item							= itemObj.GetComponent<FileViewItem>();
 				item.pathName						= driveList[i];
 				item.isDirectory					= true;
@@ -154,7 +154,7 @@ namespace MelmeRa.BridavoUI
 				entries	= System.IO.Directory.GetDirectories(path);
 				for (int i = 0; i < entries.Length; i++)
 				{
-					var itemObj						= GameObject.Instantiate(m_itemPrefab) as GameObject;
+					var itemObj						= GameObject.Instantiate(m_itemPrefab);
 					var item						= itemObj.GetComponent<FileViewItem>();
 					item.pathName					= entries[i];
 					item.imageColor					= m_normalColor;
@@ -173,7 +173,7 @@ namespace MelmeRa.BridavoUI
 				entries						= System.IO.Directory.GetFiles(path, this.filter);
 				for (int i = 0; i < entries.Length; i++)
 				{
-					var itemObj					= GameObject.Instantiate(m_itemPrefab) as GameObject;
+					var itemObj					= GameObject.Instantiate(m_itemPrefab);
 					var item					= itemObj.GetComponent<FileViewItem>();
 					item.pathName				= entries[i];
 					item.icon.sprite			= m_fileIcon;

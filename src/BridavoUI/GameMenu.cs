@@ -21,7 +21,7 @@ namespace MelmeRa.BridavoUI
 		public void OnBackToTitle()
 		{
 			var textMgr = TextManager.Instance;
-			var dlgObj = GameObject.Instantiate(m_dialogPrefab) as GameObject;
+			var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 			var dlg = dlgObj.GetComponent<DialogBox>();
 			dlg.caption = textMgr.GetText("Confirmation");
 			dlg.message = textMgr.GetText("DlgMessage26");

@@ -87,7 +87,7 @@ namespace	MelmeRa.BridavoUI
 			{
 				//オブジェクトの生成
 				var char_data		= masterDB.GetCharacter(balls[i].characterID);
-				var iconObj			= GameObject.Instantiate(m_iconPrefab) as GameObject;
+				var iconObj			= GameObject.Instantiate(m_iconPrefab);
 				var iconCell		= iconObj.GetComponent<CharacterCell>();
 				iconCell.data		= new CharacterData();
 				iconCell.data.ID	= char_data.ID;
@@ -244,7 +244,7 @@ namespace	MelmeRa.BridavoUI
         /// <param name="icon">クリックしたアイコン情報</param>
 		private void OnIconClickStay(CharacterCell icon)
 		{
-			var charInfoObj		= GameObject.Instantiate(m_charaInfoPrefab) as GameObject;
+			var charInfoObj		= GameObject.Instantiate(m_charaInfoPrefab);
 			var charInfo		= charInfoObj.GetComponent<CharacterInfo>();
 			charInfo.Init(icon.data);
 		}
@@ -254,7 +254,7 @@ namespace	MelmeRa.BridavoUI
 		/// </summary>
 		public	void	OnMenuButtonClick()
 		{
-			var menu = GameObject.Instantiate(m_menuPrefab) as GameObject;
+			var menu = GameObject.Instantiate(m_menuPrefab);
 		}
 
 		/// <summary>

@@ -62,7 +62,7 @@ namespace	MelmeRa.BridavoUI
 				return;
 			}
 
-			var rankButton = GameObject.Instantiate(m_togglePrefab) as GameObject;
+			var rankButton = GameObject.Instantiate(m_togglePrefab);
 
 			var toggle =rankButton.GetComponent<Toggle>();
 

@@ -29,7 +29,7 @@ namespace MelmeRa.BridavoUI
                     {
                         // ScreenToWorldPoint with the screen z of 0 places the effect at the
                         // camera's near distance, which suits an orthographic camera.
-                        GameObject obj = Instantiate(m_effectPrefab, Camera.main.ScreenToWorldPoint(t.position), Quaternion.identity) as GameObject;
+                        GameObject obj = Instantiate(m_effectPrefab, Camera.main.ScreenToWorldPoint(t.position), Quaternion.identity);
                         Destroy(obj, m_destroyTime);
                     }
                 }
@@ -40,7 +40,7 @@ namespace MelmeRa.BridavoUI
                 // report a touch as mouse button 0 spawn one effect.
                 if (Input.touchCount == 0 && Input.GetMouseButtonDown(0))
                 {
-                    GameObject obj = Instantiate(m_effectPrefab, Camera.main.ScreenToWorldPoint(Input.mousePosition), Quaternion.identity) as GameObject;
+                    GameObject obj = Instantiate(m_effectPrefab, Camera.main.ScreenToWorldPoint(Input.mousePosition), Quaternion.identity);
                     Destroy(obj, m_destroyTime);
 
                 }
