@@ -698,7 +698,7 @@ namespace MelmeRa.BridavoUI
 		{
 			// Scans the whole pool, so hidden cells count only if they are still selected.
 			// _SortFilter clears those.
-			return m_cellList.FindAll( ( CharacterCell cell ) => { bool flag = true; return ( cell.selected == flag ); } );
+			return m_cellList.FindAll( ( CharacterCell cell ) => { return cell.selected; } );
 		}
 
 		//----------------------------------------------------

@@ -54,8 +54,7 @@ namespace MelmeRa.BridavoUI
 			{
 				if (target != null)
 				{
-					Vector2 pos = transform.position;
-					pos = Camera.main.WorldToScreenPoint(target.position);
+					Vector2 pos = Camera.main.WorldToScreenPoint(target.position);
 					pos += m_posOffset;
 					transform.position = pos;
 				}

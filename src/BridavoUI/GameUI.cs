@@ -254,7 +254,7 @@ namespace	MelmeRa.BridavoUI
 		/// </summary>
 		public	void	OnMenuButtonClick()
 		{
-			var menu = GameObject.Instantiate(m_menuPrefab);
+			GameObject.Instantiate(m_menuPrefab);
 		}
 
 		/// <summary>
