@@ -59,7 +59,7 @@ namespace MelmeRa.BridavoUI
 			int addBox = ADD_BOX * coin;
 
 			//最大数だった場合は拡張不可
-			if (masterDB.GetBoxSize() == 3000)
+			if (masterDB.GetBoxSize() == MasterDB.MAX_BOX_SIZE)
 			{
 				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();
@@ -85,7 +85,7 @@ namespace MelmeRa.BridavoUI
 			}
 
 			//拡張したとき最大値を超えてしまうのか
-			if (masterDB.GetBoxSize() + addBox > 3000)
+			if (masterDB.GetBoxSize() + addBox > MasterDB.MAX_BOX_SIZE)
 			{
 				var dlgObj = GameObject.Instantiate(m_dialogPrefab);
 				var dlg = dlgObj.GetComponent<DialogBox>();

@@ -49,13 +49,13 @@ namespace MelmeRa.BridavoUI
         {
             if (m_iconObjects != null)
             {
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < THStrike.TeamID.COUNT; i++)
                     Destroy(m_iconObjects[i]);
             }
 
-            m_iconObjects = new GameObject[4];
+            m_iconObjects = new GameObject[THStrike.TeamID.COUNT];
             var team = SingletonMonoBehaviour<MasterDB>.Instance.GetTeam(TeamID);
-            for (int i = 0; i < 4; ++i)
+            for (int i = 0; i < THStrike.TeamID.COUNT; ++i)
             {
                 if (team.guidArray[i] == "0")
                     continue;
@@ -77,7 +77,7 @@ namespace MelmeRa.BridavoUI
             {
                 // If the picked character is already in another slot, that slot receives this
                 // slot's current character, so the two swap instead of duplicating.
-                for(int i = 0; i < 4; ++i)
+                for(int i = 0; i < THStrike.TeamID.COUNT; ++i)
                 {
                     if (team.guidArray[i] == cell.data.GUID)
                     {
