@@ -62,13 +62,13 @@ namespace	MelmeRa.BridavoUI
 				return;
 			}
 
-			var rankButton = GameObject.Instantiate(m_togglePrefab);
+			var toggleObj = GameObject.Instantiate(m_togglePrefab);
 
-			var toggle =rankButton.GetComponent<Toggle>();
+			var toggle =toggleObj.GetComponent<Toggle>();
 
 			// Passing false keeps the prefab's local layout instead of its world position.
-			rankButton.transform.SetParent(m_buttonsParent.transform, false);
-			var text = rankButton.GetComponentInChildren<Text>();
+			toggleObj.transform.SetParent(m_buttonsParent.transform, false);
+			var text = toggleObj.GetComponentInChildren<Text>();
 			text.text = name;
 			toggle.isOn = isOn;
 			if (!m_multiSelect)
@@ -76,7 +76,7 @@ namespace	MelmeRa.BridavoUI
 				toggle.group = m_toggleGroup;
 			}
 
-			m_items.Add(id, rankButton);
+			m_items.Add(id, toggleObj);
 		}
 		
 		/// <summary>
