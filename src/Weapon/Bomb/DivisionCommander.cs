@@ -45,8 +45,8 @@ namespace MelmeRa.Weapon.Bomb
 			// 方向に基づいて移動ベクトル生成
 			Vector2 dir;
 			// Polar offset: angle 30 with r 1.2 gives roughly (1.04, 0.6).
-			dir.x = Mathf.Cos(Mf.DEG_TO_RAD * angle) * r;
-			dir.y = Mathf.Sin(Mf.DEG_TO_RAD * angle) * r;
+			dir.x = Mathf.Cos(Mathf.Deg2Rad * angle) * r;
+			dir.y = Mathf.Sin(Mathf.Deg2Rad * angle) * r;
 
 			// 移動アクション設定
 			moveBy.target = target.transform;

@@ -42,8 +42,8 @@ namespace MelmeRa.Weapon.Bomb
                 Vector2 shotPos = transform.position;
 
                 // Bullets start 0.1 units out from the ball along their own direction.
-                shotPos.x += Mathf.Cos(shotAngleShift * Mf.DEG_TO_RAD * i) * 0.1f;
-                shotPos.y += Mathf.Sin(shotAngleShift * Mf.DEG_TO_RAD * i) * 0.1f;
+                shotPos.x += Mathf.Cos(shotAngleShift * Mathf.Deg2Rad * i) * 0.1f;
+                shotPos.y += Mathf.Sin(shotAngleShift * Mathf.Deg2Rad * i) * 0.1f;
 
                 Bullet bullet = CreateBullet(m_bulletPrefab, shotPos);
                 bullet.shotAngle = shotAngleShift * i;

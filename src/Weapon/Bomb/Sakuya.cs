@@ -42,12 +42,12 @@ namespace MelmeRa.Weapon.Bomb
                 // The ring is centred on the object that was hit.
                 Vector2 shotPos = target.position;
 
-				float rotationRadian = rotationShift * Mf.DEG_TO_RAD;
+				float rotationRadian = rotationShift * Mathf.Deg2Rad;
 
                 // Bullets are placed 1 unit from the target, evenly spaced and offset by
                 // rotationShift.
-                shotPos.x += Mathf.Cos(shotAngleShift * Mf.DEG_TO_RAD * i + rotationRadian) * 1.0f;
-                shotPos.y += Mathf.Sin(shotAngleShift * Mf.DEG_TO_RAD * i + rotationRadian) * 1.0f;
+                shotPos.x += Mathf.Cos(shotAngleShift * Mathf.Deg2Rad * i + rotationRadian) * 1.0f;
+                shotPos.y += Mathf.Sin(shotAngleShift * Mathf.Deg2Rad * i + rotationRadian) * 1.0f;
 
                 Bullet bullet = CreateBullet(m_bulletPrefabs[shotIdx], shotPos);
                 // The +180 turns each bullet back toward the centre; the extra 10 degrees slants

@@ -33,7 +33,7 @@ namespace MelmeRa.Weapon.Bomb
                 {
                     Vector2 shotPos = transform.position;
                     // 弾が出るこの方向
-                    dir = Random.Range(0.0f, 360.0f) * Mf.DEG_TO_RAD;
+                    dir = Random.Range(0.0f, 360.0f) * Mathf.Deg2Rad;
 
                     float r = Random.Range(0.8f, 2.0f);
                     shotPos.x += Mathf.Cos(dir) * r;
