@@ -139,18 +139,18 @@ namespace MelmeRa.Manager
                     // on an empty list.
                     Enemy enemy = SingletonMonoBehaviour<EnemyManager>.Instance.GetRandomEnemy();
                     float rad = UnityEngine.Random.Range(0f,360f);
-                    // 0.017453292 is pi/180, which converts degrees to radians. The item lands on
-                    // an ellipse just outside the enemy, scale plus 0.1 on each axis.
-                    vec.x = Mathf.Cos(0.017453292f * rad) * (enemy.transform.localScale.x + 0.1f);
-                    vec.y = Mathf.Sin(0.017453292f * rad) * (enemy.transform.localScale.y + 0.1f);
+                    // The item lands on an ellipse just outside the enemy, scale plus 0.1 on each
+                    // axis.
+                    vec.x = Mathf.Cos(Mathf.Deg2Rad * rad) * (enemy.transform.localScale.x + 0.1f);
+                    vec.y = Mathf.Sin(Mathf.Deg2Rad * rad) * (enemy.transform.localScale.y + 0.1f);
                     vec += enemy.transform.position;
                     break;
                 case 1: //ポジションをランダムにセットします
                     float rad2 = UnityEngine.Random.Range(0f,360f);
                     // Picks a point on an ellipse around the origin with radius 5 in x and 6 in y.
                     // The z value is dropped when the vector is converted to Vector2.
-                    vec.x = Mathf.Cos(0.017453292f*rad2)*5.0f;
-                    vec.y = Mathf.Sin(0.017453292f*rad2)*6.0f;
+                    vec.x = Mathf.Cos(Mathf.Deg2Rad*rad2)*5.0f;
+                    vec.y = Mathf.Sin(Mathf.Deg2Rad*rad2)*6.0f;
                     break;
             }
 
