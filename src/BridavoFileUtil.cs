@@ -106,8 +106,8 @@ public static class BridavoFileUtil {
             aes.IV = iv;
 
             stream.Write(aes.IV, 0, 16);
-            var cryptpArc4 = aes.CreateEncryptor(aes.Key, aes.IV);
-            using (var cs = new CryptoStream(stream, cryptpArc4, CryptoStreamMode.Write)) {
+            var encryptor = aes.CreateEncryptor(aes.Key, aes.IV);
+            using (var cs = new CryptoStream(stream, encryptor, CryptoStreamMode.Write)) {
                 var formatter = new BinaryFormatter();
                 formatter.Serialize(cs, obj);
             }
