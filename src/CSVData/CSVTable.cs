@@ -67,13 +67,13 @@ namespace MelmeRa.CSVData {
                                 prop.SetValue(element, bool.Parse(values[i]), null);
                                 break;
                             case "text":
-                                prop.SetValue(element, (string)values[i], null);
+                                prop.SetValue(element, values[i], null);
                                 break;
                             case "float":
                                 prop.SetValue(element, float.Parse(values[i], CultureInfo.InvariantCulture), null);
                                 break;
                             default:
-                                type.GetProperty(propertyNames[i]).SetValue(element, (string)values[i], null);
+                                type.GetProperty(propertyNames[i]).SetValue(element, values[i], null);
                                 break;
                         }
                     }
