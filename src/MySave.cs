@@ -71,7 +71,7 @@ namespace MelmeRa
             string filePath = Application.persistentDataPath + "/" + fileName;
             // Must be checked before FileMode.Create, which creates the file and would make the
             // check always false.
-            bool isFile = !File.Exists(filePath);
+            bool isNewFile = !File.Exists(filePath);
 
             // FileStreamを使用して直接ファイルに書き込む（存在しないなら新規作成）
             using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
@@ -90,7 +90,7 @@ namespace MelmeRa
                     }
                 }
 
-                if(isFile)
+                if(isNewFile)
                 {
                     onNewSaveData.Invoke();
                 }
