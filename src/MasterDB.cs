@@ -696,9 +696,8 @@ namespace MelmeRa
 		{
 			List<TeamID> teams = GetTeams();
 			foreach( TeamID i in teams ){
-				// Only the first four slots are cleared, so each team is taken to hold four
-				// members. An empty string marks a free slot.
-				for( int j = 0; j < 4; j++ ){
+				// Each team holds TeamID.COUNT members. An empty string marks a free slot.
+				for( int j = 0; j < TeamID.COUNT; j++ ){
 					if( i.guidArray[j] == chara.GUID ){
 						i.guidArray[j] = string.Empty;
 					}
