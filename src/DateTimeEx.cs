@@ -27,7 +27,7 @@ namespace MelmeRa {
             intPart = ((intPart1 << 24) | (intPart2 << 16) | (intPart3 << 8) | intPart4);
 
             var dt = new DateTime(1900, 1, 1);
-            dt = dt.AddSeconds((long)intPart);
+            dt = dt.AddSeconds(intPart);
             dt = dt.AddHours(9);
 
             return dt;
