@@ -413,10 +413,10 @@ namespace MelmeRa
 		 */
 		public ObjectTable GetObjectData(int id)
 		{
-			var weapon = from objectTable in m_objectTable.list where objectTable.ID == id select objectTable;
-			if( weapon.Count() > 0 )
+			var data = from objectTable in m_objectTable.list where objectTable.ID == id select objectTable;
+			if( data.Count() > 0 )
 			{
-				return weapon.First();
+				return data.First();
 			}
 			return null;
 		}
