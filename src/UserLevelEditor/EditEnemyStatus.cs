@@ -39,7 +39,7 @@ namespace MelmeRa.UserLevelEditor
         [SerializeField]
         private Transform m_counterParent;
 
-        // Tempobve
+        // Templates
         [SerializeField]
         [Space]
         private GameObject m_counterTemp;
