@@ -318,7 +318,7 @@ namespace MelmeRa.UserLevelEditor
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
 			// Positions are stored relative to the edited enemy: e.g. cursor at world (5, 3) and
 			// enemy at (2, 1) gives (3, 2).
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			gimmickData.position = pos;
 
 			m_position.inputX.text = gimmickData.position.x.ToString( "0.00" );
@@ -330,7 +330,7 @@ namespace MelmeRa.UserLevelEditor
 			if ( gimmickData == null || SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget == null ) return;
 
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			// The counter position is relative to the gimmick position: with position (3, 2) and
 			// the cursor at (4, 2) from the enemy, it stores (1, 0).
 			gimmickData.counterPosition = pos - gimmickData.position;

@@ -215,7 +215,7 @@ namespace MelmeRa.UserLevelEditor
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
 			// Stored relative to the edited enemy: cursor at world (5, 3) with the enemy at (2, 1)
 			// gives (3, 2).
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			medicalData.position = pos;
 
 			m_position.inputX.text = medicalData.position.x.ToString( "0.00" );
@@ -227,7 +227,7 @@ namespace MelmeRa.UserLevelEditor
 			if ( medicalData == null || SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget == null ) return;
 
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			// The counter position is relative to the effect's own position, not to the enemy.
 			medicalData.counterPosition = pos - medicalData.position;
 

@@ -132,7 +132,7 @@ namespace MelmeRa.UserLevelEditor
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
 			// The move point is stored relative to the edited enemy's current position, not in
 			// world space.
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			movePoint.position = pos;
 
 			m_positionX.text = movePoint.position.x.ToString( "0.00" );

@@ -82,7 +82,7 @@ namespace MelmeRa.UserLevelEditor
 			Vector2 pos = Camera.main.ScreenToWorldPoint( SingletonMonoBehaviour<LevelEditor>.Instance.editCursor.position );
 			// The weak point is stored relative to the edited enemy, e.g. cursor (5, 3) with the
 			// enemy at (2, 1) gives (3, 2).
-			pos -= (Vector2)SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
+			pos -= SingletonMonoBehaviour<EnemyEditor>.Instance.editTarget.position;
 			weakPoint.position = pos;
 
 			m_positionX.text = weakPoint.position.x.ToString( "0.00" );
