@@ -118,13 +118,13 @@ namespace MelmeRa.UserLevelEditor
         void Start()
         {
             MasterDB masterDB = SingletonMonoBehaviour<MasterDB>.Instance;
-            List<EnemyWeaponTable> enemies = masterDB.GetEnemyWeapons();
+            List<EnemyWeaponTable> weapons = masterDB.GetEnemyWeapons();
 
             m_weaponType.ClearOptions();
-            for(int i = 0;i < enemies.Count;i++)
+            for(int i = 0;i < weapons.Count;i++)
             {
                 m_weaponType.options.Add(
-                    new Dropdown.OptionData { text = enemies[i].Name }
+                    new Dropdown.OptionData { text = weapons[i].Name }
                 );
             }
             m_weaponType.RefreshShownValue();
