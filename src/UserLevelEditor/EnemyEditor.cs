@@ -159,20 +159,20 @@ namespace MelmeRa.UserLevelEditor
         void Start()
         {
             // ドロップダウンメニュー用にデータを取得し、敵をドロップダウンに追加
-            List<CharacterTable> tmpCS = MasterDB.Instance.GetCharacters();
+            List<CharacterTable> characters = MasterDB.Instance.GetCharacters();
             m_enemyListDropDown.ClearOptions();
-            for(int i = 0; i < tmpCS.Count; i++)
+            for(int i = 0; i < characters.Count; i++)
             {
-                m_enemyListDropDown.options.Add(new Dropdown.OptionData { text = tmpCS[i].Name });
+                m_enemyListDropDown.options.Add(new Dropdown.OptionData { text = characters[i].Name });
             }
             m_enemyListDropDown.RefreshShownValue();
 
             // ドロップダウンメニュー用にデータを取得し、オブジェクトをドロップダウンに追加
-            List<ObjectTable> tmpOT = MasterDB.Instance.GetObjects();
+            List<ObjectTable> objects = MasterDB.Instance.GetObjects();
             m_objectList.ClearOptions();
-            for(int i = 0; i < tmpOT.Count; i++)
+            for(int i = 0; i < objects.Count; i++)
             {
-                m_objectList.options.Add(new Dropdown.OptionData { text = tmpOT[i].Name });
+                m_objectList.options.Add(new Dropdown.OptionData { text = objects[i].Name });
             }
             m_objectList.RefreshShownValue();
         }
