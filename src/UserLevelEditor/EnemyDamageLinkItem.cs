@@ -164,9 +164,9 @@ namespace MelmeRa.UserLevelEditor
         {
             LevelFileData.Stage stage = StageEditor.Instance.editStage;
             LevelFileData.ObjectData editTarget = EnemyEditor.Instance.editTarget;
-            List<LevelFileData.ObjectData> rinkTargets = stage.objects;
+            List<LevelFileData.ObjectData> linkTargets = stage.objects;
 
-            if (editTarget == null || rinkTargets == null || editTarget.damageLink.Count == 0)
+            if (editTarget == null || linkTargets == null || editTarget.damageLink.Count == 0)
             {
                 return;
             }
@@ -179,7 +179,7 @@ namespace MelmeRa.UserLevelEditor
             else
             {
                 // value - 1 undoes the offset from the boss entry placed at option 0.
-                editTarget.damageLink[m_damageLinkList.value] = rinkTargets[value - 1].uniqueID;
+                editTarget.damageLink[m_damageLinkList.value] = linkTargets[value - 1].uniqueID;
             }
             
         }
@@ -190,9 +190,9 @@ namespace MelmeRa.UserLevelEditor
 
             LevelFileData.Stage stage = StageEditor.Instance.editStage;
             LevelFileData.ObjectData editTarget = EnemyEditor.Instance.editTarget;
-            List<LevelFileData.ObjectData> rinkTargets = stage.objects;
+            List<LevelFileData.ObjectData> linkTargets = stage.objects;
 
-            if (editTarget == null || rinkTargets == null || editTarget.damageLink.Count == 0)
+            if (editTarget == null || linkTargets == null || editTarget.damageLink.Count == 0)
             {
                 return;
             }
@@ -200,7 +200,7 @@ namespace MelmeRa.UserLevelEditor
             // リストに応じたターゲットGUIDに合わせて、呼び出しているドロップダウンメニューも変更
             string targetGuid = editTarget.damageLink[value];
 
-            TargetListUpdate(targetGuid, rinkTargets);
+            TargetListUpdate(targetGuid, linkTargets);
         }
 
 
