@@ -66,10 +66,9 @@ namespace MelmeRa.UserLevelEditor
 
             for (int i = 0; i < enemyDatas.Count; i++)
             {
-                List<Dropdown.OptionData> targetOptions = m_targetList.options;
                 data = new Dropdown.OptionData();
                 data.text = enemyDatas[i].name;
-                targetOptions.Add(data);
+                m_targetList.options.Add(data);
             }
 
             m_targetList.RefreshShownValue();
@@ -84,10 +83,9 @@ namespace MelmeRa.UserLevelEditor
             {
                 for (int i = 0; i < editTarget.damageLink.Count; i++)
                 {
-                    List<Dropdown.OptionData> linkOptions = m_damageLinkList.options;
                     data = new Dropdown.OptionData();
                     data.text = "リンク[" + i + "]";
-                    linkOptions.Add(data);
+                    m_damageLinkList.options.Add(data);
                 }
 
                 //リストの現在受けている状態全てを表示する
