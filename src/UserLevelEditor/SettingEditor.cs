@@ -330,8 +330,7 @@ namespace MelmeRa.UserLevelEditor
 		/// <param name="value"></param>
 		public void OnEndEdit_SpeedClearTurn(string value)
 		{
-			int turn = StrToInt(value);
-			LevelEditor.Instance.levelData.speedClearTurn = turn;
+			LevelEditor.Instance.levelData.speedClearTurn = StrToInt(value);
 		}
 
 		/// <summary>
@@ -340,8 +339,7 @@ namespace MelmeRa.UserLevelEditor
 		/// <param name="value"></param>
 		public void OnEndEdit_AttributePower(string value)
 		{
-			float power = StrToSingle(value);
-			LevelEditor.Instance.levelData.attributePower = power;
+			LevelEditor.Instance.levelData.attributePower = StrToSingle(value);
 		}
 
 		/// <summary>
