@@ -1150,8 +1150,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_EscapeTurn(string value)
         {
-            var newValue = StrToInt(value);
-            editTarget.escapeTurn = newValue;
+            editTarget.escapeTurn = StrToInt(value);
         }
 
         //=============================================================================
@@ -1159,8 +1158,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_DamageScale(string value)
         {
-            float newValue = StrToSingle(value);
-            editTarget.damageScale = newValue;
+            editTarget.damageScale = StrToSingle(value);
         }
 
         //=============================================================================
@@ -1168,8 +1166,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_Attack(string value)
         {
-            var newValue = StrToInt(value);
-            editTarget.attack = newValue;
+            editTarget.attack = StrToInt(value);
         }
 
         //=============================================================================
@@ -1530,8 +1527,7 @@ namespace MelmeRa.UserLevelEditor
             }
 
             // An empty field means the loop restarts at index 0.
-            var tmp = StrToInt(value);
-            editPattern.moveLoopStartIndex = tmp;
+            editPattern.moveLoopStartIndex = StrToInt(value);
         }
 
         public void OnValueChange_MoveLoop(bool value)
