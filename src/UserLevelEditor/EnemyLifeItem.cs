@@ -27,7 +27,7 @@ namespace MelmeRa.UserLevelEditor
 		{
 			// The pattern index is held to 0..6, and the field is rewritten with the clamped
 			// value.
-			life.pattern = Mathf.Clamp( StrToInt( value ), 0, 6 );
+			life.pattern = Mathf.Clamp( StrToInt( value ), 0, EnemyEditor.MAX_PATTERNS );
 			patternText.text = life.pattern.ToString();
 		}
 
