@@ -58,11 +58,10 @@ namespace MelmeRa.UserLevelEditor
             Dropdown.OptionData data;
 
             // 一つはオブジェクトとは別でボス情報を設定しておく
-            List<Dropdown.OptionData> opData = m_targetList.options;
             // Option 0 is always the boss, so enemy i appears at option i + 1 in the target list.
             data = new Dropdown.OptionData();
             data.text = "ボスと";
-            opData.Add(data);
+            m_targetList.options.Add(data);
 
             for (int i = 0; i < enemyDatas.Count; i++)
             {
