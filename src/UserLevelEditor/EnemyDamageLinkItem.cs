@@ -58,18 +58,16 @@ namespace MelmeRa.UserLevelEditor
             Dropdown.OptionData data;
 
             // 一つはオブジェクトとは別でボス情報を設定しておく
-            List<Dropdown.OptionData> opData = m_targetList.options;
             // Option 0 is always the boss, so enemy i appears at option i + 1 in the target list.
             data = new Dropdown.OptionData();
             data.text = "ボスと";
-            opData.Add(data);
+            m_targetList.options.Add(data);
 
             for (int i = 0; i < enemyDatas.Count; i++)
             {
-                List<Dropdown.OptionData> targetOptions = m_targetList.options;
                 data = new Dropdown.OptionData();
                 data.text = enemyDatas[i].name;
-                targetOptions.Add(data);
+                m_targetList.options.Add(data);
             }
 
             m_targetList.RefreshShownValue();
@@ -84,10 +82,9 @@ namespace MelmeRa.UserLevelEditor
             {
                 for (int i = 0; i < editTarget.damageLink.Count; i++)
                 {
-                    List<Dropdown.OptionData> linkOptions = m_damageLinkList.options;
                     data = new Dropdown.OptionData();
                     data.text = "リンク[" + i + "]";
-                    linkOptions.Add(data);
+                    m_damageLinkList.options.Add(data);
                 }
 
                 //リストの現在受けている状態全てを表示する
@@ -164,9 +161,9 @@ namespace MelmeRa.UserLevelEditor
         {
             LevelFileData.Stage stage = StageEditor.Instance.editStage;
             LevelFileData.ObjectData editTarget = EnemyEditor.Instance.editTarget;
-            List<LevelFileData.ObjectData> rinkTargets = stage.objects;
+            List<LevelFileData.ObjectData> linkTargets = stage.objects;
 
-            if (editTarget == null || rinkTargets == null || editTarget.damageLink.Count == 0)
+            if (editTarget == null || linkTargets == null || editTarget.damageLink.Count == 0)
             {
                 return;
             }
@@ -179,7 +176,7 @@ namespace MelmeRa.UserLevelEditor
             else
             {
                 // value - 1 undoes the offset from the boss entry placed at option 0.
-                editTarget.damageLink[m_damageLinkList.value] = rinkTargets[value - 1].uniqueID;
+                editTarget.damageLink[m_damageLinkList.value] = linkTargets[value - 1].uniqueID;
             }
             
         }
@@ -190,9 +187,9 @@ namespace MelmeRa.UserLevelEditor
 
             LevelFileData.Stage stage = StageEditor.Instance.editStage;
             LevelFileData.ObjectData editTarget = EnemyEditor.Instance.editTarget;
-            List<LevelFileData.ObjectData> rinkTargets = stage.objects;
+            List<LevelFileData.ObjectData> linkTargets = stage.objects;
 
-            if (editTarget == null || rinkTargets == null || editTarget.damageLink.Count == 0)
+            if (editTarget == null || linkTargets == null || editTarget.damageLink.Count == 0)
             {
                 return;
             }
@@ -200,7 +197,7 @@ namespace MelmeRa.UserLevelEditor
             // リストに応じたターゲットGUIDに合わせて、呼び出しているドロップダウンメニューも変更
             string targetGuid = editTarget.damageLink[value];
 
-            TargetListUpdate(targetGuid, rinkTargets);
+            TargetListUpdate(targetGuid, linkTargets);
         }
 
 

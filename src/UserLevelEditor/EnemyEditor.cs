@@ -159,20 +159,20 @@ namespace MelmeRa.UserLevelEditor
         void Start()
         {
             // ドロップダウンメニュー用にデータを取得し、敵をドロップダウンに追加
-            List<CharacterTable> tmpCS = MasterDB.Instance.GetCharacters();
+            List<CharacterTable> characters = MasterDB.Instance.GetCharacters();
             m_enemyListDropDown.ClearOptions();
-            for(int i = 0; i < tmpCS.Count; i++)
+            for(int i = 0; i < characters.Count; i++)
             {
-                m_enemyListDropDown.options.Add(new Dropdown.OptionData { text = tmpCS[i].Name });
+                m_enemyListDropDown.options.Add(new Dropdown.OptionData { text = characters[i].Name });
             }
             m_enemyListDropDown.RefreshShownValue();
 
             // ドロップダウンメニュー用にデータを取得し、オブジェクトをドロップダウンに追加
-            List<ObjectTable> tmpOT = MasterDB.Instance.GetObjects();
+            List<ObjectTable> objects = MasterDB.Instance.GetObjects();
             m_objectList.ClearOptions();
-            for(int i = 0; i < tmpOT.Count; i++)
+            for(int i = 0; i < objects.Count; i++)
             {
-                m_objectList.options.Add(new Dropdown.OptionData { text = tmpOT[i].Name });
+                m_objectList.options.Add(new Dropdown.OptionData { text = objects[i].Name });
             }
             m_objectList.RefreshShownValue();
         }
@@ -1150,8 +1150,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_EscapeTurn(string value)
         {
-            var newValue = StrToInt(value);
-            editTarget.escapeTurn = newValue;
+            editTarget.escapeTurn = StrToInt(value);
         }
 
         //=============================================================================
@@ -1159,8 +1158,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_DamageScale(string value)
         {
-            float newValue = StrToSingle(value);
-            editTarget.damageScale = newValue;
+            editTarget.damageScale = StrToSingle(value);
         }
 
         //=============================================================================
@@ -1168,8 +1166,7 @@ namespace MelmeRa.UserLevelEditor
         //=============================================================================
         public void OnEndEdit_Attack(string value)
         {
-            var newValue = StrToInt(value);
-            editTarget.attack = newValue;
+            editTarget.attack = StrToInt(value);
         }
 
         //=============================================================================
@@ -1530,8 +1527,7 @@ namespace MelmeRa.UserLevelEditor
             }
 
             // An empty field means the loop restarts at index 0.
-            var tmp = StrToInt(value);
-            editPattern.moveLoopStartIndex = tmp;
+            editPattern.moveLoopStartIndex = StrToInt(value);
         }
 
         public void OnValueChange_MoveLoop(bool value)
