@@ -109,9 +109,9 @@ namespace MelmeRa.Actor
                 m_line2.transform.localScale = new Vector3(distance2 * 100/*pixelPerUnit*/, 8, 1);	//始点から終点までの距離に合わせて長さを変更
 
                 var lineAngle1 = Mathf.Atan2(m_point1.position.y - shotPosition.y, m_point1.position.x - shotPosition.x);	//始点と終点の角度を求める
-                m_line1.transform.rotation = Quaternion.Euler(0.0f, 0.0f, 57.29578f/*Mathf.Rad2Deg*/ * lineAngle1);	//始点から終点に向かうように角度を変更
+                m_line1.transform.rotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Rad2Deg * lineAngle1);	//始点から終点に向かうように角度を変更
                 var lineAngle2 = Mathf.Atan2(m_point2.position.y - shotPosition.y, m_point2.position.x - shotPosition.x);	//始点と終点の角度を求める
-                m_line2.transform.rotation = Quaternion.Euler(0.0f, 0.0f, 57.29578f/*Mathf.Rad2Deg*/ * lineAngle2);	//始点から終点に向かうように角度を変更
+                m_line2.transform.rotation = Quaternion.Euler(0.0f, 0.0f, Mathf.Rad2Deg * lineAngle2);	//始点から終点に向かうように角度を変更
 
                 m_line1.transform.position = shotPosition;
                 m_line2.transform.position = shotPosition;
