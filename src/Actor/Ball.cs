@@ -723,7 +723,7 @@ namespace MelmeRa.Actor
             Vector2 positionBackup = m_ballSpriteObj.transform.localPosition;
             for (int i = 0; i < count; ++i)
             {
-                float rad = UnityEngine.Random.Range((int)0, (int)360) * Mathf.Deg2Rad;
+                float rad = UnityEngine.Random.Range(0, 360) * Mathf.Deg2Rad;
                 Vector2 pos = m_ballSpriteObj.transform.localPosition;
                 pos.x += Mathf.Cos(rad) * amp;
                 pos.y += Mathf.Sin(rad) * amp;
@@ -884,7 +884,7 @@ namespace MelmeRa.Actor
             if (m_touchID < 0)
             {
                 m_touchID = id;
-                m_touchBegan = (Vector2)pos;
+                m_touchBegan = pos;
                 // A new touch counts as cancelled until a move leaves the cancel zone, so a tap
                 // with no move launches nothing.
                 m_cancel = true;
