@@ -1733,7 +1733,7 @@ namespace MelmeRa.Actor
                 else
                 {
                     // With no Enemy component, the cut is the same 0.9 as a default reflection.
-                    body.velocity *= 0.9f;
+                    body.velocity *= REFLECTION_DECELERATION;
                 }
 
                 // A target left at 0 life plays the overkill sound.
