@@ -225,7 +225,7 @@ namespace MelmeRa.Actor
 				return null;
 			}
 
-			var effect = (GameObject)Instantiate(m_invalidEffectPrefab);
+			var effect = Instantiate(m_invalidEffectPrefab);
 			// worldPositionStays is false, so the prefab keeps its local offset under pos and
 			// follows it.
 			effect.transform.SetParent(pos, false);
@@ -248,7 +248,7 @@ namespace MelmeRa.Actor
 				return null;
 			}
 
-			GameObject effect = (GameObject)Instantiate(m_hitEffectPrefab);
+			GameObject effect = Instantiate(m_hitEffectPrefab);
 			effect.transform.SetParent(pos, false);
 
 			return effect;

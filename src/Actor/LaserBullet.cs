@@ -120,7 +120,7 @@ namespace MelmeRa.Actor
 			Vector2 dir = m_dir;
 
 			// 生成
-			var reflectLaser = (GameObject)Instantiate(laserPrefab, ray.point, Quaternion.identity);
+			var reflectLaser = Instantiate(laserPrefab, ray.point, Quaternion.identity);
 			var bullet = reflectLaser.GetComponent<LaserBullet>();
 			// Mirrors the direction about the surface normal.
 			dir = Vector2.Reflect(dir, ray.normal);
