@@ -131,7 +131,7 @@ namespace MelmeRa.Actor
 			bullet.reflectionCount = 0;
 
 			// 反射の数と角度から無敵状態を設定
-			bullet.flags[0] = true;
+			bullet.flags[(int)Flags.Penetration] = true;
 			// The child takes over damage, tags, ailment values and the owner, so the shooter's
 			// safe tags still apply to it.
 			bullet.attack = attack;
@@ -198,10 +198,10 @@ namespace MelmeRa.Actor
 					}
 
 					// 全ての跳ね返りの数を使い切っていたら、処理を終了する
-					if(!flags[0])
+					if(!flags[(int)Flags.Penetration])
 					{
-						// Without flags[0] the beam is removed on its first hit; reflected beams
-						// set it and can keep hitting.
+						// Without the Penetration flag the beam is removed on its first hit; reflected
+						// beams set it and can keep hitting.
 						Destroy(gameObject);
 					}
 
