@@ -142,7 +142,7 @@ namespace MelmeRa.Actor
             // Holds one slot per ailment type, indexed by the ailment's enum value, so
             // GrantStatusAilment and AilmentHealing can find an ailment's effect by type. Any enum
             // value of 9 or more would be out of range here.
-            m_ailmentEffects = new List<GameObject>(new GameObject[9]);
+            m_ailmentEffects = new List<GameObject>(new GameObject[(int)StatusAilment.MAX_AILMENTS]);
         }
 
         /// <summary>
