@@ -87,7 +87,7 @@ namespace MelmeRa.Actor {
 				// A roll at or above every threshold drops nothing.
 				for (int j = 9; j >= 0; j--) {
 					if (randomNum < dropProb [j]) {
-						Vector2 dropItemPos = (Vector2)transform.position;
+						Vector2 dropItemPos = transform.position;
 						float radian = 0;
 						// 向き決定
 						radian = UnityEngine.Random.Range(-360f, 360f) * Mathf.Deg2Rad;
@@ -122,7 +122,7 @@ namespace MelmeRa.Actor {
 			// ゴールド獲得
 			if (GameMath.CalcProbability(cashProb, 100)) {
 				// アイテム生成
-				Vector2 dropItemPos = (Vector2)transform.position;
+				Vector2 dropItemPos = transform.position;
 				float radian = 0;
 				// 向き決定
 				radian = UnityEngine.Random.Range(-360f, 360f) * Mathf.Deg2Rad;
