@@ -36,7 +36,6 @@ namespace MelmeRa.Actor
 								"onupdate", "OnColorUpdate",
 								"easetype", iTween.EaseType.linear));
 
-			var range = transform.localScale;
 			iTween.ScaleTo(this.gameObject, iTween.Hash(
 							"scale", new Vector3(explosionRange, explosionRange, 1f),
 							"oncomplete", "OnEndExplosionAnimation",
