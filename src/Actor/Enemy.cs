@@ -1060,8 +1060,7 @@ namespace MelmeRa.Actor
         protected void UNetVersion() { }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool wb = base.OnSerialize(writer, forceAll);
-            return wb;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
