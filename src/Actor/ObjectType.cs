@@ -9,6 +9,6 @@ namespace MelmeRa.Actor
 		/// <summary>
 		/// A normal enemy, loaded from Prefab/Enemys.
 		/// </summary>
-		public const int Deck = 0;
+		public const int Enemy = 0;
 	}
 }

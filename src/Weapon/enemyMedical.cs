@@ -97,7 +97,7 @@ namespace MelmeRa.Weapon
         }
 
         /// <summary>
-        /// Only dead enemies of type Deck that carry the target tag can be revived; the revive
+        /// Only dead enemies of type Enemy that carry the target tag can be revived; the revive
         /// sound plays even when there are none.
         /// </summary>
         IEnumerator Resuscitation(List<Enemy> enemys, string targetTag, bool all)
@@ -110,7 +110,7 @@ namespace MelmeRa.Weapon
 
             foreach (Enemy enemy in enemys)
             {
-                if (enemy.objectType != ObjectType.Deck)
+                if (enemy.objectType != ObjectType.Enemy)
                     continue;
 
                 if (enemy.isDeath == false)
