@@ -92,7 +92,7 @@ namespace MelmeRa.Actor
             RestartAnimation();
 
             // キャラクション情報演出用の情報を取得しておく
-            if (0 == objectType)
+            if (ObjectType.Enemy == objectType)
             {
                 ////////////////////////////////////////////////////
                 //エネミーの属性はキャラクターテーブルから読む
