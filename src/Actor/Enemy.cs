@@ -885,7 +885,6 @@ namespace MelmeRa.Actor
         {
             float t = 0;
             int stepCount = 0;
-            Vector3 stepPos = Vector3.zero;
             float steps = 0;
             float tCount = 0;
 
