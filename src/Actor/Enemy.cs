@@ -143,9 +143,9 @@ namespace MelmeRa.Actor
                     GameObject gageObjectPrefab = Resources.Load<GameObject>("Prefab/Game/BossLifeGage");
                     if (null != gageObjectPrefab)
                     {
-                        GameObject gageObejct = GameObject.Instantiate(gageObjectPrefab);
-                        m_lifeGage = gageObejct.GetComponent<BridavoUI.LifeGage>();
-                        gageObejct.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
+                        GameObject gageObject = GameObject.Instantiate(gageObjectPrefab);
+                        m_lifeGage = gageObject.GetComponent<BridavoUI.LifeGage>();
+                        gageObject.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
                         m_lifeGage.target = this;
                         m_lifeGage.SetAttribute(attribute);
                         m_lifeGage.GageUpdate();
@@ -156,9 +156,9 @@ namespace MelmeRa.Actor
                     GameObject gageObjectPrefab = Resources.Load<GameObject>("Prefab/Game/LifeGage");
                     if (null != gageObjectPrefab)
                     {
-                        GameObject gageObejct = GameObject.Instantiate(gageObjectPrefab);
-                        m_lifeGage = gageObejct.GetComponent<BridavoUI.LifeGage>();
-                        gageObejct.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
+                        GameObject gageObject = GameObject.Instantiate(gageObjectPrefab);
+                        m_lifeGage = gageObject.GetComponent<BridavoUI.LifeGage>();
+                        gageObject.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
                         m_lifeGage.target = this;
                         m_lifeGage.SetAttribute(attribute);
                         m_lifeGage.GageUpdate();
