@@ -92,7 +92,7 @@ namespace MelmeRa.Actor
             RestartAnimation();
 
             // キャラクション情報演出用の情報を取得しておく
-            if (0 == objectType)
+            if (ObjectType.Enemy == objectType)
             {
                 ////////////////////////////////////////////////////
                 //エネミーの属性はキャラクターテーブルから読む
@@ -143,9 +143,9 @@ namespace MelmeRa.Actor
                     GameObject gageObjectPrefab = Resources.Load<GameObject>("Prefab/Game/BossLifeGage");
                     if (null != gageObjectPrefab)
                     {
-                        GameObject gageObejct = GameObject.Instantiate(gageObjectPrefab);
-                        m_lifeGage = gageObejct.GetComponent<BridavoUI.LifeGage>();
-                        gageObejct.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
+                        GameObject gageObject = GameObject.Instantiate(gageObjectPrefab);
+                        m_lifeGage = gageObject.GetComponent<BridavoUI.LifeGage>();
+                        gageObject.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
                         m_lifeGage.target = this;
                         m_lifeGage.SetAttribute(attribute);
                         m_lifeGage.GageUpdate();
@@ -156,9 +156,9 @@ namespace MelmeRa.Actor
                     GameObject gageObjectPrefab = Resources.Load<GameObject>("Prefab/Game/LifeGage");
                     if (null != gageObjectPrefab)
                     {
-                        GameObject gageObejct = GameObject.Instantiate(gageObjectPrefab);
-                        m_lifeGage = gageObejct.GetComponent<BridavoUI.LifeGage>();
-                        gageObejct.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
+                        GameObject gageObject = GameObject.Instantiate(gageObjectPrefab);
+                        m_lifeGage = gageObject.GetComponent<BridavoUI.LifeGage>();
+                        gageObject.transform.SetParent(SingletonMonoBehaviour<BridavoUI.GameUI>.Instance.ui.transform, false);
                         m_lifeGage.target = this;
                         m_lifeGage.SetAttribute(attribute);
                         m_lifeGage.GageUpdate();
@@ -885,7 +885,6 @@ namespace MelmeRa.Actor
         {
             float t = 0;
             int stepCount = 0;
-            Vector3 stepPos = Vector3.zero;
             float steps = 0;
             float tCount = 0;
 
@@ -1060,8 +1059,7 @@ namespace MelmeRa.Actor
         protected void UNetVersion() { }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll)
         {
-            bool wb = base.OnSerialize(writer, forceAll);
-            return wb;
+            return base.OnSerialize(writer, forceAll);
         }
 
         public override void OnDeserialize(NetworkReader reader, bool initialState)
