@@ -703,7 +703,7 @@ namespace MelmeRa.Actor
                 if (vibration)
                 {
                     // Shake runs 5 steps of 0.02 units every 0.02 s, then the flag is cleared.
-                    yield return StartCoroutine(Vibration(5, 0.02f, 0.02f));
+                    yield return StartCoroutine(Vibration(5, CLEARANCE_TIME, CLEARANCE_TIME));
                     vibration = false;
                 }
 
