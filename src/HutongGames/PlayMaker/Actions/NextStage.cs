@@ -195,7 +195,7 @@ namespace HutongGames.PlayMaker.Actions
 
             switch (enemyData.objectType)
             {
-                case ObjectType.Deck:
+                case ObjectType.Enemy:
                     enemyPrefab = Resources.Load<GameObject>("Prefab/Enemys/" + enemyData.id);
                     break;
 
