@@ -287,8 +287,8 @@ namespace MelmeRa
 			{
 				// A '<' that starts no tag up to the next '>' (no '>' after it, or no lowercase tag
 				// name in between) is typed as plain text.
-				int tagEnd = talk.IndexOf( '>', count );
-				if ( talk[ count ] == '<' && tagEnd > count && g_tagPattern.IsMatch( talk.Substring( count, tagEnd + 1 - count ) ) )
+				int tagEnd = talk[ count ] == '<' ? talk.IndexOf( '>', count ) : -1;
+				if ( tagEnd > count && g_tagPattern.IsMatch( talk.Substring( count, tagEnd + 1 - count ) ) )
 				{
 					int nextCount = count;
 					string tagText = string.Empty;
